@@ -1,0 +1,28 @@
+using System.Runtime.CompilerServices;
+using draraLix.ApplicationFramework4;
+using draraLix.ApplicationFramework4.Face.Standard;
+using System.Windows.Forms;
+
+namespace draraLix.ApplicationFramework4.Face
+{
+  /// <summary>
+  /// Dock values attach a window to an edge, Anchor values pin it, and DockAsTab adds it as a tab.
+  /// </summary>
+  public enum WindowDocking
+  {
+    DockLeft,
+    DockRight, 
+    DockTop, 
+    DockBottom,
+    DockFill,
+    DockFloat,
+
+    AnchorLeft,
+    AnchorRight,
+    AnchorTop,
+    AnchorBottom,
+    AnchorFill,
+    AnchorNone,
+    DockAsTab
+  }
+}

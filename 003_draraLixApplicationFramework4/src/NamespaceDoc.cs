@@ -1,0 +1,4 @@
+namespace draraLix.ApplicationFramework4 {
+	/// <exclude />
+	internal class NamespaceDoc {}
+}
