@@ -47,6 +47,13 @@ namespace draraLix.Configuration {
             }
         }
 
+        /// <summary>
+        /// Configures without a logger, so an object implementing neither interface is skipped silently.
+        /// </summary>
+        public static void Configure(object o, IDictionary<string, object> parameters) {
+            Configure(o, parameters, null);
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         static void ThrowParameterNotFound(string name) {
             throw new ConfigurationErrorsException(string.Format(Messages.ConfigurationHelper_ParamNotFound, name));

@@ -29,10 +29,10 @@ namespace draraLix.Configuration
             double v = (double)value;
             // The upper bound is checked first. NaN fails both comparisons and so passes.
             if (v > maxValue) {
-                throw new ArgumentException(string.Format(Resources.Messages.DoubleValidator_ValueTooHigh, maxValue));
+                throw new ArgumentException(string.Format(Resources.Messages.DoubleValidator_ValueTooHigh, v, maxValue));
             }
             if (v < minValue) {
-                throw new ArgumentException(string.Format(Resources.Messages.DoubleValidator_ValueTooLow, minValue));
+                throw new ArgumentException(string.Format(Resources.Messages.DoubleValidator_ValueTooLow, v, minValue));
             }
         }
 

@@ -172,7 +172,7 @@ namespace draraLix.ExceptionHandling
                 {
                     ILog log = LogManager.GetLogger(typeof(CrashDataProcessor));
                     log.Error(string.Format(Messages.ExceptionManager_CrashDataCollectorFailure,
-                        _dataCollectors[i].GetType().Name), ex);
+                        _dataCollectors[i].GetType().Name, ex.Message), ex);
                 }
 
                 // notify listeners about the progress

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.IO;
 using System.Resources;
 using System.Reflection;
@@ -19,6 +20,11 @@ namespace draraLix.IO
     public class Path : IEquatable<Path>, IFormattable
     {
         private string _path;
+
+        /// <summary>
+        /// The shlwapi and kernel32 functions are missing under Mono; their managed equivalents run there.
+        /// </summary>
+        private static readonly bool IsMono = Type.GetType("Mono.Runtime") != null;
         /// <summary>
         /// A colon or either separator marks the string as more than a bare name. Used by
         /// IsFileSpec.
@@ -169,6 +175,8 @@ namespace draraLix.IO
         /// </summary>
         public Path Canonicalize()
         {
+            if (IsMono)
+                return new Path(IsAbsolute ? System.IO.Path.GetFullPath(_path) : System.IO.Path.GetFullPath("/" + _path).Substring(1));
             // A buffer of MAX_PATH (260) characters, the size these shell path functions write
             // into. Failure yields Empty, not an exception.
             StringBuilder sb = new StringBuilder(260);
@@ -184,6 +192,15 @@ namespace draraLix.IO
 
         public Path GetCommonPrefix(Path otherPath)
         {
+            if (IsMono)
+            {
+                char sep = System.IO.Path.DirectorySeparatorChar;
+                string[] a = _path.Split(sep), b = otherPath._path.Split(sep);
+                int n = 0;
+                while (n < a.Length && n < b.Length && a[n] == b[n]) n++;
+                return n == 0 ? Empty : new Path(n == 1 && a[0].Length == 0 ? sep.ToString() : string.Join(sep.ToString(), a, 0, n));
+            }
+
             StringBuilder sb = new StringBuilder(260);
             // The return value is the prefix length; 0 means nothing in common. For example,
             // "C:\a\b" and "C:\a\c" give "C:\a".
@@ -203,6 +220,14 @@ namespace draraLix.IO
             if (_path.Length <= maxLength)
             {
                 return _path;
+            }
+
+            if (IsMono)
+            {
+                string name = FileName;
+                return name.Length + 4 <= maxLength
+                    ? _path.Substring(0, maxLength - name.Length - 4) + "..." + System.IO.Path.DirectorySeparatorChar + name
+                    : name.Substring(0, System.Math.Max(0, maxLength - 3)) + "...";
             }
 
             // The extra character holds the terminating null. maxLength + 1 is passed as the
@@ -243,7 +268,7 @@ namespace draraLix.IO
             var sb = new StringBuilder(260);
             // 16 is FILE_ATTRIBUTE_DIRECTORY and tells the native call that side is a directory; 0
             // treats it as a file.
-            bool success = SafeNativeMethods.PathRelativePathTo(
+            bool success = IsMono ? MakeRelativePathToManaged(sb, targetPath, options) : SafeNativeMethods.PathRelativePathTo(
                 sb,
                 this._path,
                 ((options & MakeRelativeOptions.SrcIsDir) != 0 ? 16 : 0),
@@ -253,7 +278,7 @@ namespace draraLix.IO
             {
                 // Drops a leading ".\" unless DotSlash is set, so ".\b\c.txt" becomes "b\c.txt". A
                 // result of just ".\" is left as it is.
-                if ((options & MakeRelativeOptions.DotSlash) == 0 && sb.Length > 2 && sb[0] == '.' && sb[1] == '\\')
+                if ((options & MakeRelativeOptions.DotSlash) == 0 && sb.Length > 2 && sb[0] == '.' && sb[1] == System.IO.Path.DirectorySeparatorChar)
                 {
                     sb.Remove(0, 2);
                 }
@@ -265,6 +290,18 @@ namespace draraLix.IO
                 // Failure, for instance two paths on different drives, returns Empty.
                 return Path.Empty;
             }
+        }
+
+        /// <summary>
+        /// PathRelativePathTo for Mono, through <see cref="Uri.MakeRelativeUri"/>; both paths must be absolute.
+        /// </summary>
+        private bool MakeRelativePathToManaged(StringBuilder sb, Path targetPath, MakeRelativeOptions options)
+        {
+            if (IsRelative || targetPath.IsRelative) return false;
+            Uri from = new Uri((options & MakeRelativeOptions.SrcIsDir) != 0 ? IncludeTrailingBackslash()._path : _path);
+            string relative = Uri.UnescapeDataString(from.MakeRelativeUri(new Uri(targetPath._path)).ToString()).Replace('/', System.IO.Path.DirectorySeparatorChar);
+            sb.Append(relative.StartsWith("..") ? relative : "." + System.IO.Path.DirectorySeparatorChar + relative);
+            return true;
         }
 
         /// <summary>
@@ -288,8 +325,8 @@ namespace draraLix.IO
         {
             isSubst = false;
 
-            // Skip if it's an UNC path (UN-Cool!)
-            if (IsUnc)
+            // Skip if it's an UNC path (UN-Cool!), or under Mono, which has no DOS devices (SUBST)
+            if (IsUnc || IsMono)
             {
                 // UNC paths come back unchanged, with isSubst false.
                 return this;
@@ -400,6 +437,8 @@ namespace draraLix.IO
         /// <returns>true if the path matches the filter; false otherwise.</returns>
         public bool MatchesFilter(string filter)
         {
+            if (IsMono)
+                return Regex.IsMatch(_path, "^" + Regex.Escape(filter).Replace(@"\*", ".*").Replace(@"\?", ".") + "$", RegexOptions.IgnoreCase);
             return SafeNativeMethods.PathMatchSpec(_path, filter);
         }
 

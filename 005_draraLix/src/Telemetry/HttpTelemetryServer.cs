@@ -439,7 +439,7 @@ namespace draraLix.Telemetry {
 		/// </summary>
 		/// <param name="parameters">Configuration parameters.</param>
 		public void Configure(IDictionary<string, object> parameters) {
-			_urlPrefix = ConfigurationHelper.GetStringParameter(parameters, "Url", null);
+			_urlPrefix = ConfigurationHelper.GetStringParameter(parameters, "Url", (string)null);
 
 			_showErrors = ConfigurationHelper.GetBooleanParameter(parameters, "ShowErrors", false);
 		}

@@ -30,6 +30,11 @@ namespace draraLix.Text
 	}
 
 	/// <summary>
+	/// Represents the method that handles the <see cref="VariableExpander.ExpandVariable"/> event.
+	/// </summary>
+	public delegate void ExpandVariableEventHandler(object sender, ExpandVariableEventArgs e);
+
+	/// <summary>
 	/// Represents data associated with the <see cref="VariableExpander">VariableExpander</see>'s <see cref="VariableExpander.ExpandVariable">VariableExpander.ExpandVariable event.</see>
 	/// </summary>
 	public class ExpandVariableEventArgs : System.ComponentModel.HandledEventArgs

@@ -695,7 +695,7 @@ namespace draraLix.Text
 				                                      columns[i].Alignment, ' '));
 				// The tallest column sets the row count; shorter columns are filled with blank
 				// rows.
-				tallestColumn = Math.Max(lines[i].Length, tallestColumn);
+				tallestColumn = System.Math.Max(lines[i].Length, tallestColumn);
 			}
 
 			int[] emptySpace = new int[columns.Length];
@@ -716,7 +716,7 @@ namespace draraLix.Text
 						emptySpace[i] = ((tallestColumn - lines[i].Length) / 2);
 						break;
 					default:
-						throw new InvalidOperationException(Resources.CommandLineStrings.InternalErrorUnimplementedVerticalAlignmentUsed);
+						throw new InvalidOperationException(Core.Resources.CommandLineStrings.InternalErrorUnimplementedVerticalAlignmentUsed);
 				}
 			}
 

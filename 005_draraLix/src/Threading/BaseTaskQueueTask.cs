@@ -65,8 +65,15 @@ namespace draraLix.Threading
 		/// </summary>
 		public TaskDependencyCollection Dependencies
 		{
-			get { return null; }
+			get { return _dependencies; }
 		}
+		private readonly TaskDependencyCollection _dependencies = new TaskDependencyCollection();
+
+		/// <summary>
+		/// Gets or sets the work the task does when the queue runs it.
+		/// </summary>
+		public Action Action { get; set; }
+
 		/// <summary>
 		/// Gets or sets the name of the <see cref="BaseTaskQueueTask">BaseTaskQueueTask</see> object.
 		/// </summary>
@@ -74,7 +81,7 @@ namespace draraLix.Threading
 
 		internal void ExecuteCore()
 		{
-			
+			if (Action != null) Action();
 		}
 
 		/// <summary>

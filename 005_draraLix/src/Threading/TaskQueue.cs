@@ -100,19 +100,39 @@ namespace draraLix.Threading
 		{
 			foreach(BaseTaskQueueTask queueTask in _innerList)
 			{
-				// Only dependency-free tasks get a Worker here, and the task name is passed as the
-				// Task state object.
-				if(queueTask.Dependencies.Count == 0)
-					queueTask.Worker = new Task(o => queueTask.ExecuteCore(), queueTask.Name);
-				else foreach(var d in queueTask.Dependencies)
+				// TaskDependency is a struct, so each resolved copy is written back.
+				for(int i = 0; i < queueTask.Dependencies.Count; i++)
 				{
 					// A missing dependency throws only for MissingTaskDependencyAction.Fail; other
 					// actions leave Task null.
+					TaskDependency d = queueTask.Dependencies[i];
 					d.SetTask(FindTask(d.DependsOn));
 					if(d.Task == null && d.MissingTaskDependencyAction == draraLix.Threading.MissingTaskDependencyAction.Fail)
 						throw new InvalidOperationException();
+					queueTask.Dependencies[i] = d;
 				}
 			}
+			foreach(BaseTaskQueueTask queueTask in _innerList)
+				CreateWorker(queueTask);
+		}
+
+		/// <summary>
+		/// A task with no resolved dependency gets a new Task, with the task name as its state
+		/// object; any other task continues after the workers of all its dependencies.
+		/// </summary>
+		Task CreateWorker(BaseTaskQueueTask queueTask)
+		{
+			if(queueTask.Worker == null)
+			{
+				List<Task> dependencies = new List<Task>();
+				foreach(TaskDependency d in queueTask.Dependencies)
+					if(d.Task != null) dependencies.Add(CreateWorker(d.Task));
+				if(dependencies.Count == 0)
+					queueTask.Worker = new Task(o => queueTask.ExecuteCore(), queueTask.Name);
+				else
+					queueTask.Worker = Task.Factory.ContinueWhenAll(dependencies.ToArray(), t => queueTask.ExecuteCore());
+			}
+			return queueTask.Worker;
 		}
 
 		/// <summary>
@@ -134,9 +154,10 @@ namespace draraLix.Threading
 			// queue stays NotRun and editable.
 			CalculateDependencies();
 			_state = QueueState.Running;
-			// Tasks are started in insertion order, which does not imply completion order.
+			// Tasks are started in insertion order, which does not imply completion order; the
+			// continuations start by themselves when their dependencies finish.
 			foreach(BaseTaskQueueTask t in _innerList)
-				if(t.Worker != null && t.Dependencies.Count == 0) t.Worker.Start();
+				if(t.Worker != null && t.Worker.Status == TaskStatus.Created) t.Worker.Start();
 		}
 
 		/// <summary>

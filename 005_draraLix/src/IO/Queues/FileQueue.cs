@@ -9,11 +9,11 @@ namespace draraLix.IO.Queues
 
     using draraLix.ComponentModel;
     using draraLix.Configuration;
-    using draraLix.Xml.XPath;
 
     using log4net;
 
     using IOPath = System.IO.Path;
+    using Path = draraLix.IO.Path;
 
     /// <summary>
     /// Queue that keeps each item as one serialized file in a directory; order of dequeue is set by
@@ -182,6 +182,22 @@ namespace draraLix.IO.Queues
             {
             }
             return false;
+        }
+
+        /// <summary>
+        /// Deletes every file of the queue; a file that is locked or gone is skipped and not counted.
+        /// </summary>
+        public override int Purge()
+        {
+            int count = 0;
+            foreach (FileInfo fileInfo in new DirectoryInfo(_dirPath.ToString()).EnumerateFiles(this.FileFilter))
+            {
+                if ((fileInfo.Attributes & FileAttributes.Directory) == 0 && Remove(new FileQueueNode(this, fileInfo.FullName, default(T))))
+                {
+                    count++;
+                }
+            }
+            return count;
         }
 
         private class FileQueueNode : IOQueueNode<T>

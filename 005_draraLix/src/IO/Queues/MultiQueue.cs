@@ -184,6 +184,19 @@ namespace draraLix.IO.Queues
             return arbiter;
         }
 
+        /// <summary>
+        /// Sum of the sub queue counts; an item written to several sub queues counts once in each.
+        /// </summary>
+        public override int Count
+        {
+            get { return _queues.Sum(q => q.Count); }
+        }
+
+        public override int Purge()
+        {
+            return _queues.Sum(q => q.Purge());
+        }
+
         public override bool Remove(IOQueueNode<T> node)
         {
             CheckNodeParentQueue(node);

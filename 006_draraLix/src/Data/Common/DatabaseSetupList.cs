@@ -81,5 +81,15 @@ namespace draraLix.Data.Common
 
             base.SetItem(key, value);
         }
+
+        /// <summary>
+        /// An unknown name gives null, which callers test for, rather than KeyNotFoundException.
+        /// </summary>
+        protected override DatabaseSetup GetItem(string key)
+        {
+            DatabaseSetup value;
+            Dictionary.TryGetValue(key, out value);
+            return value;
+        }
     }
 }

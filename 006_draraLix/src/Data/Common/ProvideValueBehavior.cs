@@ -21,6 +21,11 @@ namespace draraLix.Data.Common
         /// Reset the value to the one provided by the underlying driver or by source code.
         /// Use <see cref="Unset"/> to keep the current value unchanged.
         /// </summary>
-        Reset = 2
+        Reset = 2,
+
+        /// <summary>
+        /// Fill only the values that are still unset (same as <see cref="Unset"/>).
+        /// </summary>
+        IfNecessary = Unset
     }
 }

@@ -100,7 +100,12 @@ namespace draraLix.Data.Common
         /// <summary>
         /// Skryje uživatele a heslo z výsledného stringu.
         /// </summary>
-        HideSecurityInformation = 1
+        HideSecurityInformation = 1,
+
+        /// <summary>
+        /// Same as <see cref="HideSecurityInformation"/>.
+        /// </summary>
+        RemoveSecurityInformation = HideSecurityInformation
     }
 
     /// <summary>
@@ -130,6 +135,11 @@ namespace draraLix.Data.Common
         /// Typ není definován.
         /// </summary>
         Undefined = 0,
+
+        /// <summary>
+        /// No default type: a database setup string must name its type (same as <see cref="Undefined"/>).
+        /// </summary>
+        Default = Undefined,
 
         /// <summary>
         /// Oracle.

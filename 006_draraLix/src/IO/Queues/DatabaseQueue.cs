@@ -164,7 +164,7 @@ namespace draraLix.IO.Queues
 
 			// load data-layer type, or default to the simple one
 			Type dataLayerType = typeof(DatabaseQueueSimpleDataLayer);
-			string dataLayerTypeValue = ConfigurationHelper.GetStringParameter(parameters, "DataLayer", null);
+			string dataLayerTypeValue = ConfigurationHelper.GetStringParameter(parameters, "DataLayer", (string)null);
 			if (!String.IsNullOrEmpty(dataLayerTypeValue))
 				dataLayerType = Type.GetType(dataLayerTypeValue, true);
 

@@ -1,0 +1,10 @@
+namespace draraLix.Security.Cryptography;
+
+/// <summary>
+/// Letter case of hexadecimal digits (see <see cref="BinHex"/>).
+/// </summary>
+public enum LetterCase
+{
+	Lower,
+	Upper
+}
