@@ -29,10 +29,10 @@ namespace draraLix.ApplicationFramework4
     using draraLix.Reflection;
     using System.IO;
     using log4net.Appender;
-    using draraLix.Windows;
     using System.ComponentModel;
     using draraLix.Telemetry;
     using draraLix.Telemetry.Nodes;
+    using ConfigurationManager = draraLix.ApplicationFramework4.Configuration.ConfigurationManager;
 
     /// <summary>
     /// This class represents an application that has been completely encapsulated by the application framework.
@@ -113,6 +113,9 @@ namespace draraLix.ApplicationFramework4
             _currentUndoManager = _globalUndoManager;
             _configurationManager = new ConfigurationManager(this);
             _telemetry = new TelemetryManager();
+            // Created here so the host and the modules can queue work before Run starts them.
+            _initializationTasks = new TaskQueue("Initialization Tasks");
+            _finalizationTasks = new TaskQueue("Finalization Tasks");
         }
 
         private void DocumentManager_ActiveDocumentChanged(object sender, DocumentChangeEventArgs e)
@@ -433,9 +436,11 @@ namespace draraLix.ApplicationFramework4
             // after modules are started.
             InitializeTelemetry();
             _telemetry.StartServers();
+            _initializationTasks.Start();
             // Blocks until the user interface closes; settings are saved and Exited raised only
             // afterwards.
             _face.Run();
+            _finalizationTasks.Start();
             _configurationManager.SaveAll();
             OnExited();
         }
@@ -660,7 +665,7 @@ namespace draraLix.ApplicationFramework4
 
         private void CheckAutoLogon()
         {
-            if (_userManager.IsAuthenticationProviderInstalled && _userManager.AutoLogonOption != AutoLogonOption.None)
+            if (_userManager.IsAuthenticationProviderInstalled && _userManager.AutoLogonOption != AutoLogonOption.Disabled)
             {
                 UserCredentials creds;
                 try

@@ -4,11 +4,9 @@ using draraLix.ApplicationFramework4.Commands;
 using draraLix.ApplicationFramework4.Configuration;
 using draraLix.ApplicationFramework4.Documents;
 using draraLix.ApplicationFramework4.Face;
-using draraLix.ApplicationFramework4.Face.Standard;
 using draraLix.ApplicationFramework4.Localization;
 using draraLix.ApplicationFramework4.Modules;
 using draraLix.ApplicationFramework4.Resources;
-using draraLix.ApplicationFramework4.Security.Resources;
 using draraLix.ApplicationFramework4.Security.Users;
 using draraLix.ApplicationFramework4.Undo;
 using draraLix.Data.Common;
@@ -41,7 +39,7 @@ namespace draraLix.ApplicationFramework4
         Finalizing
     }
 
-    public interface IAppFramework
+    public interface IAppFramework : draraLix.ComponentModel.IServiceRegistry
     {
         string ApplicationTitle { get; }
 

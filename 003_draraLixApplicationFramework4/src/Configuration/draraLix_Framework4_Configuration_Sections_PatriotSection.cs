@@ -106,3 +106,122 @@ namespace draraLix.ApplicationFramework4.Configuration
         }
     }
 }
+
+namespace draraLix.ApplicationFramework4.Configuration
+{
+    /// <summary>
+    /// The module load rules: "allow" and "deny" elements naming a module, or "*" for every
+    /// module. A rule naming the module wins over a "*" rule; a module that no rule names is
+    /// allowed unless the list is a white list.
+    /// </summary>
+    [ConfigurationCollection(typeof(PatriotModuleLoadRuleElement), CollectionType = ConfigurationElementCollectionType.BasicMap)]
+    public sealed class PatriotModuleLoadRuleElementCollection : ConfigurationElementCollection
+    {
+        [ConfigurationProperty("whiteList", DefaultValue = false)]
+        public bool IsWhiteList
+        {
+            get
+            {
+                return (bool)this["whiteList"];
+            }
+        }
+
+        public bool IsModuleAllowed(string module)
+        {
+            PatriotModuleLoadRuleElement everyModuleRule = null;
+            foreach (PatriotModuleLoadRuleElement rule in this)
+            {
+                if (rule.EveryModule)
+                {
+                    if (everyModuleRule == null) everyModuleRule = rule;
+                }
+                else if (string.Equals(rule.Module, module, StringComparison.Ordinal))
+                {
+                    return rule.Action == PatriotModuleLoadRuleAction.Allow;
+                }
+            }
+
+            if (everyModuleRule != null)
+            {
+                return everyModuleRule.Action == PatriotModuleLoadRuleAction.Allow;
+            }
+
+            return !IsWhiteList;
+        }
+
+        public override ConfigurationElementCollectionType CollectionType
+        {
+            get { return ConfigurationElementCollectionType.BasicMap; }
+        }
+
+        protected override bool IsElementName(string elementName)
+        {
+            return elementName == "allow" || elementName == "deny";
+        }
+
+        protected override ConfigurationElement CreateNewElement()
+        {
+            return new PatriotModuleLoadRuleElement();
+        }
+
+        protected override ConfigurationElement CreateNewElement(string elementName)
+        {
+            var rule = new PatriotModuleLoadRuleElement();
+            rule.Action = elementName == "allow" ? PatriotModuleLoadRuleAction.Allow : PatriotModuleLoadRuleAction.Deny;
+            return rule;
+        }
+
+        protected override object GetElementKey(ConfigurationElement element)
+        {
+            return ((PatriotModuleLoadRuleElement)element).Module;
+        }
+    }
+
+    /// <summary>
+    /// The "patriot" section: the alias of the Patriot database in the database list, whether
+    /// user types are loaded for denied modules, the database host rewrites and the module load
+    /// rules.
+    /// </summary>
+    public sealed class PatriotSection : ConfigurationSection
+    {
+        /// <summary>
+        /// Null when the attribute is not set, so the default alias is used.
+        /// </summary>
+        [ConfigurationProperty("database")]
+        public string Database
+        {
+            get
+            {
+                var database = (string)this["database"];
+                return string.IsNullOrEmpty(database) ? null : database;
+            }
+        }
+
+        [ConfigurationProperty("loadUserTypesForDeniedModules", DefaultValue = true)]
+        public bool LoadUserTypesForDeniedModules
+        {
+            get
+            {
+                return (bool)this["loadUserTypesForDeniedModules"];
+            }
+        }
+
+        [ConfigurationProperty("databaseHosts")]
+        public PatriotDatabaseHostElementCollection DatabaseHosts
+        {
+            get
+            {
+                return (PatriotDatabaseHostElementCollection)this["databaseHosts"];
+            }
+        }
+
+        [ConfigurationProperty("moduleRules")]
+        public PatriotModuleLoadRuleElementCollection ModuleRules
+        {
+            get
+            {
+                return (PatriotModuleLoadRuleElementCollection)this["moduleRules"];
+            }
+        }
+    }
+}

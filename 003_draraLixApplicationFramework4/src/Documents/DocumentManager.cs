@@ -417,7 +417,7 @@ namespace draraLix.ApplicationFramework4.Documents
         if (dlgResult == DialogResult.OK)
         {
           // The dialog's filter index is one-based.
-          documentType = docTypes[Math.Max(dlg.FilterIndex - 1, 0)];
+          documentType = docTypes[System.Math.Max(dlg.FilterIndex - 1, 0)];
           return dlg.FileName;
         }
       }

@@ -286,11 +286,13 @@ namespace draraLix.ApplicationFramework4.Documents
         var mruSection = configuration.GetSection(_configurationSectionName) as DocumentManagerConfiguration;
         if (mruSection != null)
         {
-          // Each InsertDocument puts its item at the front, so loading stored entries in order
-          // reverses them in the list.
+          // Stored entries are appended in their stored order (most recent first), keeping their
+          // pins.
           foreach (var item in mruSection.MruList)
           {
-            this.InsertDocument(item.Document);
+            this.Add(item.Document);
+            var loaded = _list.Find(i => i.Document.Equals(item.Document));
+            if (loaded != null) loaded.Pinned = item.Pinned;
           }
         }
       }
@@ -305,12 +307,17 @@ namespace draraLix.ApplicationFramework4.Documents
     {
       if (configuration != null)
       {
-        var mruSection = new DocumentManagerConfiguration();
+        // A section loaded from the file is updated in place; Mono cannot add a section again
+        // under the name of one removed from a loaded file.
+        var mruSection = configuration.GetSection(_configurationSectionName) as DocumentManagerConfiguration;
+        if (mruSection == null)
+        {
+          // The old section is removed first, because adding a section with an existing name throws.
+          configuration.Sections.Remove(_configurationSectionName);
+          mruSection = new DocumentManagerConfiguration();
+          configuration.Sections.Add(_configurationSectionName, mruSection);
+        }
         mruSection.MruList = this;
-
-        // The old section is removed first, because adding a section with an existing name throws.
-        configuration.Sections.Remove(_configurationSectionName);
-        configuration.Sections.Add(_configurationSectionName, mruSection);
       }
     }
     #endregion

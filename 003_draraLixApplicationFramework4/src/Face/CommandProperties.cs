@@ -1,7 +1,5 @@
 using draraLix.ApplicationFramework4.Commands;
 using draraLix.ApplicationFramework4.Documents;
-using draraLix.ApplicationFramework4.Face.Standard;
-using draraLix.ApplicationFramework4.Activation;
 namespace draraLix.ApplicationFramework4.Face
 {
   #region CommandControl enumeration
@@ -49,7 +47,23 @@ namespace draraLix.ApplicationFramework4.Face
 
     DropDownGallery,
 
-    InRibbonGallery
+    InRibbonGallery,
+
+    /// <summary>
+    /// The spinner under its full name.
+    /// </summary>
+    UpDownSpinner = Spinner,
+
+    /// <summary>
+    /// Flag bit: a separator is shown before the control.
+    /// </summary>
+    BeginGroup = 0x00010000,
+
+    /// <summary>
+    /// Keeps the control kind, dropping the BeginGroup flag and the
+    /// <see cref="RibbonCommandControlStyle"/> bits.
+    /// </summary>
+    Mask = 0x0000FFFF
   }
 
 

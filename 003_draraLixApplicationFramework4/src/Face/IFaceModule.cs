@@ -1,6 +1,5 @@
 using System.Drawing;
 using draraLix.ApplicationFramework4.Commands.Standard;
-using draraLix.ApplicationFramework4.Data;
 using draraLix.ApplicationFramework4.Documents;
 using draraLix.ApplicationFramework4.Modules;
 using draraLix.ApplicationFramework4.Security;

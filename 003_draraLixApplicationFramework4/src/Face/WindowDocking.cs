@@ -1,6 +1,5 @@
 using System.Runtime.CompilerServices;
 using draraLix.ApplicationFramework4;
-using draraLix.ApplicationFramework4.Face.Standard;
 using System.Windows.Forms;
 
 namespace draraLix.ApplicationFramework4.Face
@@ -23,6 +22,11 @@ namespace draraLix.ApplicationFramework4.Face
     AnchorBottom,
     AnchorFill,
     AnchorNone,
-    DockAsTab
+    DockAsTab,
+
+    /// <summary>
+    /// The face chooses where the window goes.
+    /// </summary>
+    Auto
   }
 }

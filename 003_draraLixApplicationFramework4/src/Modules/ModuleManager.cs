@@ -7,7 +7,6 @@ using log4net;
 
 using draraLix.Telemetry;
 using draraLix.Telemetry.Nodes;
-using draraLix.Collections.Algorithms;
 using draraLix.ApplicationFramework4.Resources;
 
 namespace draraLix.ApplicationFramework4.Modules
@@ -110,7 +109,7 @@ namespace draraLix.ApplicationFramework4.Modules
             // Start modules that need starting
             foreach (IModule module in _modules)
             {
-                if ((module.State == ModuleState.Configured) && (module.Info.StartMode == StartMode.AtFrameworkStartup))
+                if ((module.State == ModuleState.Configured) && (module.Info.StartMode == StartMode.StartImmediately))
                 {
                     try
                     {
@@ -120,7 +119,7 @@ namespace draraLix.ApplicationFramework4.Modules
                     {
                         _log.Error(string.Format(Messages.ModuleManager_RunFailed, module.Name), ex);
 
-                        if (module.Info.ErrorControl == ErrorControl.Critical)
+                        if (module.Info.ErrorControl == ErrorControl.Abort)
                         {
                             throw;
                         }
@@ -145,7 +144,7 @@ namespace draraLix.ApplicationFramework4.Modules
         {
             if (_startupModuleName != null)
             {
-                IModule startupModule = _modules[_startupModuleName];
+                IModule startupModule = _modules.Contains(_startupModuleName) ? _modules[_startupModuleName] : null;
                 if (startupModule != null)
                 {
                     startupModule.Activate();
@@ -162,7 +161,7 @@ namespace draraLix.ApplicationFramework4.Modules
         /// <param name="info">Pointer to IModuleInfo interface.</param>
         public void Load(IModuleInfo info)
         {
-            if (info.StartMode == StartMode.AtFrameworkStartup)
+            if (info.StartMode == StartMode.StartImmediately)
             {
                 IModule module = CreateModule(info);
                 if (module != null)

@@ -1,7 +1,5 @@
 using System.Data.Common;
 
-using draraLix.Core.Collections;
-using draraLix.Core.IO;
 using draraLix.Data.Common;
 
 namespace draraLix.ApplicationFramework4.Patriot {

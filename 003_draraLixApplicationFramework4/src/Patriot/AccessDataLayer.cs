@@ -4,7 +4,6 @@ using System.Data.Common;
 
 using log4net;
 
-using draraLix.Core.Collections;
 using draraLix.Data.Common;
 
 namespace draraLix.ApplicationFramework4.Patriot {

@@ -1,7 +1,6 @@
 using System;
 using System.Data.Common;
 using draraLix.Data.Common;
-using draraLix.Data.Services;
 using log4net;
 
 namespace draraLix.ApplicationFramework4.Patriot

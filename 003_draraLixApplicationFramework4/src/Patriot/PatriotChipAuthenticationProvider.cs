@@ -48,7 +48,7 @@ namespace draraLix.ApplicationFramework4.Patriot
                         {
                             // Candidates are upper-case hex, so a code stored in lower case would
                             // not match.
-                            var patriotChip = BinHex.Bin2Hex(xformed, LetterCase.UpperCase);
+                            var patriotChip = BinHex.Bin2Hex(xformed, LetterCase.Upper);
                             patriotChips.Add(patriotChip);
                         }
                     }

@@ -5,7 +5,6 @@ using System.Data.Common;
 
 using log4net;
 
-using draraLix.Core.Collections;
 using draraLix.Data.Common;
 using draraLix.Data.Common.Generators;
 using draraLix.Security.Cryptography;
@@ -325,7 +324,7 @@ namespace draraLix.ApplicationFramework4.Patriot {
             cmd.AddParameter(_userColumns[1], identity.Name);
             cmd.AddParameter(_userColumns[2], identity.FirstName);
             cmd.AddParameter(_userColumns[3], identity.LastName);
-            cmd.AddParameter(_userColumns[4], identity.Password.ToString(HashEncoding.HexEncoding));
+            cmd.AddParameter(_userColumns[4], identity.Password.ToString(HashEncoding.BinHex));
             cmd.AddParameter(_userColumns[5], identity.Email);
             cmd.AddParameter(_userColumns[6], identity.PhoneNo);
             cmd.AddParameter(_userColumns[7], identity.CellPhoneNo);

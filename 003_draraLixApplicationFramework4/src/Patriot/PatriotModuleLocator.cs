@@ -26,7 +26,7 @@ namespace draraLix.ApplicationFramework4.Patriot
         public void Locate()
         {
             // This setting is read but plays no part in choosing which modules load.
-            bool isWhiteList = AppFrameworkSectionGroup.GetGroup().PatriotSection.ModuleRules;
+            bool isWhiteList = AppFrameworkSectionGroup.GetGroup().PatriotSection.ModuleRules.IsWhiteList;
             // Requires a shared setup instance; the cast fails if the collection holds another
             // module type.
             foreach (PatriotModuleInfo module in PatriotSetup.Instance.Modules)

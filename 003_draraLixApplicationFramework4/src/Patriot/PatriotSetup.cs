@@ -5,7 +5,6 @@ namespace draraLix.ApplicationFramework4.Patriot
 	using System.Data.Common;
 	using draraLix.ApplicationFramework4.Configuration;
 	using draraLix.ApplicationFramework4.Resources;
-    using draraLix.Core.Extensions;
 	using draraLix.Data;
 	using draraLix.Data.Common;
 	using draraLix.Data.Provider;
@@ -131,7 +130,7 @@ namespace draraLix.ApplicationFramework4.Patriot
 		public static HashAlgorithmType PasswordHashAlgorithm
 		{
 			//we set the default value to Sha1 currently
-			get { return HashAlgorithmType.Sha1; }
+			get { return HashAlgorithmType.SHA1; }
 		}
 
 		/// <summary>
@@ -271,7 +270,7 @@ namespace draraLix.ApplicationFramework4.Patriot
 				break;
 				case DatabaseProviderType.SqlServer:
 				case DatabaseProviderType.MsSqlCe:
-					databaseType = DatabaseType.SqlServer;
+					databaseType = DatabaseType.MsSql;
 				break;
 				default:
 					throw new ArgumentOutOfRangeException(Messages.PatriotModule_InvalidDatabaseType);

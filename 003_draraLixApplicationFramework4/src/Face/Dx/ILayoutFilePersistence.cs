@@ -1,4 +1,3 @@
-using draraLix.Core.Reflection;
 
 namespace draraLix.ApplicationFramework4.Face.Dx
 {

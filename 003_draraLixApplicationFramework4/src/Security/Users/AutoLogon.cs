@@ -8,7 +8,9 @@ namespace draraLix.ApplicationFramework4.Security.Users {
         Begin,
         NoCredentials,
         Failed,
-        Successful
+        Successful,
+        EndFailed = Failed,
+        EndSucceeded = Successful
     }
 
     #region EventArgs

@@ -84,7 +84,7 @@ namespace draraLix.ApplicationFramework4.Security.Users {
                 // The password is put through CryptographicHash in the configured format so it can
                 // be compared with the stored value.
                 CryptographicHash hash = new CryptographicHash(_passwordFormat);
-                hash.FromString(password);
+                hash.ComputeHash(password);
                 if (!hash.Equals(principal.PasswordHash))
                     principal = null;
             }

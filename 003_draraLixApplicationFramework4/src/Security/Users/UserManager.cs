@@ -3,7 +3,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using draraLix.ApplicationFramework4;
 using draraLix.ApplicationFramework4.Resources;
-using draraLix.ApplicationFramework4.Security.Authentication.Patriot;
 using draraLix.ApplicationFramework4.Security.Principal;
 using draraLix.ApplicationFramework4.Undo;
 using draraLix.ApplicationFramework4.Configuration;
@@ -597,7 +596,7 @@ namespace draraLix.ApplicationFramework4.Security.Users
         /// </summary>
         internal void AutoLogonAsync(string userName, string password)
         {
-            if (this.AutoLogonOption == AutoLogonOption.None)
+            if (this.AutoLogonOption == AutoLogonOption.Disabled)
                 return;
             // A handler may set Context on the Begin event; it travels as the async state and is
             // handed back on the End event.

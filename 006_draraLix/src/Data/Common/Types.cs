@@ -152,6 +152,11 @@ namespace draraLix.Data.Common
         Interbase = 2,
 
         /// <summary>
+        /// MySql (MariaDB).
+        /// </summary>
+        MySql = 3,
+
+        /// <summary>
         /// MsSql.
         /// </summary>
         MsSql = 4,
