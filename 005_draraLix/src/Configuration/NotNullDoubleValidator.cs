@@ -20,7 +20,7 @@ namespace draraLix.Configuration {
 			// Same boxed-double precondition as DoubleValidator.
 			double v = (double)value;
 			if (v == 0.0) {
-				throw new ArgumentException(Resources.Messages.NotNullDoubleValidator_ValueMustNotBeNull);
+				throw new ArgumentException(string.Format(Resources.Messages.NotNullDoubleValidator_ValueMustNotBeNull, v));
 			}
 		}
 

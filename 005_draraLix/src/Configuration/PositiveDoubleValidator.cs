@@ -34,11 +34,11 @@ namespace draraLix.Configuration
             var doubleValue = (double) value;
             if (doubleValue < 0.0d)
             {
-                throw new ArgumentException(Messages.PositiveDoubleValidator_ValueMustBeNonNegative);   
+                throw new ArgumentException(string.Format(Messages.PositiveDoubleValidator_ValueMustBeNonNegative, doubleValue));   
             }
             else if (doubleValue == 0.0d && !canBeZero)
             {
-                throw new ArgumentException(Messages.NotNullDoubleValidator_ValueMustNotBeNull);   
+                throw new ArgumentException(string.Format(Messages.NotNullDoubleValidator_ValueMustNotBeNull, doubleValue));   
             }
         }
     }

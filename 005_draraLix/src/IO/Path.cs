@@ -515,6 +515,14 @@ namespace draraLix.IO
                 }
             }
 
+            // Mono has no registry of content types: the framework's extension map stands in.
+            if (mimeType == null && IsMono && ext.Length > 0)
+            {
+                mimeType = System.Web.MimeMapping.GetMimeMapping(_path);
+                if (mimeType == "application/octet-stream")
+                    mimeType = null;
+            }
+
             // extra measures to support JS files
             if (mimeType == null)
             {

@@ -101,11 +101,11 @@ namespace draraLix.IO
         }
 
         /// <summary>
-        /// Returns the result of Dequeue for one byte.
+        /// Returns the next byte, or -1 when no byte is left, as every stream does at its end.
         /// </summary>
         public override int ReadByte()
         {
-            return _buffer.Dequeue();
+            return _buffer.Count == 0 ? -1 : _buffer.Dequeue();
         }
 
         public override long Seek(long offset, System.IO.SeekOrigin origin)

@@ -693,6 +693,15 @@ namespace draraLix.Resources {
         }
         
         /// <summary>
+        ///   Ищет локализованную строку, похожую на TelemetryManager: остановлен {0} сервер.
+        /// </summary>
+        internal static string TelemetryManager_ServerStopped {
+            get {
+                return ResourceManager.GetString("TelemetryManager_ServerStopped", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Ищет локализованную строку, похожую на TelemetryManager: не удалось запустить сервер {0}.
         /// </summary>
         internal static string TelemetryManager_ServerStartFail {

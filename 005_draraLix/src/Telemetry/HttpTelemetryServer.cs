@@ -61,7 +61,10 @@ namespace draraLix.Telemetry {
 		private Path AssetsBaseDirectory {
 			get {
 				if (_assetsBaseDirectory == null) {
-					_assetsBaseDirectory = new Path(Assembly.GetEntryAssembly().Location).Directory.Append("telemetry\\assets");
+					// A host without an entry assembly (a test runner, a plug-in host) gives its base directory.
+					Assembly entryAssembly = Assembly.GetEntryAssembly();
+					Path exeDirectory = entryAssembly != null ? new Path(entryAssembly.Location).Directory : new Path(AppDomain.CurrentDomain.BaseDirectory);
+					_assetsBaseDirectory = exeDirectory.Append("telemetry").Append("assets");
 				}
 
 				return _assetsBaseDirectory;
@@ -278,7 +281,7 @@ namespace draraLix.Telemetry {
 
 							// route request only on allowed
 							if (!forbidden) {
-								string assetFilePath = string.Join("\\", pathComponents, 1, pathComponents.Length - 1);
+								string assetFilePath = string.Join(System.IO.Path.DirectorySeparatorChar.ToString(), pathComponents, 1, pathComponents.Length - 1);
 
 								handled = SendAsset(context, assetFilePath);
 							}

@@ -272,7 +272,7 @@ namespace draraLix.Telemetry
           if (!server.IsRunning) 
           {
             _runningServersCount--;
-            _log.InfoFormat(Messages.TelemetryManager_ServerStarted, server.GetType().FullName);
+            _log.InfoFormat(Messages.TelemetryManager_ServerStopped, server.GetType().FullName);
           }
           else
             _log.WarnFormat(Messages.TelemetryManager_ServerRefusedToStop, server.GetType().FullName);
@@ -280,8 +280,17 @@ namespace draraLix.Telemetry
       }
     }
 
+    /// <summary>
+    /// Asks every running server to take a snapshot of the telemetry now (<see cref="TelemetryTriggerAppender"/>
+    /// calls it when an error is logged): a server that stores the telemetry stores the current tree.
+    /// </summary>
     public void TriggerSnapshot()
     {
+      foreach (TelemetryServer server in _servers)
+      {
+        if (server.IsRunning)
+          server.OnSnapshot();
+      }
     }
     
     /// <summary>

@@ -82,6 +82,13 @@ namespace draraLix.Telemetry {
 		}
 
 		/// <summary>
+		/// Handles a snapshot request of <see cref="TelemetryManager.TriggerSnapshot"/>, made only
+		/// while the server runs. A server that stores the telemetry stores the current tree now.
+		/// </summary>
+		protected internal virtual void OnSnapshot() {
+		}
+
+		/// <summary>
 		/// Stops the telemetry server.
 		/// </summary>
 		/// <exception cref="System.InvalidOperationException">

@@ -206,10 +206,9 @@ namespace draraLix.IO.Queues
             for (int i = 0; i < queueNode.InnerNodes.Count; i++)
             {
                 IOQueueNode<T> subQueueNode = queueNode.InnerNodes[i];
-                // The || short-circuits, so once one inner removal succeeds the rest are not tried
-                // and their items stay in their sub queues.
-                removedAtLeastOne = removedAtLeastOne ||
-                    subQueueNode.Queue.Remove(subQueueNode);
+                // Every inner node is removed, so an item written to several sub queues leaves all
+                // of them.
+                removedAtLeastOne = subQueueNode.Queue.Remove(subQueueNode) || removedAtLeastOne;
             }
             return removedAtLeastOne;
         }

@@ -115,7 +115,8 @@ namespace draraLix.Data.Common
         {
             DbConnection conn = Factory.CreateConnection();
             conn.ConnectionString = ConnectionStringBuilder.ToString();
-            // We cannot drop a database to which we are connected.
+            // We cannot drop a database to which we are connected, nor one that pooled connections use.
+            SqlConnection.ClearPool((SqlConnection)conn);
             conn.ConnectionString = conn.ConnectionString.Replace(DatabaseName, MASTER_DB_ALIAS);
             // This connection is never closed or disposed by this method.
             conn.Open();
@@ -186,6 +187,8 @@ namespace draraLix.Data.Common
                     using (DbCommand command = connection.CreateCommand())
                     {
                         connection.ConnectionString = this.ConnectionStringBuilder.ConnectionString;
+                        // Pooled connections would keep the database in use.
+                        SqlConnection.ClearPool((SqlConnection)connection);
                         connection.Open();
 
 						command.CommandText = "USE master";

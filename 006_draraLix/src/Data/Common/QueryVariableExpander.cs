@@ -89,10 +89,16 @@ namespace draraLix.Data.Common
 
         protected override string ExpandVariableCore(VariableChars chars, string name)
         {
-            // The name must exist in Parameters; what happens when it does not depends on the
-            // collection's indexer.
-            QueryParameter param = Parameters[name];
-            return ExpandParameterValue(param);
+            // The marker runs to the next whitespace, so the name ends at the first character that
+            // no parameter name holds, as in "@id," or "@id)"; that rest is kept. A name that is no
+            // parameter, as in "@@IDENTITY", stays as written.
+            int end = 0;
+            while (end < name.Length && (char.IsLetterOrDigit(name[end]) || name[end] == '_'))
+                end++;
+            int index = Parameters.IndexOf(name.Substring(0, end));
+            if (index < 0)
+                return null;
+            return ExpandParameterValue(Parameters[index]) + name.Substring(end);
         }
 
         public void Expand(System.Text.StringBuilder dst)

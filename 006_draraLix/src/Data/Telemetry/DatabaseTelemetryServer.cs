@@ -117,6 +117,15 @@ namespace draraLix.Data.Telemetry
         }
 
         /// <summary>
+        /// Saves the telemetry now, as a timer tick does. An error that the save logs triggers no
+        /// second save while it runs.
+        /// </summary>
+        protected internal override void OnSnapshot()
+        {
+            SavingTimer_Elapsed(_savingTimer, null);
+        }
+
+        /// <summary>
         /// Uvolní všechny zdroje.
         /// </summary>
         /// <param name="disposing">Pokud je true, uvolní i spravované zdroje.</param>

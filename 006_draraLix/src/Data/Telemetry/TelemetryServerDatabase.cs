@@ -150,7 +150,7 @@ namespace draraLix.Data.Telemetry
                     cmd.Transaction = connection.BeginTransaction();
 
                     // uložímě data
-                    SaveNodeData(root, connection, (int)idTree, null);
+                    SaveNodeData(root, cmd.Transaction, Convert.ToInt32(idTree), null);
 
                     cmd.Transaction.Commit();
                     
@@ -181,7 +181,7 @@ namespace draraLix.Data.Telemetry
             }
         }
 
-        private void SaveNodeData(ITelemetryNode node, DbConnection connection, int idTree, int? idParent)
+        private void SaveNodeData(ITelemetryNode node, DbTransaction transaction, int idTree, int? idParent)
         {
             using (var cmd = _databaseSetup.Factory.CreateCommand())
             {
@@ -189,7 +189,8 @@ namespace draraLix.Data.Telemetry
                     "INSERT INTO TLMTR_NODE (ID_TREE,ID_PARENT,NODE_KEY,NODE_TITLE,NODE_VALUE,NODE_CHANGED,NODE_TYPE,NODE_SEVERITY)"
                     + " VALUES (@idTree,@idParent,@key,@title,@value,@changeTime,@type,@severity)";
 
-                cmd.Connection = connection;
+                cmd.Connection = transaction.Connection;
+                cmd.Transaction = transaction;
                 
                 // AddParameter replaces an existing parameter of the same name, so the same names
                 // can be reused.
@@ -212,11 +213,11 @@ namespace draraLix.Data.Telemetry
                     // Children are stored with it as their ID_PARENT, depth first.
                     cmd.CommandText = "SELECT MAX(ID_NODE) FROM TLMTR_NODE WHERE ID_TREE=@idTree";
                     this.AddParameter(cmd, "@idTree", idTree);
-                    var id = (int)cmd.ExecuteScalar();
+                    var id = Convert.ToInt32(cmd.ExecuteScalar());
 
                     foreach (var n in node.Children)
                     {
-                        this.SaveNodeData(n, connection, idTree, id);
+                        this.SaveNodeData(n, transaction, idTree, id);
                     }
                 }
             }            

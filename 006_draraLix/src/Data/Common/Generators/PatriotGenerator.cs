@@ -69,8 +69,8 @@ namespace draraLix.Data.Common.Generators
 
         /// <summary>
         /// When _createGeneratorIfDoesNotExists is set, the GENERATORS row is ensured and committed
-        /// before GEN_ID is called. This applies to a caller-supplied transaction too, which ends
-        /// that transaction.
+        /// before GEN_ID is called. In a caller-supplied transaction the row is only ensured; the
+        /// caller commits it.
         /// </summary>
         private static object GenerateMsSql(object entity, DbConnection connection, DbTransaction transaction)
         {
@@ -85,7 +85,7 @@ namespace draraLix.Data.Common.Generators
                         createdTransaction = true;
                     }
                     TryCreateEntityName(entity.ToString(), transaction);
-                    transaction.Commit();
+                    if (createdTransaction) transaction.Commit();
                 }
                 catch (Exception ex)
                 {
