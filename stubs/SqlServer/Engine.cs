@@ -46,6 +46,7 @@ namespace SqlServerStandIn
             Conn.CreateFunction("GETUTCDATE", () => DateTime.UtcNow.ToString(SqlType.DateFormat, Inv), false);
             Conn.CreateFunction("SCOPE_IDENTITY", () => LastIdentity, false);
             Conn.CreateFunction("QUOTENAME", (string s) => s == null ? null : "[" + s.Replace("]", "]]") + "]");
+            Databases.Use(Db, name);
             Db = name; schema = null;
         }
 
@@ -239,8 +240,7 @@ namespace SqlServerStandIn
             }
             Var rc = null;
             if (T[i].K == TK.Var && i + 1 < T.Count && T[i + 1].IsSym("=")) { rc = GetVar(T[i].S, sc); i += 2; }
-            string name = "";
-            while (i < T.Count && (T[i].IsName || T[i].IsSym("."))) { if (T[i].IsName) name = T[i].S; i++; }
+            string name = BareName(T, ref i) ?? "";
             var args = new List<Arg>();
             foreach (var part in SplitCommas(T, i, T.Count))
             {
@@ -286,10 +286,15 @@ namespace SqlServerStandIn
             try { body(); } finally { ProcDepth--; NoCount = savedNoCount; }
         }
 
+        /// <summary>A name such as dbo.X or [db].[dbo].[X]: its parts are joined by dots; the last part is returned.</summary>
         static string BareName(List<Tok> T, ref int i)
         {
             string name = null;
-            while (i < T.Count && (T[i].IsName || T[i].IsSym("."))) { if (T[i].IsName) name = T[i].S; i++; }
+            while (i < T.Count && T[i].IsName)
+            {
+                name = T[i++].S;
+                if (i + 1 < T.Count && T[i].IsSym(".") && T[i + 1].IsName) i++; else break;
+            }
             return name;
         }
 
@@ -375,6 +380,7 @@ namespace SqlServerStandIn
                 if (name.Equals("master", StringComparison.OrdinalIgnoreCase)) throw new SqlError(3708, "Cannot drop the database 'master' because it is a system database.");
                 if (name.Equals(Db, StringComparison.OrdinalIgnoreCase)) throw new SqlError(3702, $"Cannot drop database \"{name}\" because it is currently in use.");
                 if (!Databases.Exists(name)) { if (ifExists) return; throw new SqlError(3701, $"Cannot drop the database '{name}', because it does not exist or you do not have permission."); }
+                if (Databases.InUse(name)) throw new SqlError(3702, $"Cannot drop database \"{name}\" because it is currently in use.");
                 Databases.Drop(name);
             }
             Done(0, -1);
@@ -395,6 +401,7 @@ namespace SqlServerStandIn
             {
                 if (name.Equals(Db, StringComparison.OrdinalIgnoreCase)) throw new SqlError(3102, $"RESTORE cannot process database '{name}' because it is in use by this session.");
                 if (!File.Exists(file)) throw new SqlError(3201, $"Cannot open backup device '{file}'. Operating system error 2(The system cannot find the file specified.).");
+                if (Databases.InUse(name)) throw new SqlError(3101, "Exclusive access could not be obtained because the database is in use.");
                 Databases.Copy(file, Databases.PathOf(name));
             }
             Done(0, -1);

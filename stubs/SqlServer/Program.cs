@@ -3,6 +3,7 @@
 // and keeps each database in one SQLite file in the data folder.
 // Usage: dotnet SqlServer.dll --port 14330 --data /tmp/sqldata
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -45,6 +46,26 @@ namespace SqlServerStandIn
     {
         public static string Dir;
         static readonly object Gate = new();
+
+        static readonly Dictionary<string, int> Sessions = new(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>A session moves from one database to another (null: none); DROP and RESTORE need a database no session uses.</summary>
+        public static void Use(string from, string to)
+        {
+            lock (Sessions)
+            {
+                if (from != null && Sessions.TryGetValue(from, out int n)) { if (n > 1) Sessions[from] = n - 1; else Sessions.Remove(from); }
+                if (to != null) Sessions[to] = Sessions.TryGetValue(to, out int m) ? m + 1 : 1;
+            }
+        }
+
+        /// <summary>Other sessions may still be closing (their client has just let go): they get two seconds.</summary>
+        public static bool InUse(string name)
+        {
+            for (int i = 0; i < 20; i++, Thread.Sleep(100))
+                lock (Sessions) if (!Sessions.ContainsKey(name)) return false;
+            return true;
+        }
 
         public static string PathOf(string name) => Path.Combine(Dir, name.ToLowerInvariant() + ".db");
 

@@ -48,6 +48,7 @@ namespace SqlServerStandIn
             {
                 try { if (TxActive) Scalar("ROLLBACK"); } catch (Exception) { }
                 Conn?.Dispose();
+                Databases.Use(Db, null);
                 client.Close();
             }
         }
