@@ -399,6 +399,7 @@ namespace draraLix.ApplicationFramework4
         public void Run()
         {
             if (_state == FrameworkState.Uninitialized) Initialize();
+            ChangeState(FrameworkState.Starting);
 
             // Must follow Initialize, which fills in the application name from the entry assembly
             // when none was set.
@@ -437,6 +438,7 @@ namespace draraLix.ApplicationFramework4
             InitializeTelemetry();
             _telemetry.StartServers();
             _initializationTasks.Start();
+            ChangeState(FrameworkState.Running);
             // Blocks until the user interface closes; settings are saved and Exited raised only
             // afterwards.
             _face.Run();

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Threading;
 
 namespace draraLix.ApplicationFramework4 {
@@ -17,6 +18,8 @@ namespace draraLix.ApplicationFramework4 {
     /// </remarks>
     public class MutexAppInstanceLockout : IAppInstanceLockout, IDisposable {
         private Mutex _mutex;
+        private static readonly bool IsMono = Type.GetType("Mono.Runtime") != null;
+        private FileStream _lockFile;
 
         /// <summary>
         /// Creates a new instance of the <see cref="MutexAppInstanceLockout"/> class.
@@ -35,6 +38,17 @@ namespace draraLix.ApplicationFramework4 {
             // report whether ownership was actually granted, so the constructor makes no
             // first-instance decision.
             _mutex = new Mutex(true, lockName);
+            // Mono shares a named mutex only inside one process, so there a lock on a file of the
+            // same name in the temporary folder tells instances in other processes.
+            if (IsMono) {
+                _lockFile = new FileStream(Path.Combine(Path.GetTempPath(), lockName), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
+                try {
+                    _lockFile.Lock(0, 1);
+                } catch (IOException) {
+                    _lockFile.Dispose();
+                    _lockFile = null;
+                }
+            }
         }
 
         /// <summary>
@@ -60,7 +74,7 @@ namespace draraLix.ApplicationFramework4 {
                 // A zero timeout polls without blocking. The creating thread already owns the
                 // mutex and gets true. Mutex is re-entrant, so each call from the owning thread
                 // takes ownership once more.
-                return _mutex.WaitOne(0);
+                return (!IsMono || _lockFile != null) && _mutex.WaitOne(0);
             }
         }
 

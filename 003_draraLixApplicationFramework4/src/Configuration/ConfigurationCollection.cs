@@ -76,6 +76,20 @@ namespace draraLix.ApplicationFramework4.Configuration
             }
         }
 
+        /// <summary>
+        /// Loads the authenticated level of the user now logged on; false while LoadAll has not
+        /// run yet, which loads it then.
+        /// </summary>
+        internal bool LoadAuthenticated()
+        {
+            if (_configurations[0] == null)
+            {
+                return false;
+            }
+            _configurations[2] = LoadLocalConfiguration(_appFramework.UserManager.CurrentUser);
+            return true;
+        }
+
         private System.Configuration.Configuration LoadLocalConfiguration(IFrameworkPrincipal currentUser)
         {
             var tFilePath = GetConfigurationFilePath(ConfigurationLevel.Authenticated, _configFileName, currentUser);

@@ -67,6 +67,14 @@ namespace draraLix.ApplicationFramework4.Configuration
         {
             _appFramework = appFramework;
             _configurations = new ConfigurationCollection(appFramework);
+            // Users log on after LoadAll, so their level is loaded when they do.
+            appFramework.UserManager.UserLoggedOn += (sender, e) =>
+            {
+                if (_configurations.LoadAuthenticated())
+                {
+                    OnLoadingConfiguration(ConfigurationLevel.Authenticated);
+                }
+            };
         }
 
         internal void LoadAll()

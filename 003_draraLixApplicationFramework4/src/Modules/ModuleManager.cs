@@ -252,6 +252,15 @@ namespace draraLix.ApplicationFramework4.Modules
                         if (module != null)
                         {
                             _modules[module_index] = module;
+
+                            // Once the framework has started, a module loaded on request is
+                            // configured and run like one loaded by Load at that time.
+                            FrameworkState frameworkState = _appFramework.State;
+                            if ((frameworkState != FrameworkState.Uninitialized) && (frameworkState != FrameworkState.Initialized))
+                            {
+                                module.Configure();
+                                module.Run();
+                            }
                         }
                     }
                 }

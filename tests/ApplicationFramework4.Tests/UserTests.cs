@@ -1,0 +1,149 @@
+using System.Collections.Generic;
+using System.Linq;
+using draraLix.ApplicationFramework4;
+using draraLix.ApplicationFramework4.Commands;
+using draraLix.ApplicationFramework4.Face;
+using draraLix.ApplicationFramework4.Security.Users;
+using Xunit;
+
+namespace ApplicationFramework4.Tests
+{
+    /// <summary>Job 3: log on and off through UserManager with the SimpleAuthenticationProvider of App.config.</summary>
+    public class UserTests
+    {
+        static void LogOn(LogonFormViewModel form, string name, string password, bool autoLogon, List<string> log)
+        {
+            form.LogonFinished += (s, e) => { lock (log) log.Add(e.LogonResult + " " + e.ErrorMessage); };
+            form.AutoLogonDesired = autoLogon;
+            form.Logon(name, password);
+        }
+
+        static void Events(AppFramework app, List<string> log)
+        {
+            var users = app.UserManager;
+            users.UserLoggedOn += (s, e) => { lock (log) log.Add("on " + e.User.Identity.Name); };
+            users.UserLoggedOff += (s, e) => { lock (log) log.Add("off " + e.User.Identity.Name); };
+            users.UnsuccessfulLogOn += (s, e) => { lock (log) log.Add("refused"); };
+            // EndSucceeded and EndFailed share their values with Successful and Failed.
+            users.AutoLoggedOn += (s, e) => { lock (log) log.Add(e.State == AutoLogonOperationState.Begin ? "auto Begin"
+                : e.State == AutoLogonOperationState.EndSucceeded ? "auto EndSucceeded" : "auto EndFailed"); };
+        }
+
+        static TestFace Face(List<string> log, string password = "secret")
+        {
+            return new TestFace
+            {
+                LogonForm = form =>
+                {
+                    lock (log) log.Add("form " + form.LogonOption.DefaultUser.Name);
+                    LogOn(form, "anna", password, true, log);
+                },
+            };
+        }
+
+        static void Interactive(AppFramework app)
+        {
+            // What the start program sets: nothing in the configuration does.
+            app.UserManager.AutoLogonOption = AutoLogonOption.Interactive;
+        }
+
+        [Fact]
+        public void LogonSavesCredentialsThatTheNextStartLogsOnWithAndLogoffForgets()
+        {
+            Program.ForgetSettings();
+            var first = new List<string>();
+            Program.Run(app =>
+            {
+                // The view model saves the credentials after it reports success.
+                Program.WaitUntil(Program.LogonSaved);
+            }, app => { Interactive(app); Events(app, first); }, Face(first));
+            Assert.Equal(new[] { "form anna", "on anna", "Success " }, first);
+
+            var second = new List<string>();
+            Program.Run(app =>
+            {
+                Program.WaitUntil(() => second.Contains("auto EndSucceeded"));
+                Assert.Equal("anna", app.UserManager.CurrentUser.Identity.Name);
+                Assert.True(app.CommandManager.Commands["User.Logoff"].Execute());
+                Assert.Null(app.UserManager.CurrentUser);
+            }, app => { Interactive(app); Events(app, second); }, Face(second));
+            Assert.Equal(new[] { "auto Begin", "on anna", "auto EndSucceeded", "off anna" }, second);
+
+            var third = new List<string>();
+            Program.Run(app => Program.WaitUntil(() => third.Contains("Success ")), Interactive, Face(third));
+            Assert.Equal(new[] { "form anna", "Success " }, third);
+        }
+
+        [Fact]
+        public void FailedAutoLogonShowsTheLogonFormOnTheUIThread()
+        {
+            Program.ForgetSettings();
+            Program.Run(app => app.ConfigurationManager.SaveAutoLogonCredentials("anna", "changed since"));
+
+            var log = new List<string>();
+            int formThread = 0, uiThread = 0;
+            var face = Face(log);
+            var showForm = face.LogonForm;
+            face.LogonForm = form => { formThread = System.Threading.Thread.CurrentThread.ManagedThreadId; showForm(form); };
+            Program.Run(app =>
+            {
+                uiThread = System.Threading.Thread.CurrentThread.ManagedThreadId;
+                Program.WaitUntil(() => log.Contains("Success "));
+            }, app => { Interactive(app); Events(app, log); }, face);
+            Assert.Equal(new[] { "auto Begin", "refused", "auto EndFailed", "form anna", "on anna", "Success " }, log);
+            Assert.Equal(uiThread, formThread);
+        }
+
+        [Fact]
+        public void WrongPasswordIsRefusedAndNotSavedForAutoLogon()
+        {
+            Program.ForgetSettings();
+            var log = new List<string>();
+            Program.Run(app =>
+            {
+                Events(app, log);
+                app.CommandManager.Commands["User.Logon"].Execute();
+                Program.WaitUntil(() => log.Count == 3);
+                Assert.Null(app.UserManager.CurrentUser);
+            }, app => app.UserManager.AutoLogonOption = AutoLogonOption.Silent, Face(log, "Secret"));
+            Assert.Equal(new[] { "form anna", "refused", "Error The provided user name or password is incorrect." }, log);
+
+            var next = new List<string>();
+            Program.Run(app => Assert.Null(app.UserManager.CurrentUser),
+                app => { app.UserManager.AutoLogonOption = AutoLogonOption.Silent; Events(app, next); });
+            Assert.Empty(next);
+        }
+
+        [Fact]
+        public void CancelledLogonKeepsTheUserLoggedOff()
+        {
+            var log = new List<string>();
+            Program.Run(app =>
+            {
+                Events(app, log);
+                app.UserManager.UserLoggingOn += (s, e) => e.Cancel = true;
+                app.UserManager.Logon("anna", "secret");
+                Assert.Null(app.UserManager.CurrentUser);
+            });
+            Assert.Empty(log);
+        }
+
+        [Fact]
+        public void LogonToggleLogsOnOrOffByTheCurrentUser()
+        {
+            var log = new List<string>();
+            Program.Run(app =>
+            {
+                var toggle = (IVisualCommand)app.CommandManager.Commands["User.LogonToggle"];
+                string logonTitle = toggle.Title;
+                toggle.Execute();
+                Program.WaitUntil(() => log.Contains("Success "));
+                Assert.NotEqual(logonTitle, toggle.Title);
+                toggle.Execute();
+                Assert.Null(app.UserManager.CurrentUser);
+                Assert.Equal(logonTitle, toggle.Title);
+            }, face: Face(log));
+            Assert.Equal("form anna", log.First());
+        }
+    }
+}
