@@ -299,11 +299,12 @@ GO
 
 -- Lookup rows (same ids in every storage) --------------------------------------------------------
 
--- The level is cast straight to the Permission enum (None, L1..L8); 8 is what a creator gets.
+-- The level is cast straight to the Permission enum (None, L1..L8, with Read = 1, ReadDownload = 6
+-- and ReadReplication = 8); 8 is what a creator gets.
 INSERT INTO SYS_ACCESS_PERMISSION_LEVELS (ID_ACCESS_PERMISSION_LEVEL, AL_NAME) VALUES
     (0, N'None'),
-    (1, N'List'),
-    (2, N'Read'),
+    (1, N'Read'),
+    (2, N'Read details'),
     (3, N'Read files'),
     (4, N'Edit description'),
     (5, N'Edit content'),

@@ -4,14 +4,9 @@ using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
 using BioWes.DataLayer.Client.Connection;
-using BioWes.DataLayer.Cryptography;
 using BioWes.DataLayer.Logs;
 using BioWes.DataLayer.Resources;
-using BioWes.DataLayer.Securities;
-using BioWes.DataLayer.Securities.SecurityCheck;
 using BioWes.DataLayer.Transactions;
-using draraLix.Core.Common;
-using draraLix.Core.Common.Algorithms;
 using draraLix.Data;
 using draraLix.Data.Common;
 
@@ -115,7 +110,7 @@ namespace BioWes.DataLayer.Client
 
                             if (value.ValueTemplate != null)
                             {
-                                command.AddParameter("@idTemplate", value.ValueTemplate.Id);
+                                command.AddParameter("@idTemplate", value.ValueTemplate.IsSaved ? value.ValueTemplate.Id : value.ValueTemplate.NewTemporaryId);
                             }
                             else
                             {

@@ -8,11 +8,8 @@ using System.Data.SqlClient;
 
 using BioWes.DataLayer.Logs;
 using BioWes.DataLayer.Resources;
-using BioWes.DataLayer.ProtocolStoraging;
 using BioWes.DataLayer.Transactions;
 using BioWes.DataLayer.Client.Connection;
-using BioWes.DataLayer.Protocols;
-using BioWes.DataLayer.Attachments;
 
 using draraLix.Data.Common;
 
@@ -104,9 +101,9 @@ namespace BioWes.DataLayer.Client
                 sql = "insert into RTM_PROTOCOL_HEADS (ID_DEF_PROTOCOL_HEAD, PH_REPLICATE_REPLICATED, PH_PUBLICATE_ANNOTATION, PH_PUBLICATE_KEYWORDS, "
                     + "PH_CREATE_TIME, PH_CREATE_AUTHOR, PH_CREATE_AUTHOR_ID, PH_UPDATE_TIME, PH_UPDATE_AUTHOR, PH_UPDATE_AUTHOR_ID, "
                     + "PH_NAME, PH_DESCRIPTION, PH_AMBIENT_CONDITIONS, PH_RECORD_VERSION, PH_PUBLIC, ID_RTM_PROTOCOL_HEAD_SUPERIOR, "
-                    + "PH_RELEASED) values (@DefinitionId,1,@Annotation,@Keywords,@CreationTime,@CreationAuthor,@CreationAuthorId,"
+                    + "PH_RELEASED, ID_EXPERIMENT_PHASE, PH_EXPERIMENT_STATE, PH_BEGIN_TIME, PH_FINISH_TIME) values (@DefinitionId,1,@Annotation,@Keywords,@CreationTime,@CreationAuthor,@CreationAuthorId,"
                     + "@UpdateTime,@UpdateAuthor,@UpdateAuthorId,@Name,@Description,@AmbientConditions,"
-                    + "@RecordVersion,@IsPublic,@IdSuperior,@Released)";
+                    + "@RecordVersion,@IsPublic,@IdSuperior,@Released,@ExperimentPhase,@ExperimentState,@BeginTime,@FinishTime)";
                 Log4NetLogger.Instance.LogDebug(sql, GetType());
 
                 try
@@ -118,7 +115,7 @@ namespace BioWes.DataLayer.Client
 
                         if (protocol.ProtocolTemplate != null)
                         {
-                            command.AddParameter("@DefinitionId", protocol.ProtocolTemplate.Id);
+                            command.AddParameter("@DefinitionId", protocol.ProtocolTemplate.IsSaved ? protocol.ProtocolTemplate.Id : protocol.ProtocolTemplate.NewTemporaryId);
                         }
                         else
                         {
@@ -151,6 +148,10 @@ namespace BioWes.DataLayer.Client
                             command.AddParameter("@IdSuperior", null);
                         }
                         command.AddParameter("@Released", protocol.IsCompleted);
+                        command.AddParameter("@ExperimentPhase", protocol.ExperimentPhase != null ? (object)protocol.ExperimentPhase.Id : null);
+                        command.AddParameter("@ExperimentState", protocol.ExperimentState);
+                        command.AddParameter("@BeginTime", protocol.BeginTime);
+                        command.AddParameter("@FinishTime", protocol.FinishTime);
 
                         manager.ExecuteNonQuery(command, _databaseSetup);
                     }

@@ -303,7 +303,8 @@ namespace BioWes.DataLayer.Client
                         // here.
                         if (additionalInfo.Protocol != null)
                         {
-                            command.AddParameter("@idProtocol", additionalInfo.Protocol.Id);
+                            // A protocol saved in this same transaction is known only by its temporary id.
+                            command.AddParameter("@idProtocol", additionalInfo.Protocol.IsSaved ? additionalInfo.Protocol.Id : additionalInfo.Protocol.NewTemporaryId);
                         }
                         else
                         {

@@ -36,7 +36,6 @@ namespace BioWes.DataLayer.Client
         private ProtocolStorageConnection _connection;
         private bool _opened;
         private DatabaseSetup _databaseSetup;
-        public static FileInterface PrimaryLocalFileInterface;
         public static FileInterface PrimaryPersonalFileInterface;
 
         private Dictionary<int, ProtocolTemplateGroup> _protocolTemplateGroups;
@@ -239,6 +238,7 @@ namespace BioWes.DataLayer.Client
             // Must stay after LoadFileInterfacesLazy, because it iterates _fileInterfaces, which
             // that call fills.
             InitializePrimaryFileInterfaces();
+            _opened = true;
         }
 
         /// <summary>
@@ -453,10 +453,10 @@ namespace BioWes.DataLayer.Client
             {
                 // Every interface is visited, so when several configurations share a prefix, the
                 // last one enumerated becomes primary. An interface matching neither prefix leaves
-                // both statics unchanged.
+                // both unchanged. The "DATABASE" one belongs to this storage's connection.
                 if (item.Value.Configuration.StartsWith("DATABASE"))
                 {
-                    PrimaryLocalFileInterface = item.Value;
+                    _connection.PrimaryFileInterface = item.Value;
                 }
                 else if (item.Value.Configuration.StartsWith("FILESYSTEM"))
                 {

@@ -1,6 +1,5 @@
 using System;
 using BioWes.DataLayer.Resources;
-using BioWes.Core;
 
 namespace BioWes.DataLayer.Client {
 	/// <summary>

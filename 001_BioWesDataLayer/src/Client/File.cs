@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 
-using BioWes.Core;
 using BioWes.DataLayer;
 using BioWes.DataLayer.Resources;
 using BioWes.DataLayer.Files;

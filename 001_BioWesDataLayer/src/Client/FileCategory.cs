@@ -12,6 +12,8 @@ namespace BioWes.DataLayer.Client
         internal const int IdData = 1;
         internal const int IdXsd = 2;
 
+        internal enum CategoryIds { Data = IdData, Xsd = IdXsd }
+
         /// <summary>
         /// Built-in categories are created lazily on first access without locking, so two threads
         /// may briefly build separate instances.

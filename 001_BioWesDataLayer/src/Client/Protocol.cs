@@ -1606,14 +1606,15 @@ namespace BioWes.DataLayer.Client
 
 
 		///<exception cref="DataLayerException">Thrown if replication error occurs.</exception>
-		internal Protocol Replicate(DatabaseCommunicator targetDatabaseCommunicator, bool transferFiles)
+		internal Protocol Replicate(DatabaseCommunicator targetDatabaseCommunicator, bool transferFiles, ProtocolTemplate targetTemplate = null)
 		{
 			_userRights.CheckCanReplicate();
 			CheckDeleted();
 
 			// The target database's template is found through the IdSuperior of this protocol's
-			// template, not through its own Id.
-			ProtocolTemplate templateForReplication = targetDatabaseCommunicator.GetProtocolTemplate(ProtocolTemplate.IdSuperior);
+			// template, not through its own Id; one replicated in the same, uncommitted transaction
+			// is handed in, because another connection cannot see it yet.
+			ProtocolTemplate templateForReplication = targetTemplate ?? targetDatabaseCommunicator.GetProtocolTemplate(ProtocolTemplate.IdSuperior);
 
 			// The copy is built through the public constructor, so the target template must be
 			// completed and not awaiting completion.
@@ -1638,7 +1639,8 @@ namespace BioWes.DataLayer.Client
 			{
 				// Each value template in the target is found through the IdSuperior of the source
 				// value template.
-				ValueTemplate valueTemplate = targetDatabaseCommunicator.GetValueTemplate(value.ValueTemplate.IdSuperior);
+				ValueTemplate valueTemplate = targetTemplate == null ? targetDatabaseCommunicator.GetValueTemplate(value.ValueTemplate.IdSuperior)
+					: targetTemplate.ValueTemplates[ProtocolTemplate.ValueTemplates.IndexOf(value.ValueTemplate)];
 				Value valueForReplication = new Value(valueTemplate);
 				if (value.DataType == ValueDataType.File)
 				{

@@ -820,6 +820,9 @@ namespace BioWes.DataLayer.Client
 
                 // Runs only after a successful commit, never on rollback.
                 upperPackage.ValidateCommit();
+                // The local template was saved inside the transaction only: reloading takes its new
+                // record version and leaves it unmodified, so it can be saved again.
+                _replicatedProtocolTemplate.Reload();
             }
 
             // ukončení komunikace s nadřízenou databází
@@ -886,6 +889,7 @@ namespace BioWes.DataLayer.Client
                 tm.Commit();
 
                 upperPackage.ValidateCommit();
+                _replicatedProtocolTemplate.Reload();
             }
 
             // ukončení komunikace s nadřízenou databází
@@ -931,7 +935,7 @@ namespace BioWes.DataLayer.Client
                 }
 
                 // Attached files travel with the protocol only when transferFiles is true.
-                var upperProtocol = _replicatedProtocol.Replicate(_replicationCommunicator, _replicateProtocolFiles);
+                var upperProtocol = _replicatedProtocol.Replicate(_replicationCommunicator, _replicateProtocolFiles, upperProtocolTemplate);
                 upperProtocol.IsPublic = replicationInfo.IsPublic;
                 // Odemknu uložení původního package. Nemá význam ukládat, jelikož jsou nová data vzdálené databázi.
                 upperProtocol.Save(tm, new List<object>(), new List<File>());
@@ -948,8 +952,10 @@ namespace BioWes.DataLayer.Client
                 if (upperProtocolTemplate != null)
                 {
                     upperProtocolTemplate.ValidateCommit();
+                    _replicatedProtocol.ProtocolTemplate.Reload();
                 }
                 upperProtocol.ValidateCommit();
+                _replicatedProtocol.Reload();
             }
 
             // ukončení komunikace s nadřízenou databází
@@ -1017,7 +1023,7 @@ namespace BioWes.DataLayer.Client
                 if (!BackgroundWorkerCancellationCheck(worker, args))
                     return;
                 
-                var upperProtocol = _replicatedProtocol.Replicate(_replicationCommunicator, _replicateProtocolFiles);
+                var upperProtocol = _replicatedProtocol.Replicate(_replicationCommunicator, _replicateProtocolFiles, upperProtocolTemplate);
 
                 if (!BackgroundWorkerCancellationCheck(worker, args))
                     return;
@@ -1040,8 +1046,10 @@ namespace BioWes.DataLayer.Client
                 if (upperProtocolTemplate != null)
                 {
                     upperProtocolTemplate.ValidateCommit();
+                    _replicatedProtocol.ProtocolTemplate.Reload();
                 }
                 upperProtocol.ValidateCommit();
+                _replicatedProtocol.Reload();
             }
 
             // ukončení komunikace s nadřízenou databází

@@ -1,6 +1,5 @@
 using System;
 using BioWes.DataLayer.Resources;
-using draraLix.ApplicationFramework.Utilities;
 
 namespace BioWes.DataLayer.Client
 {

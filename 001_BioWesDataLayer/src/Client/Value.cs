@@ -1,7 +1,6 @@
   using System;
 using System.Collections.Generic;
 using BioWes.DataLayer.Resources;
-using draraLix.ApplicationFramework;
 
 namespace BioWes.DataLayer.Client
 {

@@ -2,7 +2,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using BioWes.DataLayer.Resources;
-using draraLix.ApplicationFramework;
 
 namespace BioWes.DataLayer.Client
 {

@@ -1,6 +1,5 @@
   using System;
 
-using draraLix.ApplicationFramework;
 
 namespace BioWes.DataLayer.Client
 {

@@ -4,8 +4,6 @@ using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
 
-using draraLix.ApplicationFramework.Common;
-using draraLix.ApplicationFramework.Common.Data;
 using draraLix.Data;
 using draraLix.Data.Common;
 using BioWes.DataLayer.Resources;
@@ -296,7 +294,7 @@ namespace BioWes.DataLayer.Files
                 }
                 
                 //Hard-coded
-                DatabaseType dbType = DatabaseType.MSSQLSERVER;
+                DatabaseType dbType = DatabaseType.MsSql;
                 _databaseSetup = new DatabaseSetup(_dbAlias, dbType);
 
                 DatabaseSetup s = _databaseSetup;
@@ -346,7 +344,7 @@ namespace BioWes.DataLayer.Files
         private bool InitializeAfterError()
         {
             //Hard-coded
-            DatabaseType dbType = DatabaseType.MSSQLSERVER;
+            DatabaseType dbType = DatabaseType.MsSql;
             _databaseSetup = new DatabaseSetup(_dbAlias, dbType);
 
             DatabaseSetup s = _databaseSetup;

@@ -1,8 +1,6 @@
 using System;
 using System.Data.SqlClient;
 
-using draraLix.ApplicationFramework.Common;
-using draraLix.ApplicationFramework.Common.Data;
 using draraLix.Data;
 using draraLix.Data.Common;
 using BioWes.DataLayer.Resources;

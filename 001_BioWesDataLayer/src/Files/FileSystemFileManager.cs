@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.IO;
 
-using draraLix.ApplicationFramework.Common;
-using draraLix.ApplicationFramework.Common.Data;
 using draraLix.Data;
 using draraLix.Data.Common;
 using BioWes.DataLayer.Resources;

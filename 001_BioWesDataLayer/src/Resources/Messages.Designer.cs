@@ -69,7 +69,7 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} - {1}.
+        ///   Looks up a localized string similar to Wrong user name or password.
         /// </summary>
         internal static string BadCredentialsException_Message {
             get {
@@ -114,9 +114,7 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error creating instance of DatabaseFileManager. Validate server settings in configuration file. Exception:
-        /// 
-        ///{0}.
+        ///   Looks up a localized string similar to Error creating instance of DatabaseFileManager. Validate server settings in configuration file. Configuration: {0}.
         /// </summary>
         internal static string DatabaseFileManager_ErrorCreatingInstance {
             get {
@@ -135,7 +133,7 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Item of type  {0} has been deleted in database..
+        ///   Looks up a localized string similar to The item has been deleted in database.
         /// </summary>
         internal static string DataLayer_AccessToDeletedObject {
             get {
@@ -144,9 +142,7 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Unable to connect to Protocol database. Check network and server settings. Details:
-        ///
-        ///{0}.
+        ///   Looks up a localized string similar to Unable to connect to Protocol database. Check network and server settings.
         /// </summary>
         internal static string DataLayer_CannotConnectToDatabase {
             get {
@@ -182,7 +178,7 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error on committing database transaction. Details: {0}.
+        ///   Looks up a localized string similar to Error on committing database transaction.
         /// </summary>
         internal static string DataLayer_CommitTransactionError {
             get {
@@ -191,7 +187,7 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Property &apos;{0}&apos; change cannot be performed because minimal decimal value was breached..
+        ///   Looks up a localized string similar to Property &apos;{1}&apos; of {0} cannot be set to {2} because its minimal value {3} was breached.
         /// </summary>
         internal static string DataLayer_DecimalMinValueReached {
             get {
@@ -200,7 +196,7 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Deleting of the object cannot be performed. Object is part of some relation or related to other object. Check the database to see whole problem. Details: {0}.
+        ///   Looks up a localized string similar to Deleting of the object cannot be performed. Object is part of some relation or related to other object. Check the database to see whole problem.
         /// </summary>
         internal static string DataLayer_DeletingObjectError {
             get {
@@ -209,7 +205,7 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot access Central Storage file. {0}.
+        ///   Looks up a localized string similar to Cannot access Central Storage file.
         /// </summary>
         internal static string DataLayer_GeneralCeFileException {
             get {
@@ -218,7 +214,7 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Database error: {0}.
+        ///   Looks up a localized string similar to Database error.
         /// </summary>
         internal static string DataLayer_GeneralDatabaseException {
             get {
@@ -227,7 +223,7 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot access database file. {0}.
+        ///   Looks up a localized string similar to Cannot access database file.
         /// </summary>
         internal static string DataLayer_GeneralFileException {
             get {
@@ -236,7 +232,7 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Getting of information about object has failed. Details: {0}.
+        ///   Looks up a localized string similar to Getting of information about object of type {0} has failed.
         /// </summary>
         internal static string DataLayer_GettingObjectsError {
             get {
@@ -254,7 +250,7 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Property &apos;{0}&apos; value is greater then {1} characters..
+        ///   Looks up a localized string similar to Property &apos;{1}&apos; of {0} has {2} characters, more than {3} characters.
         /// </summary>
         internal static string DataLayer_MaximumStringLengthExceeded {
             get {
@@ -273,9 +269,7 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Object of {0} could not be saved because it has been modified. Another user has saved their changes to the database.
-        ///
-        ///To see who modified it, check log files and the database. To overwrite the saved changes on the server, try saving object again..
+        ///   Looks up a localized string similar to Object could not be saved because it has been modified. Another user has saved their changes to the database. To see who modified it, check log files and the database. To overwrite the saved changes on the server, try saving object again.
         /// </summary>
         internal static string DataLayer_OptimisticLockingException {
             get {
@@ -293,7 +287,7 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Saving of the object cannot be performed. Details: {0}.
+        ///   Looks up a localized string similar to Saving of the object cannot be performed.
         /// </summary>
         internal static string DataLayer_SavingObjectError {
             get {
@@ -302,7 +296,7 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Unauthorized access to {0} property in {1} database type. You have {2} permission on object, you need {3} for read or {4} for write.
+        ///   Looks up a localized string similar to Unauthorized access to {1} property of {0}.
         /// </summary>
         internal static string DataLayer_UnauthorizedAccessToPropertyInDatabaseType {
             get {
@@ -329,7 +323,7 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error deleting physical file {0}..
+        ///   Looks up a localized string similar to Error deleting physical file.
         /// </summary>
         internal static string FileData_DeleteFailed {
             get {
@@ -338,7 +332,7 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error obtaining physical file {0}..
+        ///   Looks up a localized string similar to Error obtaining physical file.
         /// </summary>
         internal static string FileData_ObtainFailed {
             get {
@@ -347,7 +341,7 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error saving physical file {0}..
+        ///   Looks up a localized string similar to Error saving physical file.
         /// </summary>
         internal static string FileData_SaveFailed {
             get {
@@ -356,7 +350,7 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to File relation cannot be deleted because of relation. {0}.
+        ///   Looks up a localized string similar to File relation cannot be deleted because of relation.
         /// </summary>
         internal static string FileRelation_DeletingError {
             get {
@@ -365,9 +359,7 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error creating instance of FileSystemFileManager. Validate server settings in configuration file. Exception:
-        /// 
-        ///{0}.
+        ///   Looks up a localized string similar to Error creating instance of FileSystemFileManager. Validate server settings in configuration file. Configuration: {0}.
         /// </summary>
         internal static string FileSystemFileManager_ErrorCreatingInstance {
             get {
@@ -385,7 +377,7 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Computer {0} has no access to network folder {1}. Validate that the path is correct and check access rights..
+        ///   Looks up a localized string similar to Access to {1} of {0} denied: permission {2} is needed.
         /// </summary>
         internal static string LocalStorageConnection_AccessDenied {
             get {

@@ -16,6 +16,12 @@ namespace BioWes.DataLayer.Client.Access
         L5,
         L6,
         L7,
-        L8
+        L8,
+        // The names the storage and its connection check with; their numbers are the levels of
+        // SYS_ACCESS_PERMISSION_LEVELS: list and read a public object's head, download, replicate.
+        N0 = None,
+        Read = L1,
+        ReadDownload = L6,
+        ReadReplication = L8
     }
 }

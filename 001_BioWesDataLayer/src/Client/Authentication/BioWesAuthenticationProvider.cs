@@ -1,4 +1,6 @@
+using draraLix.Configuration;
 using draraLix.Data.Common;
+using draraLix.ApplicationFramework4;
 using draraLix.ApplicationFramework4.Security.Users;
 using draraLix.ApplicationFramework4.Security.Principal;
 
@@ -7,7 +9,7 @@ namespace BioWes.DataLayer.Client.Authentication
 	/// <summary>
 	/// Specifies BioWes authentication mode
 	/// </summary>
-	public sealed class BioWesAuthenticationProvider : IAuthenticationProvider
+	public sealed class BioWesAuthenticationProvider : IAuthenticationProvider, IParameterConfigurable
 	{
 		/// <summary>
 		/// Built once from the database setup and used for every sign-in.
@@ -21,6 +23,23 @@ namespace BioWes.DataLayer.Client.Authentication
 		public BioWesAuthenticationProvider(DatabaseSetup database)
 		{
 			_loader = new IdentityLoader(database);
+		}
+
+		private IAppFramework _appFramework;
+
+		/// <summary>
+		/// The framework creates the provider named in the security/authentication section through
+		/// this constructor; its parameter "database" names the storage in the framework's database list.
+		/// </summary>
+		public BioWesAuthenticationProvider(IAppFramework appFramework)
+		{
+			_appFramework = appFramework;
+		}
+
+		public void SetParameter(string name, object value)
+		{
+			if (name == "database")
+				_loader = new IdentityLoader(_appFramework.DatabaseList[(string)value]);
 		}
 
 		/// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using BioWes.DataLayer.Resources;
-using BioWes.DataLayer.Utility;
 using draraLix.ApplicationFramework4.Face;
 using draraLix.ApplicationFramework4.Security.Principal;
 using draraLix.ApplicationFramework4.Security.Users;
@@ -92,19 +91,19 @@ namespace BioWes.DataLayer.Client.Authentication
                 else
                 {
                     // Chybne prihlaseni.
-                    OnLogonFinished(LogonResult.Fail, null, Messages.CentralStorageLogonViewModel_WrongUserNameOrPassword);
+                    OnLogonFinished(LogonResult.Error, null, Messages.CentralStorageLogonViewModel_WrongUserNameOrPassword);
                 }
             }
             catch (Exception ex)
             {
                 // Selhani prihlaseni.
-                OnLogonFinished(LogonResult.Fail, null, ex.Message);
+                OnLogonFinished(LogonResult.Error, null, ex.Message);
             }
 
             if (Cancelled)
             {
                 // Bylo stornovano pouzivatelem.
-                OnLogonFinished(LogonResult.Cancel, null, String.Empty);
+                OnLogonFinished(LogonResult.Cancelled, null, String.Empty);
             }
         }
 

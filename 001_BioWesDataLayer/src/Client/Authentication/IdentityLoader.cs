@@ -1,6 +1,5 @@
 using System.Data.Common;
 using System.Text;
-using BioWes.DataLayer.Utility;
 using draraLix.Data.Common;
 using draraLix.Security.Cryptography;
 
@@ -82,14 +81,14 @@ namespace BioWes.DataLayer.Client.Authentication
             DbParameter dbParamPass = _database.Factory.CreateParameter();
             dbParamPass.ParameterName = "@pwd";
             dbParamPass.DbType = System.Data.DbType.String;
-            dbParamPass.Value = hash.ToString(HashEncoding.HexString);
+            dbParamPass.Value = hash.ToString(HashEncoding.BinHex);
 
             return TryLoad("U_EMAIL=@name and U_PASSWORD=@pwd", dbParamName, dbParamPass);
         }
 
         private static CryptographicHash CreatePasswordHash()
         {
-            CryptographicHash result = new CryptographicHash(HashAlgorithmType.Md5BCrypt);
+            CryptographicHash result = new CryptographicHash(HashAlgorithmType.MD5);
             return result;
         }
     }

@@ -8,7 +8,6 @@ using BioWes.DataLayer.Logs;
 using draraLix.Data.Common;
 using System.Data.SqlClient;
 using System.Data.Common;
-using BioWes.DataLayer.Client.Utility;
 using System.Security;
 
 namespace BioWes.DataLayer.Client.Connection

@@ -43,7 +43,7 @@ namespace BioWes.DataLayer.Client.Connection
         {
             AppFramework = appFramework;
 
-            DatabaseSetup = new DatabaseSetup("SQL_DATABASE", DatabaseType.MsSqlExpress);
+            DatabaseSetup = new DatabaseSetup("SQL_DATABASE", DatabaseType.MsSql);
             DatabaseSetup.ConnectionString.Add("Server", serverInstance);
             DatabaseSetup.ConnectionString.Add("Initial Catalog", databaseName);
             DatabaseSetup.ConnectionString.Add("User ID", user);
@@ -154,7 +154,7 @@ namespace BioWes.DataLayer.Client.Connection
                 Protocol protocol = obj as Protocol;
                 return communicator.GetAccessLevelToProtocolForUser(protocol, CurrentUser);
             }
-            return new AccessLevel(Permission.N0, String.Empty);
+            return new AccessLevel((int)Permission.N0, String.Empty);
         }
 
         #region SelectIdentity
@@ -215,13 +215,6 @@ namespace BioWes.DataLayer.Client.Connection
             }
         }
         #endregion
-
-        internal override FileInterface PrimaryFileInterface
-        {
-            get {
-                return DatabaseCommunicator.PrimaryLocalFileInterface;
-            }
-        }
 
         internal override BioWesPrincipal CurrentUser
         {

@@ -74,6 +74,7 @@ namespace BioWes.DataLayer.Client.Connection
         public abstract decimal SelectLastIdentity(TransactionManager manager);
         #endregion
 
-        internal abstract FileInterface PrimaryFileInterface { get; }
+        /// <summary>Where this storage writes the contents of new files (its "DATABASE" interface), set when it is opened.</summary>
+        internal FileInterface PrimaryFileInterface { get; set; }
     }
 }
