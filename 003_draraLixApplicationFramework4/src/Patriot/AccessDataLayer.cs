@@ -14,7 +14,7 @@ namespace draraLix.ApplicationFramework4.Patriot {
 
         /// <summary>
         /// Each code gets its own numbered parameter, p0, p1, and so on, joined with "or". With an
-        /// empty sequence the query ends in "where " and is invalid SQL. Only the first matching
+        /// empty sequence nothing is queried and the mapping stays empty. Only the first matching
         /// row is returned, and its order is not defined.
         /// </summary>
         public ChipToUserMapping LoadChipToUserMapping(IEnumerable<string> chipCodes) {
@@ -31,6 +31,7 @@ namespace draraLix.ApplicationFramework4.Patriot {
                         query.AppendFormat("CHIP_CODE=@p{0}", cmd.Parameters.Count);
                         cmd.AddParameter(string.Format("p{0}", cmd.Parameters.Count), chipCode);
                     }
+                    if (cmd.Parameters.Count == 0) return mapping;
                     cmd.CommandText = query.ToString();
 
                     using (DbDataReader reader = cmd.ExecuteReader()) {

@@ -542,6 +542,7 @@ namespace draraLix.ApplicationFramework4.Patriot
 		internal PatriotIdentity(DatabaseSetup database, string userName, string password)
 		{
 			_databaseSetup = database;
+			_name = userName;
 
 			_insertDate = DateTime.Now;
 			_lastLogonDate = _insertDate;

@@ -310,7 +310,7 @@ namespace draraLix.ApplicationFramework4.Patriot
 		private void LoadModuleAuth(PatriotModuleInfo module)
 		{
 			var moduleDatabaseName = GetModuleDatabaseName(module);
-			var database = _databaseList[moduleDatabaseName];
+			var database = _databaseList[moduleDatabaseName == "." ? DatabaseAlias : moduleDatabaseName];
 			var dataLayer = new PatriotDataLayer(database);
 
 			using (var conn = dataLayer.OpenConnection())

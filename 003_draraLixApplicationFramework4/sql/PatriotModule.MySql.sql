@@ -1,0 +1,31 @@
+-- PatriotModule.sql for a module database on MySQL or MariaDB (MODULE_DB_TYPE 3): the same tables,
+-- columns and types. Table names are upper case, as the framework's SQL writes them.
+
+CREATE TABLE USER_TYPES (
+    ID_USER_TYPE int NOT NULL PRIMARY KEY,
+    USER_TYPE_NAME varchar(64) NOT NULL
+) DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE GUI_FORMS (
+    ID_GUI_FORM varchar(64) NOT NULL PRIMARY KEY,
+    GUI_FORM_MODULE_CONST varchar(64) NOT NULL
+) DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE ACCESS_USERS_TO_FORMS (
+    ID_PATRIOT_USER int NOT NULL,
+    ID_GUI_FORM varchar(64) NOT NULL,
+    CANT_READ smallint NOT NULL,
+    CANT_WRITE smallint NOT NULL,
+    HIDE_IN_MENU smallint NOT NULL,
+    FAVORITE_INDEX int NULL,
+    PRIMARY KEY (ID_PATRIOT_USER, ID_GUI_FORM)
+) DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE ACCESS_USER_TYPES_TO_FORMS (
+    ID_USER_TYPE int NOT NULL,
+    ID_GUI_FORM varchar(64) NOT NULL,
+    CAN_READ smallint NOT NULL,
+    CAN_WRITE smallint NOT NULL,
+    SHOW_IN_MENU smallint NOT NULL,
+    PRIMARY KEY (ID_USER_TYPE, ID_GUI_FORM)
+) DEFAULT CHARSET=utf8mb4;
