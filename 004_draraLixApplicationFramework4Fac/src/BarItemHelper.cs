@@ -263,7 +263,7 @@ namespace draraLix.ApplicationFramework4.Face.Dx
 
             BarItem result = builder.Build();
 
-            if (ribbonControlStyle != RibbonCommandControlStyle.NoStyle)
+            if (ribbonControlStyle != RibbonCommandControlStyle.Default)
             {
                 // The ribbon style bits sit in the top four bits of the control value, so shifting
                 // by 28 turns them into the RibbonItemStyles value; the subtraction of Mask on

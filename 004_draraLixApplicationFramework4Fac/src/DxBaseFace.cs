@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
@@ -53,9 +54,9 @@ namespace draraLix.ApplicationFramework4.Face.Dx
 
 			_metrics = new FaceMetrics();
 
-			// NoneOverride is passed along with ConfigurationLevel.Application to decide which
+			// Default is passed along with ConfigurationLevel.Global to decide which
 			// configuration levels this face loads and saves.
-			ConfigurationPersistence = ConfigurationPersistence.NoneOverride;
+			ConfigurationPersistence = ConfigurationPersistence.Default;
 		}
 
 
@@ -396,6 +397,9 @@ namespace draraLix.ApplicationFramework4.Face.Dx
 			// way of that exit call.
 			if (e.CloseReason == CloseReason.ApplicationExitCall)
 			{
+				// Mono's Application.Exit raises no FormClosed, so there the bounds are taken now.
+				if (_isMono)
+					_savedNormalBounds = GetWindowNormalBounds();
 				e.Cancel = false;
 				return;
 			}
@@ -434,7 +438,7 @@ namespace draraLix.ApplicationFramework4.Face.Dx
 			// The stored window bounds and state are applied here, before the splash screen is
 			// closed and before the form first appears.
 			LoadConfiguration(AppFramework.ConfigurationManager.GetConfiguration(
-				ConfigurationPersistence, ConfigurationLevel.Application));
+				ConfigurationPersistence, ConfigurationLevel.Global));
 
 			if (AppFramework.SplashScreen != null)
 				AppFramework.SplashScreen.Close();
@@ -460,7 +464,7 @@ namespace draraLix.ApplicationFramework4.Face.Dx
 		{
 			// Load the configuration from the configuration.
 			if (ConfigurationManager.MatchesPersistenceLevel(
-				e.ConfigurationLevel, ConfigurationPersistence, ConfigurationLevel.Application))
+				e.ConfigurationLevel, ConfigurationPersistence, ConfigurationLevel.Global))
 			{
 				LoadConfiguration(e.Configuration);
 			}
@@ -470,7 +474,7 @@ namespace draraLix.ApplicationFramework4.Face.Dx
 		{
 			// Save the configuration to the configuration.
 			if (ConfigurationManager.MatchesPersistenceLevel(
-				e.ConfigurationLevel, ConfigurationPersistence, ConfigurationLevel.Application))
+				e.ConfigurationLevel, ConfigurationPersistence, ConfigurationLevel.Global))
 			{
 				SaveConfiguration(e.Configuration);
 			}
@@ -526,7 +530,17 @@ namespace draraLix.ApplicationFramework4.Face.Dx
 		{
 			if (configuration != null)
 			{
-				DxFaceConfiguration faceSection = new DxFaceConfiguration();
+				// A section loaded from the file is updated in place; Mono cannot add a section again
+				// under the name of one removed from a loaded file.
+				DxFaceConfiguration faceSection = configuration.GetSection(_configurationSectionName) as DxFaceConfiguration;
+				if (faceSection == null)
+				{
+					// The section is removed before it is added, because adding a name that is
+					// already present would fail.
+					faceSection = new DxFaceConfiguration();
+					configuration.Sections.Remove(_configurationSectionName);
+					configuration.Sections.Add(_configurationSectionName, faceSection);
+				}
 
 				// Use the normal bounds from within the close event handler because the window has not
 				// yet been destroyed.
@@ -534,17 +548,30 @@ namespace draraLix.ApplicationFramework4.Face.Dx
 
 				// The live WindowState is stored as it is. A Minimized value is ignored on load.
 				faceSection.WindowState = Form.WindowState;
-
-				// The section is removed before it is added, because adding a name that is already
-				// present would fail.
-				configuration.Sections.Remove(_configurationSectionName);
-				configuration.Sections.Add(_configurationSectionName, faceSection);
 			}
 		}
 
 
+		// Under Mono there is no user32: the focus, its parent and the window's normal bounds come
+		// from WinForms itself (the focused control is found from the form that contains it).
+		private static readonly bool _isMono = Type.GetType("Mono.Runtime") != null;
+
+		internal static IntPtr GetFocus()
+		{
+			if (!_isMono)
+				return SafeNativeMethods.GetFocus();
+
+			Control focused = Application.OpenForms.Cast<Control>().FirstOrDefault(form => form.ContainsFocus);
+			while (focused != null && !focused.Focused)
+				focused = focused.Controls.Cast<Control>().FirstOrDefault(child => child.ContainsFocus);
+			return focused != null ? focused.Handle : IntPtr.Zero;
+		}
+
 		private Rectangle GetWindowNormalBounds()
 		{
+			if (_isMono)
+				return Form.WindowState == FormWindowState.Normal ? Form.Bounds : Form.RestoreBounds;
+
 			SafeNativeMethods.WINDOWPLACEMENT w;
 			w = new SafeNativeMethods.WINDOWPLACEMENT();
 			// The Win32 call requires length to be set to the structure size before it is made.
@@ -641,7 +668,7 @@ namespace draraLix.ApplicationFramework4.Face.Dx
 			// Critical path: ClipboardCommand
 			if (category == CommandTargetCategory.FocusedControlTarget)
 			{
-				IntPtr focusedHandle = SafeNativeMethods.GetFocus();
+				IntPtr focusedHandle = GetFocus();
 				if (focusedHandle == IntPtr.Zero)
 					return null;
 
@@ -666,7 +693,7 @@ namespace draraLix.ApplicationFramework4.Face.Dx
 			}
 			else if (category == CommandTargetCategory.FirstSuitableFocusedParent)
 			{
-				IntPtr focusedHandle = SafeNativeMethods.GetFocus();
+				IntPtr focusedHandle = GetFocus();
 				if (focusedHandle == IntPtr.Zero)
 					return null;
 
@@ -680,7 +707,7 @@ namespace draraLix.ApplicationFramework4.Face.Dx
 				{
 					// Focus can sit on a native child window with no WinForms wrapper. In that
 					// case the search restarts from its native parent.
-					IntPtr parentHandle = SafeNativeMethods.GetParent(focusedHandle);
+					IntPtr parentHandle = _isMono ? IntPtr.Zero : SafeNativeMethods.GetParent(focusedHandle);
 					focusedControl = System.Windows.Forms.Control.FromHandle(parentHandle);
 					while (focusedControl != null && !(focusedControl is ICommandTarget))
 						focusedControl = focusedControl.Parent;

@@ -40,7 +40,7 @@ namespace draraLix.ApplicationFramework4.Face.Dx {
                 return new ClipboardOperationProxyCommandTarget((ISupportsClipboardOperations)control);
             }
             // right commands?
-            if (control is ISupportsEditOperations && command is EditCommand) {
+            if (control is ISupportsEditOperations && command is EditTargetedCommand) {
                 // edit proxy
                 return new EditOperationProxyCommandTarget((ISupportsEditOperations)control);
             }

@@ -112,7 +112,7 @@ namespace draraLix.ApplicationFramework4.Face.Dx
 
         public WindowDocking Docking
         {
-            get { return WindowDocking.Left; }
+            get { return WindowDocking.AnchorLeft; }
         }
 
         public string Title

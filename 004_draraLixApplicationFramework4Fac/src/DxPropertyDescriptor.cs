@@ -19,7 +19,7 @@ namespace draraLix.ApplicationFramework4.Face.Dx
 
         public WindowDocking Docking
         {
-            get { return WindowDocking.Bottom; }
+            get { return WindowDocking.AnchorBottom; }
         }
 
         public string Title

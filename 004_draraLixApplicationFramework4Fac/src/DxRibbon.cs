@@ -206,7 +206,7 @@ namespace draraLix.ApplicationFramework4.Face.Dx
 
             if (e.Action == NotifyCollectionChangedAction.Remove)
             {
-                RibbonControl.Pages.RemoveAt(e.OldStartingIndex);
+                RibbonControl.PageCategories.RemoveAt(e.OldStartingIndex);
                 return;
             }
         }

@@ -53,32 +53,32 @@ namespace draraLix.ApplicationFramework4.Face.Dx
             DockingStyle dockingStyle       = DockingStyle.Left;
             DockStyle dockStyle             = DockStyle.Left;
             // determine the docking style
-            if ( window.Docking == WindowDocking.Left )
+            if ( window.Docking == WindowDocking.AnchorLeft )
             {
                 dockingStyle        = DockingStyle.Left;
                 useDockManager      = true;
             }
-            else if ( window.Docking == WindowDocking.Right )
+            else if ( window.Docking == WindowDocking.AnchorRight )
             {
                 dockingStyle = DockingStyle.Right;
                 useDockManager = true;
             }
-            else if ( window.Docking == WindowDocking.Top )
+            else if ( window.Docking == WindowDocking.AnchorTop )
             {
                 dockingStyle = DockingStyle.Top;
                 useDockManager = true;
             }
-            else if ( window.Docking == WindowDocking.Bottom )
+            else if ( window.Docking == WindowDocking.AnchorBottom )
             {
                 dockingStyle = DockingStyle.Bottom;
                 useDockManager = true;
             }
-            else if ( window.Docking == WindowDocking.Fill )
+            else if ( window.Docking == WindowDocking.AnchorFill )
             {
                 dockingStyle = DockingStyle.Fill;
                 useDockManager = true;
             }
-            else if ( window.Docking == WindowDocking.Dock )
+            else if ( window.Docking == WindowDocking.AnchorNone )
             {
                 // no specific side: the panel floats
                 dockingStyle = DockingStyle.Float;
@@ -109,12 +109,12 @@ namespace draraLix.ApplicationFramework4.Face.Dx
                 // manual docking
                 dockStyle = DockStyle.Fill;
             }
-            else if ( window.Docking == WindowDocking.DockNone )
+            else if ( window.Docking == WindowDocking.DockFloat )
             {
                 // manual docking
                 dockStyle = DockStyle.None;
             }
-            else if ( window.Docking == WindowDocking.DockTab )
+            else if ( window.Docking == WindowDocking.DockAsTab )
             {
                 useTabDocking = true;
             }
@@ -203,27 +203,27 @@ namespace draraLix.ApplicationFramework4.Face.Dx
             bool useDockManager = false;
             bool useTabDocking = false;
             // determine the docking style
-            if (window.Docking == WindowDocking.Left)
+            if (window.Docking == WindowDocking.AnchorLeft)
             {
                 useDockManager = true;
             }
-            else if (window.Docking == WindowDocking.Right)
+            else if (window.Docking == WindowDocking.AnchorRight)
             {
                 useDockManager = true;
             }
-            else if (window.Docking == WindowDocking.Top)
+            else if (window.Docking == WindowDocking.AnchorTop)
             {
                 useDockManager = true;
             }
-            else if (window.Docking == WindowDocking.Bottom)
+            else if (window.Docking == WindowDocking.AnchorBottom)
             {
                 useDockManager = true;
             }
-            else if (window.Docking == WindowDocking.Fill)
+            else if (window.Docking == WindowDocking.AnchorFill)
             {
                 useDockManager = true;
             }
-            else if (window.Docking == WindowDocking.Dock)
+            else if (window.Docking == WindowDocking.AnchorNone)
             {
                 useDockManager = true;
             }
@@ -247,11 +247,11 @@ namespace draraLix.ApplicationFramework4.Face.Dx
             {
                 useDockManager = false;
             }
-            else if (window.Docking == WindowDocking.DockNone)
+            else if (window.Docking == WindowDocking.DockFloat)
             {
                 useDockManager = false;
             }
-            else if (window.Docking == WindowDocking.DockTab)
+            else if (window.Docking == WindowDocking.DockAsTab)
             {
                 useTabDocking = true;
             }

@@ -6,10 +6,8 @@ using draraLix.ApplicationFramework4.Documents;
 using draraLix.ApplicationFramework4.Modules;
 using System.ComponentModel;
 using DevExpress.LookAndFeel;
-using draraLix.ApplicationFramework4.Storage;
 using draraLix.ApplicationFramework4.Configuration;
 using draraLix.ApplicationFramework4.Commands;
-using draraLix.ApplicationFramework4.Documents.Dx;
 using DevExpress.XtraBars.Docking2010.Views;
 using log4net;
 

@@ -13,14 +13,12 @@ using DevExpress.XtraBars.Utils;
 using DevExpress.XtraBars.Docking2010.Views;
 using DevExpress.XtraBars.Docking2010.Views.Tabbed;
 
-using draraLix.Core.Debug;
 using draraLix.Core;
 using draraLix.ApplicationFramework4.Documents;
-using draraLix.Core.Text;
-using draraLix.Core.Linq;
 using draraLix.ApplicationFramework4.Face;
 using draraLix.ComponentModel;
 using draraLix.ApplicationFramework4.Commands.Standard;
+using Document = draraLix.ApplicationFramework4.Documents.Document;
 
 namespace draraLix.ApplicationFramework4.Face.Dx {
     internal partial class DxRibbonMDIFaceForm : RibbonForm, IContextHelpProvider {
@@ -71,44 +69,44 @@ namespace draraLix.ApplicationFramework4.Face.Dx {
 
             DockingStyle dockingStyle = DockingStyle.Left;
             DockStyle windowDock = DockStyle.Left;
-            if(window.Docking == WindowDocking.Bottom) {
+            if(window.Docking == WindowDocking.AnchorBottom) {
                 dockingStyle = DockingStyle.Bottom;
                 isDockingWindow = true;
-            } else if(window.Docking == WindowDocking.Right) {
+            } else if(window.Docking == WindowDocking.AnchorRight) {
                 dockingStyle = DockingStyle.Right;
                 isDockingWindow = true;
-            } else if(window.Docking == WindowDocking.Top) {
+            } else if(window.Docking == WindowDocking.AnchorTop) {
                 dockingStyle = DockingStyle.Top;
                 isDockingWindow = true;
-            } else if(window.Docking == WindowDocking.Left) {
+            } else if(window.Docking == WindowDocking.AnchorLeft) {
                 dockingStyle = DockingStyle.Left;
                 isDockingWindow = true;
-            } else if(window.Docking == WindowDocking.Floating) {
+            } else if(window.Docking == WindowDocking.AnchorNone) {
                 dockingStyle = DockingStyle.Float;
                 isDockingWindow = true;
-            } else if(window.Docking == WindowDocking.Fill) {
+            } else if(window.Docking == WindowDocking.AnchorFill) {
                 dockingStyle = DockingStyle.Fill;
                 isDockingWindow = true;
-            } else if(window.Docking == WindowDocking.FormDockingLeft) {
+            } else if(window.Docking == WindowDocking.DockLeft) {
                 windowDock = DockStyle.Left;
                 isDockingWindow = false;
-            } else if(window.Docking == WindowDocking.FormDockingRight) {
+            } else if(window.Docking == WindowDocking.DockRight) {
                 windowDock = DockStyle.Right;
                 isDockingWindow = false;
-            } else if(window.Docking == WindowDocking.FormDockingTop) {
+            } else if(window.Docking == WindowDocking.DockTop) {
                 windowDock = DockStyle.Top;
                 isDockingWindow = false;
-            } else if(window.Docking == WindowDocking.FormDockingBottom) {
+            } else if(window.Docking == WindowDocking.DockBottom) {
                 windowDock = DockStyle.Bottom;
                 isDockingWindow = false;
-            } else if(window.Docking == WindowDocking.FormDockingFill) {
+            } else if(window.Docking == WindowDocking.DockFill) {
                 windowDock = DockStyle.Fill;
                 isDockingWindow = false;
-            } else if(window.Docking == WindowDocking.FormDockingFloating) {
-                // FormDockingFloating adds the control to the form without docking it.
+            } else if(window.Docking == WindowDocking.DockFloat) {
+                // DockFloat adds the control to the form without docking it.
                 windowDock = DockStyle.None;
                 isDockingWindow = false;
-            } else if(window.Docking == WindowDocking.FormDockingDocument) {
+            } else if(window.Docking == WindowDocking.DockAsTab) {
                 isDocumentTab = true;
             } else { // default to docking
                 dockingStyle = DockingStyle.Left;
@@ -146,7 +144,7 @@ namespace draraLix.ApplicationFramework4.Face.Dx {
                 // the same control twice throws.
                 _registeredDockPanels.Add(ctrl, dockPanel);
             } else if(isDocumentTab) {
-                // FormDockingDocument windows must own a Form, since the tab is the form itself.
+                // DockAsTab windows must own a Form, since the tab is the form itself.
                 Form form = ((IControlOwner)window).Control as Form;
                 form.Text = window.Title;
 
@@ -213,31 +211,31 @@ namespace draraLix.ApplicationFramework4.Face.Dx {
 
             // This classification must match AddWindow so each window is removed from the place it
             // was added to.
-            if(window.Docking == WindowDocking.Bottom) {
+            if(window.Docking == WindowDocking.AnchorBottom) {
                 isDockingWindow = true;
-            } else if(window.Docking == WindowDocking.Right) {
+            } else if(window.Docking == WindowDocking.AnchorRight) {
                 isDockingWindow = true;
-            } else if(window.Docking == WindowDocking.Top) {
+            } else if(window.Docking == WindowDocking.AnchorTop) {
                 isDockingWindow = true;
-            } else if(window.Docking == WindowDocking.Left) {
+            } else if(window.Docking == WindowDocking.AnchorLeft) {
                 isDockingWindow = true;
-            } else if(window.Docking == WindowDocking.Floating) {
+            } else if(window.Docking == WindowDocking.AnchorNone) {
                 isDockingWindow = true;
-            } else if(window.Docking == WindowDocking.Fill) {
+            } else if(window.Docking == WindowDocking.AnchorFill) {
                 isDockingWindow = true;
-            } else if(window.Docking == WindowDocking.FormDockingLeft) {
+            } else if(window.Docking == WindowDocking.DockLeft) {
                 isDockingWindow = false;
-            } else if(window.Docking == WindowDocking.FormDockingRight) {
+            } else if(window.Docking == WindowDocking.DockRight) {
                 isDockingWindow = false;
-            } else if(window.Docking == WindowDocking.FormDockingTop) {
+            } else if(window.Docking == WindowDocking.DockTop) {
                 isDockingWindow = false;
-            } else if(window.Docking == WindowDocking.FormDockingBottom) {
+            } else if(window.Docking == WindowDocking.DockBottom) {
                 isDockingWindow = false;
-            } else if(window.Docking == WindowDocking.FormDockingFill) {
+            } else if(window.Docking == WindowDocking.DockFill) {
                 isDockingWindow = false;
-            } else if(window.Docking == WindowDocking.FormDockingFloating) {
+            } else if(window.Docking == WindowDocking.DockFloat) {
                 isDockingWindow = false;
-            } else if(window.Docking == WindowDocking.FormDockingDocument) {
+            } else if(window.Docking == WindowDocking.DockAsTab) {
                 isDocumentTab = true;
             } else { // default to docking
                 isDockingWindow = true;

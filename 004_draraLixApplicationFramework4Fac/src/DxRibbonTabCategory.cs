@@ -117,15 +117,15 @@ namespace draraLix.ApplicationFramework4.Face.Dx {
             // Showing an already visible category does not move the selection.
             if (_category.Visible == true) return;
             SetVisibleCore(true);
-            if (_categoryMerged != null && option != dpF4F.RibbonTabCategoryShowOption.None) {
+            if (_categoryMerged != null && option != dpF4F.RibbonTabCategoryShowOption.NoActivate) {
                 RibbonPage selectedPage = null;
-                if (option == dpF4F.RibbonTabCategoryShowOption.FirstPage) {
+                if (option == dpF4F.RibbonTabCategoryShowOption.ActivateFirstTab) {
                     if (_categoryMerged.Pages.Count > 0) selectedPage = _categoryMerged.Pages[0];
                 } else { // previously selected page
                     selectedPage = _previouslySelectedPage;
                 }
                 // no page might have been restored or wanted to show first page if not already shown so automatically show first
-                if (selectedPage == null && option == dpF4F.RibbonTabCategoryShowOption.FirstPageIfNotAlreadyShown && _alreadyShown == false && _categoryMerged.Pages.Count > 0) {
+                if (selectedPage == null && option == dpF4F.RibbonTabCategoryShowOption.ActivatePreviouslySelectedTabOrFirst && _alreadyShown == false && _categoryMerged.Pages.Count > 0) {
                     selectedPage = _categoryMerged.Pages[0];
                 }
                 _alreadyShown = true; // mark category having been made visible at least once
@@ -136,7 +136,7 @@ namespace draraLix.ApplicationFramework4.Face.Dx {
         }
 
         public override void Hide() {
-            if (_categoryMerged.Visible == false) return;
+            if (_category.Visible == false) return;
             // This must come before changing the selection and before hiding, otherwise the
             // remembered page would already be the switch-back page.
             RememberSelectedPage();

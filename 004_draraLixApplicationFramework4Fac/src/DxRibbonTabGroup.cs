@@ -102,7 +102,7 @@ namespace draraLix.ApplicationFramework4.Face.Dx
                 BarItem         item            = BarItemHelper.CreateBarItem(link, this.GroupControl.Ribbon);
                 BarItemLink     ivlink          = this.GroupControl.ItemLinks.Insert(e.NewStartingIndex, item);
                 // The Begin flag makes this link start a new visual group with a separator.
-                if ((link.Control & ControlOption.Begin) == ControlOption.Begin)
+                if ((link.Control & CommandControl.BeginGroup) == CommandControl.BeginGroup)
                     ivlink.BeginGroup = true;
             }
             else if (e.Action == NotifyCollectionChangedAction.Remove )

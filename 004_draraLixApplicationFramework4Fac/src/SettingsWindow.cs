@@ -7,6 +7,7 @@ using DevExpress.XtraNavBar;
 using DevExpress.XtraNavBar.ViewInfo;
 using DevExpress.XtraTreeList;
 using DevExpress.XtraTreeList.Nodes;
+using DevExpress.XtraTreeList.Columns;
 
 using draraLix.ApplicationFramework4.Configuration;
 using draraLix.ApplicationFramework4.Face.Dx.Resources;
@@ -245,8 +246,9 @@ public partial class SettingsWindow : XtraForm, IWindow, IControlOwner, IContext
     {
         get
         {
-            return WindowDocking.DockLeft | WindowDocking.DockRight | 
-                WindowDocking.Float;
+            // The window is a form: of the main window's places only a tab of the MDI area can
+            // hold one.
+            return WindowDocking.DockAsTab;
         }
     }
 

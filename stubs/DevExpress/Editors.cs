@@ -646,14 +646,21 @@ namespace DevExpress.XtraEditors.DXErrorProvider
         {
             if (_bindingManager == null) return;
             var info = (_bindingManager.Count > 0 && _bindingManager.Position >= 0 ? _bindingManager.Current : null) as IDataErrorInfo;
+            // A control bound to several properties (e.g. its value and Enabled) shows the first error among them.
+            var texts = new Dictionary<Control, string>();
             foreach (Binding binding in _bindingManager.Bindings)
             {
                 if (binding.Control == null) continue;
                 string text = info == null ? string.Empty : info[binding.BindingMemberInfo.BindingField] ?? string.Empty;
+                string known;
+                if (!texts.TryGetValue(binding.Control, out known) || known.Length == 0) texts[binding.Control] = text;
+            }
+            foreach (KeyValuePair<Control, string> pair in texts)
+            {
                 string old;
-                if (_errors.TryGetValue(binding.Control, out old) && old == text) continue;
-                if (old == null && text.Length == 0) { _errors[binding.Control] = text; continue; }
-                SetErrorInfo(binding.Control, text, text.Length == 0 ? ErrorType.None : ErrorType.Critical);
+                if (_errors.TryGetValue(pair.Key, out old) && old == pair.Value) continue;
+                if (old == null && pair.Value.Length == 0) { _errors[pair.Key] = pair.Value; continue; }
+                SetErrorInfo(pair.Key, pair.Value, pair.Value.Length == 0 ? ErrorType.None : ErrorType.Critical);
             }
         }
 

@@ -1,0 +1,119 @@
+using System.Drawing;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using DevExpress.XtraBars.Docking;
+using draraLix.ApplicationFramework4.Documents;
+using draraLix.ApplicationFramework4.Face;
+using Xunit;
+
+namespace Face.Dx.Tests
+{
+    /// <summary>Job 4: windows as tabs of the MDI area and as dock panels.</summary>
+    public class WindowTests
+    {
+        internal static string[] Tabs(Program p)
+        {
+            return p.Ui(() => Program.Controls(p.Main).OfType<ToolStrip>().Single(s => s.Name == "documentTabs").Items
+                .Cast<ToolStripItem>().Where(i => i.Name != "closeDocument" && i.Available).Select(i => i.Text).ToArray());
+        }
+
+        static void CloseActiveTab(Program p)
+        {
+            p.Later(() => Program.Controls(p.Main).OfType<ToolStrip>().Single(s => s.Name == "documentTabs").Items["closeDocument"].PerformClick());
+        }
+
+        [Fact]
+        public void FormsOpenAsTabsControlsAsDockPanelsAndAModifiedDocumentAsksBeforeItsTabCloses()
+        {
+            using (var p = Program.Start())
+            {
+                var log = p.Ui(() => new PanelWindow("Log", WindowDocking.AnchorLeft));
+                var report = new Document(new NoteType(), null, "Report");
+                p.Ui(() =>
+                {
+                    p.Fw.Face.Windows["log"] = log;
+                    p.Fw.Face.Windows["notes"] = new TabWindow("Notes");
+                    p.Fw.DocumentManager.Documents.Add(report);
+                    p.Fw.Face.Windows["report"] = new DocumentWindow(report);
+                });
+                var panel = p.Ui(() => Program.Controls(p.Main).OfType<DockPanel>().Single());
+                Assert.Equal("Log", p.Ui(() => panel.Text));
+                Assert.True(p.Ui(() => log.Box.Parent == panel && log.Box.Visible));
+                Assert.Equal(new[] { "Notes", "Report" }, Tabs(p));
+                Assert.Equal("Report - Face Tests", p.Ui(() => p.Main.Text));
+
+                // A modified document's tab shows it; closing the tab asks, and Cancel keeps it.
+                p.Ui(() => report.IsModified = true);
+                Assert.Equal(new[] { "Notes", "Report *" }, Tabs(p));
+                CloseActiveTab(p);
+                Answer(p.Dialog(f => f.Text == "Face Tests"), "Cancel");
+                p.WaitUntil(() => Tabs(p).Length == 2);
+                Assert.True(p.Ui(() => p.Fw.Face.Windows.ContainsKey("report")));
+
+                CloseActiveTab(p);
+                Answer(p.Dialog(f => f.Text == "Face Tests"), "No");
+                p.WaitUntil(() => Tabs(p).SequenceEqual(new[] { "Notes" }));
+                Assert.False(p.Ui(() => p.Fw.Face.Windows.ContainsKey("report")));
+                Assert.DoesNotContain(report, p.Fw.DocumentManager.Documents);
+
+                // Windows taken out of Face.Windows leave the main window.
+                p.Ui(() => { p.Fw.Face.Windows.Remove("log"); p.Fw.Face.Windows.Remove("notes"); });
+                Assert.Empty(p.Ui(() => Program.Controls(p.Main).OfType<DockPanel>().ToList()));
+                Assert.Empty(Tabs(p));
+                p.Close();
+            }
+        }
+
+        [Fact]
+        public void ClosingTheMainWindowAsksOnceForAllModifiedDocumentsAndCancelKeepsTheProgram()
+        {
+            using (var p = Program.Start())
+            {
+                var report = new Document(new NoteType(), null, "Report") { IsModified = true };
+                var summary = new Document(new NoteType(), null, "Summary") { IsModified = true };
+                p.Ui(() =>
+                {
+                    p.Fw.DocumentManager.Documents.Add(report);
+                    p.Fw.DocumentManager.Documents.Add(summary);
+                    p.Fw.Face.Windows["report"] = new DocumentWindow(report);
+                    p.Fw.Face.Windows["summary"] = new DocumentWindow(summary);
+                });
+                p.Later(() => p.Main.Close());
+                var box = p.Dialog(f => f.Text == "Face Tests");
+                Assert.Equal("Do you want to save the changes to the following documents?\r\n\r\nReport\r\nSummary", p.Ui(() => Program.MessageText(box)));
+                Answer(box, "Cancel");
+                p.WaitUntil(() => !box.Visible);
+                Assert.True(p.Ui(() => p.Main.Visible));
+                Assert.Equal(new[] { "Report *", "Summary *" }, Tabs(p));
+
+                p.Later(() => p.Main.Close());
+                Answer(p.Dialog(f => f.Text == "Face Tests"), "No");
+                Assert.True(SpinWait.SpinUntil(() => p.Exited, 10000));
+            }
+        }
+
+        [Fact]
+        public void TheMainWindowComesBackInTheSizeItWasClosed()
+        {
+            var bounds = new Rectangle(40, 50, 700, 480);
+            using (var p = Program.Start())
+            {
+                p.Ui(() => p.Main.Bounds = bounds);
+                p.Close();
+            }
+            using (var p = Program.Start(keepSettings: true))
+            {
+                // The size comes back; where the window opens is the start position's business.
+                Assert.Equal(bounds.Size, p.Ui(() => p.Main.Size));
+                p.Close();
+            }
+        }
+
+        /// <summary>Presses the button with this text in a message box.</summary>
+        internal static void Answer(Form box, string button)
+        {
+            box.Invoke((MethodInvoker)(() => Program.Controls(box).OfType<Button>().First(b => b.Text.Replace("&", "") == button).PerformClick()));
+        }
+    }
+}
