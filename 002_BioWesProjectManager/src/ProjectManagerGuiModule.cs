@@ -237,8 +237,16 @@ namespace BioWes.ProjectManager
 			#endregion
 
 			// Opens the local storage at start-up. The same call runs again after each log-on,
-			// because log-off disposes the storage.
-			ConnectToLocalDatabase();
+			// because log-off disposes the storage; so a failure, which the user has been shown,
+			// does not stop the module.
+			try
+			{
+				ConnectToLocalDatabase();
+			}
+			catch (Exception ex)
+			{
+				_log.Error(ex);
+			}
 
 			CreateBaseRibbon();
 
@@ -305,6 +313,7 @@ namespace BioWes.ProjectManager
 				{
 					viewGroup.Commands.Add(viewProtocolsCommand);
 					viewGroup.Commands.Add(viewProtocolTemplatesCommand);
+					viewGroup.Commands.Add(viewProtocolTemplateGroupsCommand);
 				}
 
 				// Protocols
@@ -331,6 +340,9 @@ namespace BioWes.ProjectManager
 				ICommand replicateProtocolCommand = new ReplicateProtocolCommand(this, AppFramework);
 				AppFramework.CommandManager.Commands.Add(replicateProtocolCommand);
 				protocolsReplicationGroup.Commands.Add(replicateProtocolCommand);
+				ICommand protocolsDownloadCommand = new DownloadProtocolCommand(this, AppFramework);
+				AppFramework.CommandManager.Commands.Add(protocolsDownloadCommand);
+				protocolsReplicationGroup.Commands.Add(protocolsDownloadCommand);
 
 				// Protocol templates
 				RibbonTab protocolTemplatesTab = CreateRibbonTab(ProjectManagerUINames.ProtocolTemplatesTab);
@@ -399,6 +411,7 @@ namespace BioWes.ProjectManager
 					Messages.MessageBoxHeader_Error,
 					MessageBoxButtons.OK,
 					MessageBoxIcon.Hand);
+				return;
 			}
 
 			// Connect to the database
@@ -508,7 +521,7 @@ namespace BioWes.ProjectManager
 		private void ProtocolsWindow_Activated(object sender, EventArgs e)
 		{
 			// Shows and activates the protocols contextual tab while its window has focus.
-			_protocolsTabCategory.Show(RibbonTabCategoryShowOption.Activate);
+			_protocolsTabCategory.Show(RibbonTabCategoryShowOption.ActivatePreviouslySelectedTabOrFirst);
 		}
 
 		private void ProtocolsWindow_Deactivate(object sender, EventArgs e)
@@ -544,7 +557,7 @@ namespace BioWes.ProjectManager
 
 		private void ProtocolTemplatesWindow_Activated(object sender, EventArgs e)
 		{
-			_protocolTemplatesTabCategory.Show(RibbonTabCategoryShowOption.Activate);
+			_protocolTemplatesTabCategory.Show(RibbonTabCategoryShowOption.ActivatePreviouslySelectedTabOrFirst);
 		}
 
 		private void ProtocolTemplatesWindow_Deactivate(object sender, EventArgs e)
@@ -580,7 +593,7 @@ namespace BioWes.ProjectManager
 
 		private void ProtocolTemplateGroupsWindow_Activated(object sender, EventArgs e)
 		{
-			_protocolTemplateGroupsTabCategory.Show(RibbonTabCategoryShowOption.Activate);
+			_protocolTemplateGroupsTabCategory.Show(RibbonTabCategoryShowOption.ActivatePreviouslySelectedTabOrFirst);
 		}
 
 		private void ProtocolTemplateGroupsWindow_Deactivate(object sender, EventArgs e)
@@ -618,7 +631,7 @@ namespace BioWes.ProjectManager
 			foreach (KeyValuePair<string, IWindow> pair in AppFramework.Face.Windows)
 			{
 				// Find document windows
-				if (pair.Value.Docking == WindowDocking.Document)
+				if (pair.Value.Docking == WindowDocking.DockAsTab)
 				{
 					windowList.Add(pair.Value);
 				}
@@ -984,6 +997,7 @@ namespace BioWes.ProjectManager
 								repInfo.Credentials = new NetworkCredential(logonViewModel.Name, logonViewModel.Password);
 								repInfo.IsPublic = makePublic;
 								BackgroundWorker worker = new BackgroundWorker();
+								worker.WorkerSupportsCancellation = true;
 								worker.DoWork += (o, ea) =>
 								{
 									_protocolStorage.ReplicateProtocolAsync(MarkedProtocol, repInfo, transferFiles, worker, ea);
@@ -1039,7 +1053,7 @@ namespace BioWes.ProjectManager
 							repInfo.Credentials = new NetworkCredential(logonViewModel.Name, logonViewModel.Password);
 
 							BackgroundWorker worker = new BackgroundWorker();
-
+							worker.WorkerSupportsCancellation = true;
 							worker.DoWork += (o, ea) =>
 							{
 								// The first phase only fetches the list of templates available
@@ -1070,8 +1084,36 @@ namespace BioWes.ProjectManager
 			}
 		}
 
+		/// <summary>
+		/// Downloads a protocol, which the user chooses, from the central database; as the
+		/// template download, in two phases: the list of protocols, then the chosen one.
+		/// </summary>
 		internal void DownloadProtocol()
 		{
+			try
+			{
+				if (!CheckIfReplicationNotInProgress()) return;
+
+				FakeLogonFormViewModel logonViewModel = new FakeLogonFormViewModel();
+				LogonForm logonForm = new LogonForm(logonViewModel);
+				if (logonForm.ShowDialog() == DialogResult.OK)
+				{
+					ReplicationInfo repInfo = new ReplicationInfo();
+					repInfo.Credentials = new NetworkCredential(logonViewModel.Name, logonViewModel.Password);
+					BackgroundWorker worker = new BackgroundWorker();
+					worker.WorkerSupportsCancellation = true;
+					worker.DoWork += (o, ea) => _protocolStorage.GetUpperProtocolsAsync(repInfo, worker, ea);
+					AttemptToStartDownload(worker);
+				}
+			}
+			catch (Exception ex)
+			{
+				AppFramework.Face.ShowMessageBox(
+					string.Format("{0} {1}", Messages.Protocol_DownloadError, ex.Message),
+					Messages.MessageBoxHeader_Error,
+					MessageBoxButtons.OK,
+					MessageBoxIcon.Error);
+			}
 		}
 
 		/// <summary>
@@ -1186,19 +1228,41 @@ namespace BioWes.ProjectManager
 							if (chooseTemplateDialog.ShowDialog() == DialogResult.OK && chooseTemplateDialog.MarkedProtocolTemplate != null)
 							{
 								BackgroundWorker newWorker = new BackgroundWorker();
+								newWorker.WorkerSupportsCancellation = true;
 								newWorker.DoWork +=
 									(o2, ea2) =>
 									{
 										_protocolStorage.
 											DownloadProtocolTemplateAsync(chooseTemplateDialog.MarkedProtocolTemplate, newWorker, ea2);
 									};
-								AttemptToContinueDownload(newWorker);
+								AttemptToContinueDownload(newWorker, Messages.ProtocolTemplate_DownloadOk);
 							}
 						}
 						else
 						{
 							AppFramework.Face.ShowMessageBox(Messages.DownloadProtocolTemplate_NoTemplateAvailable, Messages.MessageBoxHeader_Info,
 
+								MessageBoxButtons.OK, MessageBoxIcon.Information);
+						}
+					}
+					else if (ea.Result is List<Protocol>)
+					{
+						// The protocols are offered the same way as the templates.
+						List<Protocol> protocols = (List<Protocol>)ea.Result;
+						if (protocols.Count > 0)
+						{
+							DownloadProtocolsDialog chooseProtocolDialog = new DownloadProtocolsDialog(protocols);
+							if (chooseProtocolDialog.ShowDialog() == DialogResult.OK && chooseProtocolDialog.MarkedProtocol != null)
+							{
+								BackgroundWorker newWorker = new BackgroundWorker();
+								newWorker.WorkerSupportsCancellation = true;
+								newWorker.DoWork += (o2, ea2) => _protocolStorage.DownloadProtocolAsync(chooseProtocolDialog.MarkedProtocol, newWorker, ea2);
+								AttemptToContinueDownload(newWorker, Messages.Protocol_DownloadOk);
+							}
+						}
+						else
+						{
+							AppFramework.Face.ShowMessageBox(Messages.DownloadProtocol_NoProtocolAvailable, Messages.MessageBoxHeader_Info,
 								MessageBoxButtons.OK, MessageBoxIcon.Information);
 						}
 					}
@@ -1212,7 +1276,8 @@ namespace BioWes.ProjectManager
 		/// Attempts to start continuation of download using the specified background worker.
 		/// </summary>
 		/// <param name="worker">The worker.</param>
-		private void AttemptToContinueDownload(BackgroundWorker worker)
+		/// <param name="okMessage">The ok message.</param>
+		private void AttemptToContinueDownload(BackgroundWorker worker, string okMessage)
 		{
 			if (!CheckIfReplicationNotInProgress()) return;
 
@@ -1249,7 +1314,7 @@ namespace BioWes.ProjectManager
 					refreshCommand.Execute();
 					// Report success
 					AppFramework.Face.ShowMessageBox(
-						Messages.ProtocolTemplate_DownloadOk,
+						okMessage,
 						Messages.MessageBoxHeader_Info,
 						MessageBoxButtons.OK,
 						MessageBoxIcon.Information);

@@ -44,20 +44,7 @@ namespace BioWes.DataLayer.Tests
             Server = new SqlServerStandIn();
             FilesDirectory = Path.Combine(Server.DataDirectory, "files");
             Directory.CreateDirectory(FilesDirectory);
-            // tools/setup-databases.sh's call of tools/DbSetup, run as a program in this domain
-            // (which also gives the framework the entry assembly it names the product after).
-            string sql = Path.Combine(Server.RepositoryRoot, "001_BioWesDataLayer", "sql") + "/";
-            int exit = AppDomain.CurrentDomain.ExecuteAssembly(
-                Path.Combine(Server.RepositoryRoot, "tools", "DbSetup", "bin", "Debug", "DbSetup.exe"), new[]
-                {
-                    "--server", Server.DataSource, "--user", "sa", "--password", "x",
-                    "-v", "LocalFilesDatabase=" + LocalFiles, "-v", "CentralDatabase=" + Central,
-                    "-v", "CentralFilesDatabase=" + CentralFiles, "-v", "FileSystemPath=" + FilesDirectory,
-                    LocalFiles + "=" + sql + "FileStorage.sql", CentralFiles + "=" + sql + "FileStorage.sql",
-                    Central + "=" + sql + "BioWesStorage.sql," + sql + "CentralSeed.sql",
-                    Local + "=" + sql + "BioWesStorage.sql," + sql + "LocalSeed.sql",
-                });
-            Assert.Equal(0, exit);
+            Server.CreateBioWesStorages(Local, Central, LocalFiles, CentralFiles, FilesDirectory);
             const string user = "INSERT INTO SYS_USERS (U_EMAIL, U_FIRST_NAME, U_LAST_NAME, U_UPLOADS_PROTOCOLS, U_READS_PROTOCOLS, U_IS_ADMIN, U_PASSWORD) VALUES ('{0}', '{0}', 'Guest', 1, 1, 0, '{1}')";
             Server.Execute(Local, string.Format(user, Eve, Md5Hex(EvePassword)));
             Server.Execute(Central, string.Format(user, Bob, Md5Hex(BobPassword)));

@@ -81,6 +81,28 @@ namespace draraLix.Tests
                 Execute(name, File.ReadAllText(Path.Combine(RepositoryRoot, script)));
         }
 
+        /// <summary>
+        /// Creates the local and the central BioWes storage, each with its file storage, with the
+        /// project's setup command (as tools/setup-databases.sh runs it), run in this domain: that
+        /// also gives the framework the entry assembly it names the product (and its settings
+        /// folder) after. The "FILESYSTEM" file interface keeps its files in <paramref name="files"/>.
+        /// </summary>
+        public void CreateBioWesStorages(string local, string central, string localFiles, string centralFiles, string files)
+        {
+            string sql = Path.Combine(RepositoryRoot, "001_BioWesDataLayer", "sql") + "/";
+            int exit = AppDomain.CurrentDomain.ExecuteAssembly(
+                Path.Combine(RepositoryRoot, "tools", "DbSetup", "bin", "Debug", "DbSetup.exe"), new[]
+                {
+                    "--server", DataSource, "--user", "sa", "--password", "x",
+                    "-v", "LocalFilesDatabase=" + localFiles, "-v", "CentralDatabase=" + central,
+                    "-v", "CentralFilesDatabase=" + centralFiles, "-v", "FileSystemPath=" + files,
+                    localFiles + "=" + sql + "FileStorage.sql", centralFiles + "=" + sql + "FileStorage.sql",
+                    central + "=" + sql + "BioWesStorage.sql," + sql + "CentralSeed.sql",
+                    local + "=" + sql + "BioWesStorage.sql," + sql + "LocalSeed.sql",
+                });
+            if (exit != 0) throw new InvalidOperationException("The BioWes databases were not created.");
+        }
+
         /// <summary>Runs one batch (it may hold GO lines) in the named database.</summary>
         public void Execute(string database, string sql)
         {

@@ -764,6 +764,46 @@ namespace BioWes.DataLayer.Client
         }
 
         /// <summary>
+        /// Gets the template of this database that stands for the template with the given ID in
+        /// the other database (its ID_DEF_PROTOCOL_HEAD_SUPERIOR), or null if there is none.
+        /// </summary>
+        internal ProtocolTemplate GetProtocolTemplateBySuperior(int idSuperior)
+        {
+            object id = SelectBySuperior("select ID_DEF_PROTOCOL_HEAD from DEF_PROTOCOL_HEADS where ID_DEF_PROTOCOL_HEAD_SUPERIOR = @idSuperior", idSuperior, typeof(ProtocolTemplate));
+            return id == null || id is DBNull ? null : GetProtocolTemplate(Convert.ToInt32(id));
+        }
+
+        /// <summary>
+        /// Checks if the protocol with the given ID in the other database has its copy in this one
+        /// (a protocol whose ID_RTM_PROTOCOL_HEAD_SUPERIOR is that ID).
+        /// </summary>
+        internal bool IsProtocolPresentInLocalDatabase(int idSuperior)
+        {
+            return Convert.ToInt32(SelectBySuperior("select count(*) from RTM_PROTOCOL_HEADS where ID_RTM_PROTOCOL_HEAD_SUPERIOR = @idSuperior", idSuperior, typeof(Protocol))) > 0;
+        }
+
+        private object SelectBySuperior(string queryText, int idSuperior, Type selectedType)
+        {
+            Log4NetLogger.Instance.LogDebug(queryText, this.GetType());
+            try
+            {
+                using (TransactionManager manager = new StandardTransactionManager())
+                using (DbCommand command = _databaseSetup.Factory.CreateCommand())
+                {
+                    command.CommandText = queryText;
+                    command.CommandType = CommandType.Text;
+                    command.AddParameter("@idSuperior", idSuperior);
+                    return manager.ExecuteScalar(command, _databaseSetup);
+                }
+            }
+            catch (Exception ex)
+            {
+                Log4NetLogger.Instance.LogError(ex.ToString(), this.GetType());
+                throw new DataLayerSelectionException(selectedType, ex);
+            }
+        }
+
+        /// <summary>
         /// Checks if a template of the Protocol with the given ID is located in the local database
         /// </summary>
         /// <param name="idSuperior">ID of the Protocol</param>

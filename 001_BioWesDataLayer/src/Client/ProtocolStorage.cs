@@ -1265,6 +1265,94 @@ namespace BioWes.DataLayer.Client
             
         }
 
+        /// <summary>
+        /// Načte seznam protokolů z nadřízené databáze, které si uživatel může stáhnout.
+        /// </summary>
+        /// <param name="replicationInfo">Informace o připojení k nadřízené databázi.</param>
+        /// <param name="worker">BackgroundWorker pro zjištění, zda se má akce zrušit nebo ne.</param>
+        /// <param name="args">DoWorkEventArgs pro zrušení akce; Result dostane seznam.</param>
+        public void GetUpperProtocolsAsync(ReplicationInfo replicationInfo, BackgroundWorker worker, DoWorkEventArgs args)
+        {
+            // As the template list: the user is authenticated in the central database, and the
+            // list is read there as that user.
+            var auth = new BioWesAuthenticationProvider(_replicationConnection.DatabaseSetup);
+            var upperUser = auth.AuthenticateUser(replicationInfo.Credentials.UserName, replicationInfo.Credentials.Password) as BioWesPrincipal;
+            if (upperUser == null)
+            {
+                throw new BadCredentialsException();
+            }
+
+            EnsureReplicationCommunicatorDisposed();
+            InitializeReplicationCommunicator(upperUser);
+            if (!BackgroundWorkerCancellationCheck(worker, args))
+                return;
+
+            var protocols = _replicationCommunicator.LoadProtocolsLazy();
+            var protocolsPermissionMap = _replicationCommunicator.GetAccessMapToProtocolsForUser(upperUser);
+            var protocolTemplatesPermissionMap = _replicationCommunicator.GetAccessMapToProtocolTemplatesForUser(upperUser);
+            var finalList = new List<Protocol>();
+
+            if (protocols != null)
+            {
+                foreach (Protocol protocol in protocols.Values)
+                {
+                    if (!BackgroundWorkerCancellationCheck(worker, args))
+                        return;
+
+                    // A protocol is copied by Replicate, which a user other than its author may do
+                    // only with the replication permission. One that is already here, as a
+                    // download or as the source of a replication, is not offered.
+                    bool mayCopy = upperUser.Identity.Equals(protocol.CreateAuthor) ||
+                        (protocolsPermissionMap.ContainsKey(protocol.Id) && protocolsPermissionMap[protocol.Id].Permission >= Permission.ReadReplication);
+                    if (!mayCopy || _communicator.IsProtocolPresentInLocalDatabase(protocol.Id))
+                        continue;
+
+                    // Its template must be here already, or be one the template download offers.
+                    ProtocolTemplate template = protocol.ProtocolTemplate;
+                    bool templateAvailable = _communicator.IsProtocolTemplatePresentInLocalDatabase(template.Id) ||
+                        (template.IsCompleted && (template.IsPublic || upperUser.Identity.Equals(template.CreateAuthor) ||
+                            (protocolTemplatesPermissionMap.ContainsKey(template.Id) && protocolTemplatesPermissionMap[template.Id].Permission >= Permission.ReadDownload)));
+                    if (templateAvailable)
+                    {
+                        finalList.Add(protocol);
+                    }
+                }
+            }
+
+            args.Result = finalList;
+        }
+
+        /// <summary>
+        /// Stáhne z nadřízené databáze vybraný protokol (seznam dává GetUpperProtocolsAsync), i se
+        /// soubory a se šablonou, pokud zde ještě není.
+        /// </summary>
+        /// <param name="protocol">Protokol ke stažení.</param>
+        /// <param name="worker">BackgroundWorker pro zjištění, zda se má akce zrušit nebo ne.</param>
+        /// <param name="args">DoWorkEventArgs pro zrušení akce.</param>
+        public void DownloadProtocolAsync(Protocol protocol, BackgroundWorker worker, DoWorkEventArgs args)
+        {
+            // The reverse of ReplicateProtocol: the template comes first, as the template download
+            // does it, then the protocol is copied onto the local template.
+            ProtocolTemplate localTemplate = _communicator.GetProtocolTemplateBySuperior(protocol.ProtocolTemplate.Id);
+            if (localTemplate == null)
+            {
+                localTemplate = protocol.ProtocolTemplate.Replicate(_communicator, ReplicationDirection.FromSuperiorToLocal);
+                if (!BackgroundWorkerCancellationCheck(worker, args))
+                    return;
+                localTemplate.Save();
+            }
+
+            Protocol newProtocol = protocol.Replicate(_communicator, true, localTemplate);
+            // The local copy records the central protocol as its superior, as a downloaded
+            // template does.
+            newProtocol.IdSuperior = protocol.Id;
+            if (!BackgroundWorkerCancellationCheck(worker, args))
+                return;
+            newProtocol.Save();
+
+            EnsureReplicationCommunicatorDisposed();
+        }
+
         private TransactionManager CreateTransactionManager()
         {
             return new StandardTransactionManager();

@@ -52,7 +52,7 @@ namespace BioWes.ProjectManager.Authentication
             // longer running.
             LogonInProgress = false;
             // Always reports success with an empty message, whatever name or password was given.
-            OnLogonFinished(LogonResult.Successful, null, String.Empty);
+            OnLogonFinished(LogonResult.Success, null, String.Empty);
         }
 
         /// <summary>

@@ -9,12 +9,10 @@ using System.Collections;	//required for collection class
 using System.Collections.Specialized;
 
 using DevExpress.XtraEditors;
-using draraLix.ApplicationFramework4.Extensiblity;
 using DevExpress.XtraTreeList;
 using DevExpress.XtraTreeList.Nodes;
 using BioWes.DataLayer.Client;
 
-using BioWes.ProjectManager.Common;
 
 using log4net;
 
@@ -101,7 +99,7 @@ namespace BioWes.ProjectManager.FileManagement
 			/// </summary>
 			private void AllowItemsAccordingToMode()
 			{
-				if (_mode == FileManagerMode.AllActive)
+				if (_mode == FileManagerMode.Standard)
 				{
 					simpleAddButton.Enabled = true;
 					multiAddButton.Enabled = true;

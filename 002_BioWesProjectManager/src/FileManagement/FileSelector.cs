@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
 using BioWes.DataLayer.Client;
+using File = BioWes.DataLayer.Client.File;
 
 namespace BioWes.ProjectManager.FileManagement
 {
