@@ -18,26 +18,30 @@ namespace draraLix.ApplicationFramework4.Configuration
             // result is not cached, so it is looked up again next time.
             if (_cachedGroup == null)
             {
-                System.Configuration.Configuration cfg;
-
-                try
-                {
-                    // Hosts without an executable configuration throw ArgumentException here, so
-                    // the web configuration at the application root is used instead.
-                    cfg = System.Configuration.ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
-                }
-                catch (ArgumentException)
-                {
-                    // couldn't retrieve the configuration in the normal way
-                    // This means the config file is probably web.config, so this code will load it
-                    cfg = WebConfigurationManager.OpenWebConfiguration("~");
-                }
-
                 // Returns null when the configuration has no "appFramework" group.
-                _cachedGroup = (AppFrameworkSectionGroup)cfg.GetSectionGroup("appFramework");
+                _cachedGroup = (AppFrameworkSectionGroup)OpenConfiguration().GetSectionGroup("appFramework");
             }
 
             return _cachedGroup;
+        }
+
+        /// <summary>
+        /// Opens the executable's configuration, or the web configuration where there is none.
+        /// </summary>
+        internal static System.Configuration.Configuration OpenConfiguration()
+        {
+            try
+            {
+                // Hosts without an executable configuration throw ArgumentException here, so
+                // the web configuration at the application root is used instead.
+                return System.Configuration.ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+            }
+            catch (ArgumentException)
+            {
+                // couldn't retrieve the configuration in the normal way
+                // This means the config file is probably web.config, so this code will load it
+                return WebConfigurationManager.OpenWebConfiguration("~");
+            }
         }
 
         [ConfigurationProperty("face")]

@@ -1,6 +1,4 @@
-using System;
 using System.Configuration;
-using System.Web.Configuration;
 
 namespace draraLix.ApplicationFramework4.Configuration
 {
@@ -20,17 +18,7 @@ namespace draraLix.ApplicationFramework4.Configuration
         {
             if (_cachedGroup == null)
             {
-                System.Configuration.Configuration cfg;
-                try
-                {
-                    cfg = System.Configuration.ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
-                }
-                catch (ArgumentException)
-                {
-                    cfg = WebConfigurationManager.OpenWebConfiguration("~");
-                }
-
-                _cachedGroup = cfg.GetSectionGroup("security") as SecuritySectionGroup;
+                _cachedGroup = AppFrameworkSectionGroup.OpenConfiguration().GetSectionGroup("security") as SecuritySectionGroup;
             }
 
             return _cachedGroup;
