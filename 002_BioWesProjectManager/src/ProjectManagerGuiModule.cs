@@ -1029,6 +1029,24 @@ namespace BioWes.ProjectManager
 		/// </summary>
 		internal void DownloadProtocolTemplate()
 		{
+			DownloadFromCentralDatabase((info, worker, args) => _protocolStorage.GetUpperProtocolTemplatesAsync(info, worker, args), Messages.ProtocolTemplate_DownloadError);
+		}
+
+		/// <summary>
+		/// Downloads a protocol, which the user chooses, from the central database; as the
+		/// template download, in two phases: the list of protocols, then the chosen one.
+		/// </summary>
+		internal void DownloadProtocol()
+		{
+			DownloadFromCentralDatabase((info, worker, args) => _protocolStorage.GetUpperProtocolsAsync(info, worker, args), Messages.Protocol_DownloadError);
+		}
+
+		/// <summary>
+		/// Logs on to the central database and lists there, with the given call, what the user may
+		/// download; the chosen item is downloaded by a second worker.
+		/// </summary>
+		private void DownloadFromCentralDatabase(Action<ReplicationInfo, BackgroundWorker, DoWorkEventArgs> getUpperList, string errorMessage)
+		{
 			try
 			{
 				#region Attempt to login to the central database
@@ -1056,9 +1074,9 @@ namespace BioWes.ProjectManager
 							worker.WorkerSupportsCancellation = true;
 							worker.DoWork += (o, ea) =>
 							{
-								// The first phase only fetches the list of templates available
-								// centrally. The chosen template is downloaded by a second worker.
-								_protocolStorage.GetUpperProtocolTemplatesAsync(repInfo, worker, ea);
+								// The first phase only fetches the list of what is available
+								// centrally. The chosen item is downloaded by a second worker.
+								getUpperList(repInfo, worker, ea);
 							};
 
 							#endregion
@@ -1077,39 +1095,7 @@ namespace BioWes.ProjectManager
 			catch (Exception ex)
 			{
 				AppFramework.Face.ShowMessageBox(
-					string.Format("{0} {1}", Messages.ProtocolTemplate_DownloadError, ex.Message),
-					Messages.MessageBoxHeader_Error,
-					MessageBoxButtons.OK,
-					MessageBoxIcon.Error);
-			}
-		}
-
-		/// <summary>
-		/// Downloads a protocol, which the user chooses, from the central database; as the
-		/// template download, in two phases: the list of protocols, then the chosen one.
-		/// </summary>
-		internal void DownloadProtocol()
-		{
-			try
-			{
-				if (!CheckIfReplicationNotInProgress()) return;
-
-				FakeLogonFormViewModel logonViewModel = new FakeLogonFormViewModel();
-				LogonForm logonForm = new LogonForm(logonViewModel);
-				if (logonForm.ShowDialog() == DialogResult.OK)
-				{
-					ReplicationInfo repInfo = new ReplicationInfo();
-					repInfo.Credentials = new NetworkCredential(logonViewModel.Name, logonViewModel.Password);
-					BackgroundWorker worker = new BackgroundWorker();
-					worker.WorkerSupportsCancellation = true;
-					worker.DoWork += (o, ea) => _protocolStorage.GetUpperProtocolsAsync(repInfo, worker, ea);
-					AttemptToStartDownload(worker);
-				}
-			}
-			catch (Exception ex)
-			{
-				AppFramework.Face.ShowMessageBox(
-					string.Format("{0} {1}", Messages.Protocol_DownloadError, ex.Message),
+					string.Format("{0} {1}", errorMessage, ex.Message),
 					Messages.MessageBoxHeader_Error,
 					MessageBoxButtons.OK,
 					MessageBoxIcon.Error);
