@@ -56,7 +56,7 @@ namespace BioWes.DataLayer.Tests
                 Assert.Equal(Permission.L2, template.AccessLevel.Permission);
                 Assert.Equal("Numeric field", template.ValueTemplates.Cast<ValueTemplate>().Single().Name);
                 var refused = Assert.Throws<UnauthorizedAccessToPropertyException>(() => template.Name = "taken over");
-                Assert.Equal("Unauthorized access to Name property of BioWes.DataLayer.Client.ProtocolTemplate.", refused.Message);
+                Assert.Equal("Unauthorized access to BioWes.DataLayer.Client.ProtocolTemplate property in Name database type.", refused.Message);
                 Assert.False(template.UserRights.CanDelete);
                 Assert.False(storage.CanReplicateProtocolTemplate(template));
                 Assert.Throws<UnauthorizedAccessToPropertyException>(() => storage.ReplicateProtocolTemplate(template, BioWesStorages.CentralLogon()));

@@ -42,7 +42,7 @@ namespace BioWes.DataLayer.Tests
                 ProtocolTemplate template = storage.CreateNewProtocolTemplate(Build.Name("Template"));
                 var count = new ValueTemplate(storage.Type("Numeric"), "Count");
                 var min = Assert.Throws<DecimalMinValueReachedException>(() => count.MultiplicityMax = 0);
-                Assert.Equal("Property 'MultiplicityMax' of BioWes.DataLayer.Client.ValueTemplate cannot be set to 0 because its minimal value 2 was breached.", min.Message);
+                Assert.Equal("Property 'BioWes.DataLayer.Client.ValueTemplate' change cannot be performed because minimal decimal value was breached.", min.Message);
                 var link = new ValueTemplate(storage.Type("ProtocolLink"), "Link");
                 Assert.Equal("Protocol link value type must have multiplicity maximum set to 1.", Assert.Throws<DataLayerException>(() => link.MultiplicityMax = 2).Message);
                 var pair = new ValueTemplate(storage.Type("Numeric"), "Pair");
@@ -58,7 +58,7 @@ namespace BioWes.DataLayer.Tests
                 template.Save();
 
                 var tooLong = Assert.Throws<StringLengthExceededException>(() => template.Name = new string('n', 129));
-                Assert.Equal("Property 'Name' of BioWes.DataLayer.Client.ProtocolTemplate has 129 characters, more than 128 characters.", tooLong.Message);
+                Assert.Equal("Property 'BioWes.DataLayer.Client.ProtocolTemplate' value is greater then Name characters.", tooLong.Message);
 
                 Protocol protocol = Build.Protocol(template);
                 Assert.Equal("Value contains more entries than specified by template multiplicity maximum.",
@@ -118,7 +118,7 @@ namespace BioWes.DataLayer.Tests
             {
                 ProtocolTemplate template = Build.Template(storage, true, "Numeric");
                 var refused = Assert.Throws<BadCredentialsException>(() => storage.ReplicateProtocolTemplate(template, BioWesStorages.CentralLogon("wrong")));
-                Assert.Equal("Wrong user name or password.", refused.Message);
+                Assert.Equal("-", refused.Message);
                 Assert.Throws<BadCredentialsException>(() => storage.GetUpperProtocolTemplates(BioWesStorages.CentralLogon("wrong")));
                 Assert.Equal(0, _db.Count(BioWesStorages.Central, "SELECT COUNT(*) FROM DEF_PROTOCOL_HEADS WHERE PH_NAME = @p0", template.Name));
                 Assert.False(template.IsReplicated);

@@ -202,7 +202,7 @@ namespace BioWes.ProjectManager.Tests
                 p.Mark(p.Window("Protocols"), protocol);
                 p.Click("Replicate protocol");
                 Transfer(p, "wrong");
-                Assert.Equal("Wrong user name or password.", p.Message());
+                Assert.Equal("-", p.Message());
                 Assert.Equal(0, _db.Count(Storages.Central, "SELECT COUNT(*) FROM RTM_PROTOCOL_HEADS WHERE PH_NAME = @p0", protocol));
                 p.Click("Replicate protocol");
                 Transfer(p, Storages.AdminPassword);

@@ -78,7 +78,7 @@ namespace draraLix.Tests
             Assert.False(p.GetBooleanParameter("Missing", false));
 
             var missing = Assert.Throws<ConfigurationErrorsException>(() => p.GetInt32Parameter("Missing"));
-            Assert.Contains("Missing", missing.Message);
+            Assert.Equal("требуемый параметр Missing отсутствует в конфигурации", missing.Message);
             var invalid = Assert.Throws<ConfigurationErrorsException>(() => p.GetInt32Parameter("Bad"));
             Assert.IsType<FormatException>(invalid.InnerException);
             Assert.Throws<ConfigurationErrorsException>(() => p.GetInt32Parameter("Port", new IntegerValidator(1, 1024)));

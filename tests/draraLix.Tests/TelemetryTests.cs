@@ -108,9 +108,9 @@ namespace draraLix.Tests
             Assert.False(SnapshotCountingServer.Last.IsRunning);
             _manager.ApplicationTitle = "Other";
             string log = _log.Text();
-            Assert.Contains("started the draraLix.Telemetry.HttpTelemetryServer", log);
-            Assert.Contains("stopped the draraLix.Telemetry.HttpTelemetryServer", log);
-            Assert.Contains("ERROR TelemetryManager: the server object was not created", log);
+            Assert.Contains("запущен draraLix.Telemetry.HttpTelemetryServer сервер", log);
+            Assert.Contains("остановлен draraLix.Telemetry.HttpTelemetryServer сервер", log);
+            Assert.Contains("ERROR TelemetryManager: сервер объект не создался", log);
         }
 
         [Fact]

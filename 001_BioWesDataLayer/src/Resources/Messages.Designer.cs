@@ -69,7 +69,7 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Wrong user name or password.
+        ///   Looks up a localized string similar to -.
         /// </summary>
         internal static string BadCredentialsException_Message {
             get {
@@ -114,7 +114,9 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error creating instance of DatabaseFileManager. Validate server settings in configuration file. Configuration: {0}.
+        ///   Looks up a localized string similar to Error creating instance of DatabaseFileManager. Validate server settings in configuration file. Exception:
+        /// 
+        ///{0}.
         /// </summary>
         internal static string DatabaseFileManager_ErrorCreatingInstance {
             get {
@@ -133,7 +135,7 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The item has been deleted in database.
+        ///   Looks up a localized string similar to Item has been deleted in database..
         /// </summary>
         internal static string DataLayer_AccessToDeletedObject {
             get {
@@ -142,7 +144,7 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Unable to connect to Protocol database. Check network and server settings.
+        ///   Looks up a localized string similar to Unable to connect to Protocol database. Check network and server settings..
         /// </summary>
         internal static string DataLayer_CannotConnectToDatabase {
             get {
@@ -178,7 +180,7 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error on committing database transaction.
+        ///   Looks up a localized string similar to Error on committing database transaction..
         /// </summary>
         internal static string DataLayer_CommitTransactionError {
             get {
@@ -187,7 +189,7 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Property &apos;{1}&apos; of {0} cannot be set to {2} because its minimal value {3} was breached.
+        ///   Looks up a localized string similar to Property &apos;{0}&apos; change cannot be performed because minimal decimal value was breached..
         /// </summary>
         internal static string DataLayer_DecimalMinValueReached {
             get {
@@ -196,7 +198,7 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Deleting of the object cannot be performed. Object is part of some relation or related to other object. Check the database to see whole problem.
+        ///   Looks up a localized string similar to Deleting of the object cannot be performed. Object is part of some relation or related to other object. Check the database to see whole problem..
         /// </summary>
         internal static string DataLayer_DeletingObjectError {
             get {
@@ -205,7 +207,7 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot access Central Storage file.
+        ///   Looks up a localized string similar to Cannot access Central Storage file. {0}.
         /// </summary>
         internal static string DataLayer_GeneralCeFileException {
             get {
@@ -223,7 +225,7 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot access database file.
+        ///   Looks up a localized string similar to Cannot access database file. {0}.
         /// </summary>
         internal static string DataLayer_GeneralFileException {
             get {
@@ -232,7 +234,7 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Getting of information about object of type {0} has failed.
+        ///   Looks up a localized string similar to Getting of information about object has failed. Details: {0}.
         /// </summary>
         internal static string DataLayer_GettingObjectsError {
             get {
@@ -250,7 +252,7 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Property &apos;{1}&apos; of {0} has {2} characters, more than {3} characters.
+        ///   Looks up a localized string similar to Property &apos;{0}&apos; value is greater then {1} characters..
         /// </summary>
         internal static string DataLayer_MaximumStringLengthExceeded {
             get {
@@ -269,7 +271,9 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Object could not be saved because it has been modified. Another user has saved their changes to the database. To see who modified it, check log files and the database. To overwrite the saved changes on the server, try saving object again.
+        ///   Looks up a localized string similar to Object could not be saved because it has been modified. Another user has saved their changes to the database.
+        ///
+        ///To see who modified it, check log files and the database. To overwrite the saved changes on the server, try saving object again..
         /// </summary>
         internal static string DataLayer_OptimisticLockingException {
             get {
@@ -287,7 +291,7 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Saving of the object cannot be performed.
+        ///   Looks up a localized string similar to Saving of the object cannot be performed..
         /// </summary>
         internal static string DataLayer_SavingObjectError {
             get {
@@ -296,7 +300,7 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Unauthorized access to {1} property of {0}.
+        ///   Looks up a localized string similar to Unauthorized access to {0} property in {1} database type..
         /// </summary>
         internal static string DataLayer_UnauthorizedAccessToPropertyInDatabaseType {
             get {
@@ -323,7 +327,7 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error deleting physical file.
+        ///   Looks up a localized string similar to Error deleting physical file..
         /// </summary>
         internal static string FileData_DeleteFailed {
             get {
@@ -332,7 +336,7 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error obtaining physical file.
+        ///   Looks up a localized string similar to Error obtaining physical file..
         /// </summary>
         internal static string FileData_ObtainFailed {
             get {
@@ -341,7 +345,7 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error saving physical file.
+        ///   Looks up a localized string similar to Error saving physical file..
         /// </summary>
         internal static string FileData_SaveFailed {
             get {
@@ -350,7 +354,7 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to File relation cannot be deleted because of relation.
+        ///   Looks up a localized string similar to File relation cannot be deleted because of relation..
         /// </summary>
         internal static string FileRelation_DeletingError {
             get {
@@ -359,7 +363,9 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error creating instance of FileSystemFileManager. Validate server settings in configuration file. Configuration: {0}.
+        ///   Looks up a localized string similar to Error creating instance of FileSystemFileManager. Validate server settings in configuration file. Exception:
+        /// 
+        ///{0}.
         /// </summary>
         internal static string FileSystemFileManager_ErrorCreatingInstance {
             get {
@@ -377,7 +383,7 @@ namespace BioWes.DataLayer.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Access to {1} of {0} denied: permission {2} is needed.
+        ///   Looks up a localized string similar to Computer {0} has no access to network folder {1}. Validate that the path is correct and check access rights..
         /// </summary>
         internal static string LocalStorageConnection_AccessDenied {
             get {

@@ -78,6 +78,42 @@ namespace BioWes.ProjectManager.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Group.
+        /// </summary>
+        internal static string AddProtocolDialog_GroupColumn {
+            get {
+                return ResourceManager.GetString("AddProtocolDialog_GroupColumn", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Name.
+        /// </summary>
+        internal static string AddProtocolDialog_NameColumn {
+            get {
+                return ResourceManager.GetString("AddProtocolDialog_NameColumn", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Source protocols.
+        /// </summary>
+        internal static string AddProtocolDialog_SourceProtocols {
+            get {
+                return ResourceManager.GetString("AddProtocolDialog_SourceProtocols", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Template.
+        /// </summary>
+        internal static string AddProtocolDialog_Template {
+            get {
+                return ResourceManager.GetString("AddProtocolDialog_Template", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to New template.
         /// </summary>
         internal static string AddProtocolTemplateCommand_Title {
@@ -110,6 +146,33 @@ namespace BioWes.ProjectManager.Resources {
         internal static string AddProtocolTemplateGroupCommand_ToolTip {
             get {
                 return ResourceManager.GetString("AddProtocolTemplateGroupCommand_ToolTip", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Cancel.
+        /// </summary>
+        internal static string Dialog_Cancel {
+            get {
+                return ResourceManager.GetString("Dialog_Cancel", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Name:.
+        /// </summary>
+        internal static string Dialog_Name {
+            get {
+                return ResourceManager.GetString("Dialog_Name", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to OK.
+        /// </summary>
+        internal static string Dialog_Ok {
+            get {
+                return ResourceManager.GetString("Dialog_Ok", resourceCulture);
             }
         }
         
@@ -182,6 +245,24 @@ namespace BioWes.ProjectManager.Resources {
         internal static string Exception_ProjectManagerSectionMissing {
             get {
                 return ResourceManager.GetString("Exception_ProjectManagerSectionMissing", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Exit.
+        /// </summary>
+        internal static string ExitingWhileReplicationDialog_Exit {
+            get {
+                return ResourceManager.GetString("ExitingWhileReplicationDialog_Exit", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to A transfer with the central storage is in progress. Exit and cancel it?.
+        /// </summary>
+        internal static string ExitingWhileReplicationDialog_Question {
+            get {
+                return ResourceManager.GetString("ExitingWhileReplicationDialog_Question", resourceCulture);
             }
         }
         

@@ -19,15 +19,15 @@ namespace BioWes.ProjectManager.UserControls
 		public AddProtocolDialog(ProtocolStorage protocolStorage)
 			: base(Resources.Messages.AddProtocolCommand_Title, 480, 420)
 		{
-			GroupBox sources = new GroupBox { Text = "Source protocols", Dock = DockStyle.Bottom, Height = 130 };
+			GroupBox sources = new GroupBox { Text = Resources.Messages.AddProtocolDialog_SourceProtocols, Dock = DockStyle.Bottom, Height = 130 };
 			sources.Controls.Add(sourceProtocolsList);
 			AddEntry(sources);
-			nameTextEdit = AddTextEntry("Name:");
-			GroupBox templates = new GroupBox { Text = "Template", Dock = DockStyle.Fill };
+			nameTextEdit = AddTextEntry(Resources.Messages.Dialog_Name);
+			GroupBox templates = new GroupBox { Text = Resources.Messages.AddProtocolDialog_Template, Dock = DockStyle.Fill };
 			templates.Controls.Add(templateList);
 			AddEntry(templates);
 
-			templateList.AddColumn("Name", t => t.Name).AddColumn("Group", t => t.Group?.Name);
+			templateList.AddColumn(Resources.Messages.AddProtocolDialog_NameColumn, t => t.Name).AddColumn(Resources.Messages.AddProtocolDialog_GroupColumn, t => t.Group?.Name);
 			templateList.SetItems(protocolStorage.ProtocolTemplates.Where(t => t.IsCompleted));
 			foreach (Protocol protocol in protocolStorage.Protocols)
 			{

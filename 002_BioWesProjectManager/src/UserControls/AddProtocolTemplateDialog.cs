@@ -10,7 +10,7 @@ namespace BioWes.ProjectManager.UserControls
 		public AddProtocolTemplateDialog()
 			: base(Resources.Messages.AddProtocolTemplateCommand_Title, 360, 74)
 		{
-			nameTextEdit = AddTextEntry("Name:");
+			nameTextEdit = AddTextEntry(Resources.Messages.Dialog_Name);
 		}
 
 		public string ProtocolTemplateName

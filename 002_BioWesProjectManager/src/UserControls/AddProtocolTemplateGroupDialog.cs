@@ -10,7 +10,7 @@ namespace BioWes.ProjectManager.UserControls
 		public AddProtocolTemplateGroupDialog()
 			: base(Resources.Messages.AddProtocolTemplateGroupCommand_Title, 360, 74)
 		{
-			nameTextEdit = AddTextEntry("Name:");
+			nameTextEdit = AddTextEntry(Resources.Messages.Dialog_Name);
 		}
 
 		public string ProtocolTemplateGroupName

@@ -11,13 +11,13 @@ namespace BioWes.ProjectManager.UserControls
 	internal class ExitingWhileReplicationDialog : OkCancelDialog
 	{
 		public ExitingWhileReplicationDialog()
-			: base(Resources.Messages.ProjectManagerGuiModule_Title, 360, 90)
+			: base(Resources.Messages.ProjectManagerGuiModule_Title, 360, 110)
 		{
-			okButton.Text = "Exit";
+			okButton.Text = Resources.Messages.ExitingWhileReplicationDialog_Exit;
 			AddEntry(new LabelControl
 			{
 				Dock = DockStyle.Fill, Padding = new Padding(12), AutoSize = false,
-				Text = "A transfer with the central storage is in progress. Exit and cancel it?",
+				Text = Resources.Messages.ExitingWhileReplicationDialog_Question,
 			});
 		}
 	}

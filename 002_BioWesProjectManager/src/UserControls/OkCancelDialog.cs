@@ -10,8 +10,8 @@ namespace BioWes.ProjectManager.UserControls
 	/// </summary>
 	internal class OkCancelDialog : XtraForm
 	{
-		protected readonly SimpleButton okButton = new SimpleButton { Name = "okButton", Text = "OK", DialogResult = DialogResult.OK };
-		protected readonly SimpleButton cancelButton = new SimpleButton { Name = "cancelButton", Text = "Cancel", DialogResult = DialogResult.Cancel };
+		protected readonly SimpleButton okButton = new SimpleButton { Name = "okButton", Text = Resources.Messages.Dialog_Ok, DialogResult = DialogResult.OK };
+		protected readonly SimpleButton cancelButton = new SimpleButton { Name = "cancelButton", Text = Resources.Messages.Dialog_Cancel, DialogResult = DialogResult.Cancel };
 		private Control _firstEntry;
 
 		protected OkCancelDialog(string title, int width, int height)

@@ -60,7 +60,7 @@ namespace draraLix.ApplicationFramework4.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Starting auto logon at {0}, running in {1} mode..
+        ///   Looks up a localized string similar to Starting auto logon at {0}..
         /// </summary>
         internal static string AppFramework_AutoLogonBegin {
             get {
@@ -276,7 +276,7 @@ namespace draraLix.ApplicationFramework4.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Information record created for module &apos;{0}&apos; with class = &apos;{1}&apos; auto load = &apos;{2}&apos;..
+        ///   Looks up a localized string similar to Information record created for module..
         /// </summary>
         internal static string ConfigModuleLocator_ModuleInfoCreated {
             get {
@@ -519,7 +519,7 @@ namespace draraLix.ApplicationFramework4.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to New {0}.
+        ///   Looks up a localized string similar to New.
         /// </summary>
         internal static string FileCommands_GeneralNewFilePreText {
             get {
@@ -654,7 +654,7 @@ namespace draraLix.ApplicationFramework4.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Could not create class &apos;{0}&apos;; check module&apos;s assembly name and location..
+        ///   Looks up a localized string similar to Could not create class; check module&apos;s assembly name and location..
         /// </summary>
         internal static string ModuleManager_CouldNotCreateObjectFromClassName {
             get {
@@ -663,7 +663,7 @@ namespace draraLix.ApplicationFramework4.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot initialize module &apos;{0}&apos; of type &apos;{1}&apos;..
+        ///   Looks up a localized string similar to Cannot initialize module &apos;{0}&apos;..
         /// </summary>
         internal static string ModuleManager_ModulCouldNotBeInitialized {
             get {
@@ -708,7 +708,7 @@ namespace draraLix.ApplicationFramework4.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Object &apos;{0}&apos; is not an implementation of IModule..
+        ///   Looks up a localized string similar to Object is not an implementation of IModule..
         /// </summary>
         internal static string ModuleManager_ObjectIsNotIModule {
             get {
@@ -915,7 +915,7 @@ namespace draraLix.ApplicationFramework4.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Command {0} is not a ribbon command..
+        ///   Looks up a localized string similar to Command is not a ribbon command..
         /// </summary>
         internal static string Ribbon_CommandIsNotRibbon {
             get {

@@ -86,8 +86,7 @@ namespace draraLix.Resources {
         }
         
         /// <summary>
-        ///   Ищет локализованную строку, похожую на не удалось копировать файл {0} в директорию {1}
-        /// с причиной {2}.
+        ///   Ищет локализованную строку, похожую на не удалось копировать файл.
         /// </summary>
         internal static string BaseFileCollector_CopyFileError {
             get {
@@ -324,7 +323,7 @@ namespace draraLix.Resources {
         }
         
         /// <summary>
-        ///   Ищет локализованную строку, похожую на выражения, являющиеся {0} не поддерживается.
+        ///   Ищет локализованную строку, похожую на выражения не поддерживается.
         /// </summary>
         internal static string ExpressionHelper_ExpressionNotSupported {
             get {
@@ -378,7 +377,7 @@ namespace draraLix.Resources {
         }
         
         /// <summary>
-        ///   Ищет локализованную строку, похожую на HttpTelemetryServer: delayed exception of HttpListener.GetContext. Обработка запросов была приостановлена {0}..
+        ///   Ищет локализованную строку, похожую на HttpTelemetryServer: delayed exception of HttpListener.GetContext. Обработка запросов была приостановлена..
         /// </summary>
         internal static string HttpTelemetryServer_GetContextException {
             get {
@@ -414,7 +413,7 @@ namespace draraLix.Resources {
         }
         
         /// <summary>
-        ///   Ищет локализованную строку, похожую на HttpTelemetryServer: не удалось выполнить запрос {0}.
+        ///   Ищет локализованную строку, похожую на HttpTelemetryServer: не удалось выполнить запрос.
         /// </summary>
         internal static string HttpTelemetryServer_ProcessRequestException {
             get {
@@ -423,7 +422,7 @@ namespace draraLix.Resources {
         }
         
         /// <summary>
-        ///   Ищет локализованную строку, похожую на HttpTelemetryServer: {0} обработка {1}.
+        ///   Ищет локализованную строку, похожую на HttpTelemetryServer: {0} обработка.
         /// </summary>
         internal static string HttpTelemetryServer_RequestHandled {
             get {
@@ -477,7 +476,7 @@ namespace draraLix.Resources {
         }
         
         /// <summary>
-        ///   Ищет локализованную строку, похожую на Формат плюрального спецификация строки[{0}] &apos;{1}&apos; недопустима.
+        ///   Ищет локализованную строку, похожую на Формат плюрального спецификация строки недопустима.
         /// </summary>
         internal static string PluralsExpander_InvalidFormatString {
             get {
@@ -720,7 +719,7 @@ namespace draraLix.Resources {
         }
         
         /// <summary>
-        ///   Ищет локализованную строку, похожую на TelemetryNodeCollection: ключ {0} уже существует в группе.
+        ///   Ищет локализованную строку, похожую на TelemetryNodeCollection: ключ уже существует в группе.
         /// </summary>
         internal static string TelemetryNodeCollection_KeyAlreadyInCollection {
             get {
@@ -729,7 +728,7 @@ namespace draraLix.Resources {
         }
         
         /// <summary>
-        ///   Ищет локализованную строку, похожую на TelemetryNodeCollection: узел id {0} уже существует в группе.
+        ///   Ищет локализованную строку, похожую на TelemetryNodeCollection: узел уже существует в группе.
         /// </summary>
         internal static string TelemetryNodeCollection_NodeAlreadyInCollection {
             get {
