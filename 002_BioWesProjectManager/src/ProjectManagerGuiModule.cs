@@ -392,8 +392,8 @@ namespace BioWes.ProjectManager
 		{
 			// Check setting
 			ProjectManagerSection section = ProjectManagerSection.GetSection();
-			// Without the configuration section the database name is unknown, so the module cannot
-			// start and the exception propagates out of Run.
+			// Without the configuration section the database name is unknown, so the storage cannot
+			// be opened; Run logs the exception and the module starts without a storage.
 			if (section == null)
 			{
 				throw new Exception(Messages.Exception_ProjectManagerSectionMissing);
@@ -420,7 +420,7 @@ namespace BioWes.ProjectManager
 			_protocolStorage = new ProtocolStorage();
 
 			// On failure the user sees the configured name and the database name. The exception is
-			// then rethrown, so the caller (Run or the log-on handler) still sees it.
+			// then rethrown to the caller: Run logs it, the log-on handler passes it on.
 			try
 			{
 				_protocolStorage.Open(connection);

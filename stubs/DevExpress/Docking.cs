@@ -458,6 +458,8 @@ namespace DevExpress.XtraBars.Docking2010
             form.Dock = DockStyle.Fill;
             var tab = new ToolStripButton { Tag = document, DisplayStyle = ToolStripItemDisplayStyle.ImageAndText };
             tab.Click += (s, e) => form.Activate();
+            // A document whose form gets the focus becomes the active one, as in the tabbed view.
+            form.GotFocus += (s, e) => form.Activate();
             tab.MouseUp += (s, e) => { if (e.Button == MouseButtons.Middle) form.Close(); };
             document.Tab = tab;
             form.TextChanged += (s, e) => UpdateTabs();

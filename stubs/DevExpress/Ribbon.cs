@@ -819,6 +819,7 @@ namespace DevExpress.XtraBars.Ribbon.Gallery
     public class InRibbonGallery
     {
         private PopupGallery _popup;
+        private ToolStripDropDown _dropDown;
 
         internal InRibbonGallery()
         {
@@ -866,6 +867,7 @@ namespace DevExpress.XtraBars.Ribbon.Gallery
             }
             var arrow = new Button { Text = "\u25BE", Width = 18, Height = ImageSize.Height + (ShowItemText ? 24 : 8), FlatStyle = FlatStyle.Flat };
             arrow.Click += (s, e) => ShowDropDown(arrow);
+            panel.Disposed += (s, e) => { _dropDown?.Dispose(); _dropDown = null; };
             panel.Controls.Add(arrow);
             return panel;
         }
@@ -877,22 +879,27 @@ namespace DevExpress.XtraBars.Ribbon.Gallery
                 _popup = new PopupGallery();
                 InitDropDownGallery?.Invoke(this, new InplaceGalleryEventArgs(_popup));
             }
-            var dropDown = new ToolStripDropDown();
-            var flow = new FlowLayoutPanel { AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, WrapContents = true };
-            int buttonWidth = ImageSize.Width + 42;
-            flow.MaximumSize = new Size(buttonWidth * Math.Max(1, ColumnCount), 0);
-            foreach (GalleryItem item in VisibleItems)
+            if (_dropDown == null)
             {
-                GalleryItem current = item;
-                flow.Controls.Add(CreateItemButton(item, () =>
+                // Built once and shown again at each opening, until the ribbon's strip goes.
+                _dropDown = new ToolStripDropDown();
+                var flow = new FlowLayoutPanel { WrapContents = true };
+                foreach (GalleryItem item in VisibleItems)
                 {
-                    dropDown.Close();
-                    _popup.RaiseItemClick(current);
-                }));
+                    GalleryItem current = item;
+                    flow.Controls.Add(CreateItemButton(item, () =>
+                    {
+                        _dropDown.Close();
+                        _popup.RaiseItemClick(current);
+                    }));
+                }
+                // Sized from its buttons: Mono leaves an auto-sized panel in a drop-down at its default size.
+                int count = flow.Controls.Count, columns = Math.Max(1, Math.Min(ColumnCount, count));
+                Size cell = count == 0 ? Size.Empty : flow.Controls[0].Size + new Size(2, 2);
+                flow.Size = new Size(cell.Width * columns, cell.Height * ((count + columns - 1) / columns));
+                _dropDown.Items.Add(new ToolStripControlHost(flow) { AutoSize = false, Size = flow.Size });
             }
-            dropDown.Items.Add(new ToolStripControlHost(flow));
-            dropDown.Closed += (s, e) => dropDown.BeginInvoke((Action)dropDown.Dispose);
-            dropDown.Show(anchor, new Point(0, anchor.Height));
+            _dropDown.Show(anchor, new Point(0, anchor.Height));
         }
     }
 }

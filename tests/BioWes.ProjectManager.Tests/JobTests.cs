@@ -36,6 +36,14 @@ namespace BioWes.ProjectManager.Tests
                 p.Page("Home");
                 p.Click("Protocol templates");
                 p.WaitUntil(() => p.Window("Protocol templates") != null);
+                // An open list is brought forward, with its tab and its contextual page.
+                p.Page("Home");
+                p.Click("Protocols");
+                p.WaitUntil(() => p.Ui(() => p.Main.ActiveMdiChild) == p.Window("Protocols"));
+                p.Page("Home");
+                p.Click("Protocol templates");
+                p.WaitUntil(() => p.Ui(() => p.Main.ActiveMdiChild) == p.Window("Protocol templates"));
+                Assert.Equal(new[] { "Home", "Protocol templates" }, p.Pages());
 
                 p.ClickCommand("User.Logoff");
                 p.WaitUntil(() => p.Fw.UserManager.CurrentUser == null);

@@ -56,6 +56,36 @@ namespace BioWes.ProjectManager.Tests
             }
         }
 
+        /// <summary>Opens databases in a domain whose base is the program's folder, as the program's draraLix does.</summary>
+        public class ProgramFolderProbe : MarshalByRefObject
+        {
+            public string[] Factories(string sqliteFile)
+            {
+                var sqlite = new DatabaseSetup("Local", DatabaseType.SQLite);
+                sqlite["Data Source"] = sqliteFile;
+                sqlite.ExecuteNonQuery("CREATE TABLE SAMPLES (ID integer)");
+                return new[] { sqlite.Factory.GetType().FullName, new DatabaseSetup("Lab", DatabaseType.MySql).Factory.GetType().FullName };
+            }
+        }
+
+        [Fact]
+        public void TheDatabaseProvidersThatTheProgramLoadsByNameLieBesideIt()
+        {
+            string folder = Path.Combine(_db.Server.RepositoryRoot, "start", "bin", "Debug");
+            AppDomain program = AppDomain.CreateDomain("program", null, new AppDomainSetup { ApplicationBase = folder });
+            string file = Path.GetTempFileName();
+            try
+            {
+                var probe = (ProgramFolderProbe)program.CreateInstanceFromAndUnwrap(typeof(ProgramFolderProbe).Assembly.Location, typeof(ProgramFolderProbe).FullName);
+                Assert.Equal(new[] { "System.Data.SQLite.SQLiteFactory", "MySqlConnector.MySqlConnectorFactory" }, probe.Factories(file));
+            }
+            finally
+            {
+                AppDomain.Unload(program);
+                System.IO.File.Delete(file);
+            }
+        }
+
         [Fact]
         public void AnIncompleteOrAlreadyReplicatedTemplateIsNotReplicated()
         {

@@ -1,5 +1,8 @@
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
+using DevExpress.XtraBars.Ribbon;
+using DevExpress.XtraBars.Ribbon.Gallery;
 using draraLix.ApplicationFramework4.Face;
 using Xunit;
 
@@ -60,6 +63,33 @@ namespace Face.Dx.Tests
                 p.WaitUntil(() => buttonView.Text == "Renamed" && !buttonView.Enabled && !toggleView.Checked);
                 p.Ui(() => buttonView.PerformClick());
                 Assert.Equal(1, button.Executions);
+                p.Close();
+            }
+        }
+
+        [Fact]
+        public void TheGalleryDropDownShowsEveryItemAndOpensAgainAfterAPick()
+        {
+            using (var p = Program.Start())
+            {
+                var items = Enumerable.Range(1, 6).Select(i => new TestCommand("Item " + i)).ToArray();
+                p.Ui(() => p.Fw.Face.Ribbon.Tabs.CreateTab(StandardRibbonTabUIName.Home).Groups.CreateGroup(new UIName("Kinds", "Kinds"))
+                    .Commands.Add(new MenuCommand("Gallery", p.Fw, items), CommandControl.InRibbonGallery));
+                var gallery = ((RibbonGalleryBarItem)p.Item("Gallery")).Gallery;
+                Button arrow = p.Ui(() => Program.Controls(((ToolStripControlHost)p.View("Gallery")).Control).OfType<Button>().Last());
+                foreach (int pick in new[] { 4, 5 })
+                {
+                    p.Ui(() => arrow.PerformClick());
+                    var dropDown = (ToolStripDropDown)typeof(InRibbonGallery).GetField("_dropDown", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(gallery);
+                    p.Ui(() =>
+                    {
+                        var buttons = Program.Controls(dropDown).OfType<Button>().ToList();
+                        Assert.Equal(items.Select(i => i.Title), buttons.Select(b => b.Text));
+                        Assert.All(buttons, b => Assert.True(dropDown.ClientRectangle.Contains(dropDown.RectangleToClient(b.RectangleToScreen(b.ClientRectangle))), b.Text));
+                        buttons[pick].PerformClick();
+                    });
+                }
+                Assert.Equal(new[] { 0, 0, 0, 0, 1, 1 }, items.Select(i => i.Executions));
                 p.Close();
             }
         }

@@ -59,6 +59,35 @@ namespace draraLix.Tests
         }
 
         [Fact]
+        public void AnUnhandledExceptionShowsTheCrashDialogWhoseCollectButtonSendsTheData()
+        {
+            var crash = new Thread(() => Application.OnThreadException(new InvalidOperationException("Boom")));
+            crash.SetApartmentState(ApartmentState.STA);
+            crash.Start();
+            Form dialog = ShownForm("CrashReportForm");
+            dialog.Invoke((Action)(() =>
+            {
+                foreach (Button button in dialog.Controls[0].Controls.OfType<FlowLayoutPanel>().Single().Controls)
+                    Assert.True(dialog.ClientRectangle.Contains(dialog.RectangleToClient(button.RectangleToScreen(button.ClientRectangle))), button.Text);
+                dialog.AcceptButton.PerformClick();
+            }));
+            Form message = ShownForm("MessageBoxForm");
+            message.Invoke((Action)message.Close);
+            Assert.True(crash.Join(TimeSpan.FromSeconds(30)));
+            Assert.Single(_uploads);
+        }
+
+        static Form ShownForm(string type)
+        {
+            for (var end = DateTime.UtcNow.AddSeconds(30); DateTime.UtcNow < end; Thread.Sleep(50))
+            {
+                Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == type && f.Visible);
+                if (form != null) return form;
+            }
+            throw new TimeoutException(type);
+        }
+
+        [Fact]
         public void FailedUploadKeepsTheArchiveAndCollectionDirectoryIsRemoved()
         {
             _status = 500;

@@ -178,7 +178,9 @@ namespace draraLix.ApplicationFramework4.Face
                 {
                     form.Load += delegate(object sender, EventArgs e)
                     {
-                        ((Form)sender).Controls.Add(_textLabel);
+                        // A label that went with the closed start-up splash is not moved onto this one.
+                        if (!_textLabel.IsDisposed)
+                            ((Form)sender).Controls.Add(_textLabel);
                     };
                 }
                 

@@ -69,14 +69,16 @@ namespace draraLix.ExceptionHandling
 
             FlowLayoutPanel buttons = new FlowLayoutPanel();
             buttons.FlowDirection = FlowDirection.RightToLeft;
-            buttons.Width = 440;
+            buttons.Anchor = AnchorStyles.Right;
             buttons.AutoSize = true;
             buttons.Controls.Add(_exitButton);
             buttons.Controls.Add(_collectButton);
 
-            FlowLayoutPanel panel = new FlowLayoutPanel();
-            panel.FlowDirection = FlowDirection.TopDown;
+            // One column that grows with its rows, so the buttons stay inside the form.
+            TableLayoutPanel panel = new TableLayoutPanel();
+            panel.ColumnCount = 1;
             panel.AutoSize = true;
+            panel.AutoSizeMode = AutoSizeMode.GrowAndShrink;
             panel.Controls.AddRange(new Control[] { mainInstruction, instructions, _progressBar, _statusLabel, buttons });
             Controls.Add(panel);
 

@@ -115,7 +115,8 @@ namespace draraLix.ExceptionHandling
                 return;
             try
             {
-                if (Environment.UserInteractive)
+                // Mono reports no interactive user even for a program that shows windows.
+                if (Environment.UserInteractive || Type.GetType("Mono.Runtime") != null)
                     RunDialog(owner => ShowCrashDialog(owner, exception));
             }
             catch (Exception doubleFault)
