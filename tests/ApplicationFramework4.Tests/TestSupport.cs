@@ -13,7 +13,6 @@ using draraLix.ApplicationFramework4;
 using draraLix.ApplicationFramework4.Documents;
 using draraLix.ApplicationFramework4.Face;
 using draraLix.ApplicationFramework4.Modules;
-using draraLix.Telemetry;
 
 namespace ApplicationFramework4.Tests
 {
@@ -365,13 +364,5 @@ namespace ApplicationFramework4.Tests
     class SplashImages : ResourceManager
     {
         public override object GetObject(string name) { return name == "Splash" ? new Bitmap(120, 80) : null; }
-    }
-
-    /// <summary>A telemetry server named in App.config that counts the snapshots it is asked for.</summary>
-    public class SnapshotServer : TelemetryServer
-    {
-        public static int Snapshots;
-        public SnapshotServer(TelemetryManager manager) : base(manager) { }
-        protected override void OnSnapshot() { Interlocked.Increment(ref Snapshots); }
     }
 }

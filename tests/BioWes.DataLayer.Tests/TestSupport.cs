@@ -45,9 +45,9 @@ namespace BioWes.DataLayer.Tests
             FilesDirectory = Path.Combine(Server.DataDirectory, "files");
             Directory.CreateDirectory(FilesDirectory);
             Server.CreateBioWesStorages(Local, Central, LocalFiles, CentralFiles, FilesDirectory);
-            const string user = "INSERT INTO SYS_USERS (U_EMAIL, U_FIRST_NAME, U_LAST_NAME, U_UPLOADS_PROTOCOLS, U_READS_PROTOCOLS, U_IS_ADMIN, U_PASSWORD) VALUES ('{0}', '{0}', 'Guest', 1, 1, 0, '{1}')";
-            Server.Execute(Local, string.Format(user, Eve, Md5Hex(EvePassword)));
-            Server.Execute(Central, string.Format(user, Bob, Md5Hex(BobPassword)));
+            const string user = "INSERT INTO SYS_USERS (U_EMAIL, U_FIRST_NAME, U_LAST_NAME, U_UPLOADS_PROTOCOLS, U_READS_PROTOCOLS, U_IS_ADMIN, U_PASSWORD) VALUES (@p0, @p0, 'Guest', 1, 1, 0, @p1)";
+            Scalar(Local, user, Eve, Md5Hex(EvePassword));
+            Scalar(Central, user, Bob, Md5Hex(BobPassword));
 
             DatabaseSetupListSection.GetSection(true).Databases["BioWesLocal"]["Data Source"] = Server.DataSource;
             Framework = new AppFramework { Face = new NoFace() };

@@ -50,9 +50,9 @@ namespace BioWes.ProjectManager.Tests
             Server.CreateBioWesStorages(Local, Central, LocalFiles, CentralFiles, files);
             // Passwords are stored as MD5 hex ("eve").
             const string user = "INSERT INTO SYS_USERS (U_EMAIL, U_FIRST_NAME, U_LAST_NAME, U_UPLOADS_PROTOCOLS, U_READS_PROTOCOLS, U_IS_ADMIN, U_PASSWORD) " +
-                "VALUES ('" + Eve + "', 'Eve', 'Guest', 1, 1, 0, 'fa6a91ef9baa242de0b354a212e8cf82')";
-            Server.Execute(Local, user);
-            Server.Execute(Central, user);
+                "VALUES (@p0, 'Eve', 'Guest', 1, 1, 0, @p1)";
+            Scalar(Local, user, Eve, "fa6a91ef9baa242de0b354a212e8cf82");
+            Scalar(Central, user, Eve, "fa6a91ef9baa242de0b354a212e8cf82");
             DatabaseSetupListSection.GetSection(true).Databases["LocalBioWes"]["Data Source"] = Server.DataSource;
         }
 

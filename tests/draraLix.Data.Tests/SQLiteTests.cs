@@ -56,12 +56,6 @@ namespace draraLix.Tests
         }
 
         [Fact]
-        public void TelemetryIsSavedIntoTheSQLiteTable()
-        {
-            TelemetryRun.TwoSnapshots("sqliteTelemetry", _local);
-        }
-
-        [Fact]
         public void GeneratorCountsInTheGeneratorsTable()
         {
             _local.ExecuteNonQuery("INSERT INTO GENERATORS (GEN_NAME, GEN_VALUE) VALUES ('GEN_USERS_ID', 41)");

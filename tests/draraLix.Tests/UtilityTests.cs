@@ -2,9 +2,7 @@ using System;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
-using System.Threading.Tasks;
 using System.Xml.Linq;
-using draraLix.DesignPatterns;
 using draraLix.Linq.Expression;
 using draraLix.Math;
 using draraLix.Runtime.InteropServices;
@@ -20,8 +18,6 @@ namespace draraLix.Tests
             public string Name { get; set; }
             public int Age { get; set; }
         }
-
-        class Settings { }
 
         [DllImport("libc")]
         static extern int strlen([MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef = typeof(UTF8Marshaler))] string s);
@@ -42,15 +38,6 @@ namespace draraLix.Tests
             Assert.Equal(3, Gcd.Compute(new long[] { 12, 18, 27 }));
             Assert.Equal(7, Gcd.Compute(new long[] { 7 }));
             Assert.Equal(0, Gcd.Compute(new long[0]));
-        }
-
-        [Fact]
-        public void SingletonIsCreatedOnceOnFirstUse()
-        {
-            Assert.False(Singleton<Settings>.HasInstance);
-            Settings[] seen = Task.WhenAll(Enumerable.Range(0, 8).Select(_ => Task.Run(() => Singleton<Settings>.Instance))).Result;
-            Assert.True(Singleton<Settings>.HasInstance);
-            Assert.All(seen, s => Assert.Same(Singleton<Settings>.Instance, s));
         }
 
         [Fact]

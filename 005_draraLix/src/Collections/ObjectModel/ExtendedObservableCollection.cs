@@ -20,7 +20,7 @@ namespace draraLix.Collections.ObjectModel
         /// </summary>
         bool _suppressEvents;
         
-        public event EventHandler<GenericObjectCancelEventArgs<T>> ItemAdding = null;
+        internal event EventHandler<GenericObjectCancelEventArgs<T>> ItemAdding = null;
         protected void OnItemAdding(T item, GenericObjectCancelEventArgs<T> args)
         {
             if(_suppressEvents) return;
@@ -37,7 +37,7 @@ namespace draraLix.Collections.ObjectModel
             if (!ReferenceEquals(ListChanged, null) ) ListChanged(this, new ListChangedEventArgs( ListChangedType.ItemAdded, IndexOf(item) ) );
         }
 
-        public event EventHandler<GenericObjectCancelEventArgs<T>> ItemRemoving = null;
+        internal event EventHandler<GenericObjectCancelEventArgs<T>> ItemRemoving = null;
         protected void OnItemRemoving(T item, GenericObjectCancelEventArgs<T> args)
         {
             if (_suppressEvents) return;
