@@ -180,7 +180,9 @@ namespace draraLix.ApplicationFramework4.Face
                     {
                         // A label that went with the closed start-up splash is not moved onto this one.
                         if (!_textLabel.IsDisposed)
+                        {
                             ((Form)sender).Controls.Add(_textLabel);
+                        }
                     };
                 }
                 
