@@ -1,7 +1,8 @@
 // Stand-in for DevExpress WinForms for this project, built on System.Windows.Forms, not DevExpress.
 // Dock panels (captioned panels docked at a side of the host with a Splitter, floating tool windows, or
-// tabs of a tab container) and tabbed MDI documents (a ToolStrip of tabs above the MdiClient; the MDI
-// children fill the client area without a border; closing a tab closes its form).
+// tabs of a tab container) and tabbed MDI documents (a ToolStrip of tabs above the MdiClient for each
+// document group; the MDI children fill their group's part of the client area without a border; closing a
+// tab closes its form).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -361,14 +362,16 @@ namespace DevExpress.XtraBars.Docking2010
     }
 
     /// <summary>
-    /// Shows the MDI children of MdiParent as documents of its View: a tab strip above the MdiClient, one tab
-    /// per child (created as soon as the child's MdiParent is set), the active child's tab checked.
+    /// Shows the MDI children of MdiParent as documents of its View, kept in document groups: each group has a
+    /// tab strip above the MdiClient, one tab per child (created as soon as the child's MdiParent is set), its
+    /// front child's tab checked. The groups share the client area side by side in equal widths.
     /// </summary>
     public class DocumentManager : Component, ISupportInitialize
     {
         private Form _mdiParent;
         private MdiClient _client;
-        private ToolStrip _tabStrip;
+        private Panel _tabBar;
+        private readonly List<ToolStrip> _groups = new List<ToolStrip>();
         private BaseView _view;
 
         public DocumentManager() { }
@@ -415,10 +418,10 @@ namespace DevExpress.XtraBars.Docking2010
         public object CalcHitInfo(Point point)
         {
             BaseDocument document = null;
-            if (_client != null && _tabStrip != null)
+            if (_client != null)
             {
-                Point stripPoint = _tabStrip.PointToClient(_client.PointToScreen(point));
-                document = _tabStrip.GetItemAt(stripPoint)?.Tag as BaseDocument;
+                Point screenPoint = _client.PointToScreen(point);
+                document = _groups.Select(g => g.GetItemAt(g.PointToClient(screenPoint))?.Tag as BaseDocument).FirstOrDefault(d => d != null);
             }
             return new TabbedViewHitInfo(document);
         }
@@ -433,29 +436,104 @@ namespace DevExpress.XtraBars.Docking2010
             if (_mdiParent == null || _view == null || _client != null) return;
             _client = _mdiParent.Controls.OfType<MdiClient>().FirstOrDefault();
             if (_client == null) return;
-            _tabStrip = new ToolStrip { Dock = DockStyle.Top, GripStyle = ToolStripGripStyle.Hidden, Name = "documentTabs", ShowItemToolTips = true };
-            var closeButton = new ToolStripButton("\u00D7") { Alignment = ToolStripItemAlignment.Right, ToolTipText = "Close", Name = "closeDocument" };
-            closeButton.Click += (s, e) => _mdiParent.ActiveMdiChild?.Close();
-            _tabStrip.Items.Add(closeButton);
-            _tabStrip.Visible = false;
-            _mdiParent.Controls.Add(_tabStrip);
-            // The tab strip docks right above the MDI client, inside the ribbon, status bar and dock panels.
-            _tabStrip.BringToFront();
+            _tabBar = new Panel { Dock = DockStyle.Top, Visible = false };
+            _mdiParent.Controls.Add(_tabBar);
+            _tabBar.Height = AddGroup(0).Height;
+            // The tab strips dock right above the MDI client, inside the ribbon, status bar and dock panels.
+            _tabBar.BringToFront();
             _client.BringToFront();
+            _client.Resize += (s, e) => LayoutGroups();
             _client.ControlAdded += (s, e) => { var form = e.Control as Form; if (form != null) AddDocument(form); };
             _client.ControlRemoved += (s, e) => { var form = e.Control as Form; if (form != null) RemoveDocument(form); };
             _mdiParent.MdiChildActivate += (s, e) => UpdateTabs();
             foreach (Form child in _client.Controls.OfType<Form>()) AddDocument(child);
         }
 
+        /// <summary>A new document group at this place: a tab strip whose close button closes the group's front child.</summary>
+        private ToolStrip AddGroup(int index)
+        {
+            var strip = new ToolStrip { AutoSize = false, Dock = DockStyle.None, GripStyle = ToolStripGripStyle.Hidden, Name = "documentTabs", ShowItemToolTips = true };
+            var closeButton = new ToolStripButton("\u00D7") { Alignment = ToolStripItemAlignment.Right, ToolTipText = "Close", Name = "closeDocument" };
+            closeButton.Click += (s, e) => FrontForm(strip)?.Close();
+            strip.Items.Add(closeButton);
+            _groups.Insert(index, strip);
+            _tabBar.Controls.Add(strip);
+            return strip;
+        }
+
+        private static IEnumerable<BaseDocument> GroupDocuments(ToolStrip group)
+        {
+            return group.Items.Cast<ToolStripItem>().Select(i => i.Tag as BaseDocument).Where(d => d != null);
+        }
+
+        /// <summary>The group's child that is shown: the active child, else the group's frontmost visible child.</summary>
+        private Form FrontForm(ToolStrip group)
+        {
+            Form[] forms = GroupDocuments(group).Select(d => d.Form).Where(f => f.Parent == _client && f.Visible).ToArray();
+            Form active = _mdiParent.ActiveMdiChild;
+            return forms.Contains(active) ? active : forms.OrderBy(f => _client.Controls.GetChildIndex(f)).FirstOrDefault();
+        }
+
+        /// <summary>One group fills the client area; several share it side by side, each child in its group's part.</summary>
+        private void LayoutGroups()
+        {
+            int count = _groups.Count, barWidth = _tabBar.ClientSize.Width, width = _client.ClientSize.Width;
+            for (int i = 0; i < count; i++)
+            {
+                _groups[i].SetBounds(barWidth * i / count, 0, barWidth * (i + 1) / count - barWidth * i / count, _tabBar.Height);
+                var bounds = new Rectangle(width * i / count, 0, width * (i + 1) / count - width * i / count, _client.ClientSize.Height);
+                foreach (BaseDocument document in GroupDocuments(_groups[i]))
+                {
+                    document.Form.Dock = count == 1 ? DockStyle.Fill : DockStyle.None;
+                    if (count > 1) document.Form.Bounds = bounds;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Moves the document into a new group after its own (only when its group keeps another document), or
+        /// into the group <paramref name="step"/> places away; a group left empty disappears.
+        /// </summary>
+        internal bool MoveDocument(BaseDocument document, bool newGroup, int step)
+        {
+            ToolStrip group = document?.Tab?.Owner;
+            if (group == null || !_groups.Contains(group)) return false;
+            int index = _groups.IndexOf(group) + step;
+            if (newGroup)
+            {
+                if (GroupDocuments(group).Count() < 2) return false;
+                AddGroup(index);
+            }
+            else if (index < 0 || index >= _groups.Count) return false;
+            group.Items.Remove(document.Tab);
+            _groups[index].Items.Insert(_groups[index].Items.Count - 1, document.Tab);
+            RemoveIfEmpty(group);
+            return true;
+        }
+
+        private void RemoveIfEmpty(ToolStrip group)
+        {
+            if (_groups.Count > 1 && !GroupDocuments(group).Any())
+            {
+                _groups.Remove(group);
+                group.Dispose();
+            }
+            LayoutGroups();
+            UpdateTabs();
+        }
+
         private void AddDocument(Form form)
         {
             BaseDocument existing;
             if (_view.Documents.TryGetValue(form, out existing)) return;
+            // A new document joins the group of the active document, or the first group.
+            ToolStrip group = _view.ActiveDocument?.Tab.Owner ?? _groups[0];
             BaseDocument document = _view.CreateDocument(form);
             _view.Documents.Add(document);
             form.FormBorderStyle = FormBorderStyle.None;
             form.Dock = DockStyle.Fill;
+            // Where a form stands is its group's part of the client area, not the MDI default location.
+            form.StartPosition = FormStartPosition.Manual;
             var tab = new ToolStripButton { Tag = document, DisplayStyle = ToolStripItemDisplayStyle.ImageAndText };
             tab.Click += (s, e) => form.Activate();
             // A document whose form gets the focus becomes the active one, as in the tabbed view.
@@ -464,7 +542,8 @@ namespace DevExpress.XtraBars.Docking2010
             document.Tab = tab;
             form.TextChanged += (s, e) => UpdateTabs();
             form.VisibleChanged += (s, e) => UpdateTabs();
-            _tabStrip.Items.Insert(_tabStrip.Items.Count - 1, tab);
+            group.Items.Insert(group.Items.Count - 1, tab);
+            LayoutGroups();
             UpdateTabs();
         }
 
@@ -473,26 +552,28 @@ namespace DevExpress.XtraBars.Docking2010
             BaseDocument document;
             if (!_view.Documents.TryGetValue(form, out document)) return;
             _view.Documents.Remove(document);
+            ToolStrip group = document.Tab.Owner;
+            group.Items.Remove(document.Tab);
             document.Tab.Dispose();
-            UpdateTabs();
+            RemoveIfEmpty(group);
         }
 
         internal void UpdateTabs()
         {
-            if (_tabStrip == null) return;
-            Form active = _mdiParent.ActiveMdiChild;
-            foreach (BaseDocument document in _view.Documents)
+            if (_tabBar == null) return;
+            foreach (ToolStrip group in _groups)
+            foreach (BaseDocument document in GroupDocuments(group))
             {
                 Form form = document.Form;
                 document.Tab.Text = form.Text;
                 document.Tab.Available = !form.IsDisposed && (form.Visible || !form.IsHandleCreated);
-                document.Tab.Checked = form == active;
+                document.Tab.Checked = form == FrontForm(group);
                 Image image = document.Image;
                 if (image == null && _view.DocumentProperties.UseFormIconAsDocumentImage && form.Icon != null)
                     image = document.FormIconImage;
                 document.Tab.Image = image;
             }
-            _tabStrip.Visible = _view.Documents.Count > 0;
+            _tabBar.Visible = _view.Documents.Count > 0;
         }
 
         void ISupportInitialize.BeginInit() { }
@@ -625,7 +706,7 @@ namespace DevExpress.XtraBars.Docking2010.Views.Tabbed
 
     public class TabbedView : BaseView
     {
-        public TabbedView() { Controller = new TabbedViewController(); }
+        public TabbedView() { Controller = new TabbedViewController(this); }
 
         public TabbedView(IContainer container) : this()
         {
@@ -640,17 +721,28 @@ namespace DevExpress.XtraBars.Docking2010.Views.Tabbed
         }
     }
 
-    /// <summary>Document groups (split tab areas) are not offered by this stand-in: both calls report false.</summary>
+    /// <summary>
+    /// Moves documents between the view's document groups, shown side by side (the orientation is not looked at):
+    /// into a new group after the document's own, or to the following or preceding group. Each call reports
+    /// false, changing nothing, where the document is not in the view or there is no group to move it to.
+    /// </summary>
     public class TabbedViewController
     {
+        private readonly TabbedView _view;
+
+        internal TabbedViewController(TabbedView view)
+        {
+            _view = view;
+        }
+
         public bool CreateNewDocumentGroup(Document document, Orientation orientation)
         {
-            return false;
+            return _view.Manager != null && _view.Manager.MoveDocument(document, true, 1);
         }
 
         public bool MoveToDocumentGroup(Document document, bool next)
         {
-            return false;
+            return _view.Manager != null && _view.Manager.MoveDocument(document, false, next ? 1 : -1);
         }
     }
 

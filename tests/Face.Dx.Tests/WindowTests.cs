@@ -66,6 +66,32 @@ namespace Face.Dx.Tests
         }
 
         [Fact]
+        public void ANewDocumentGroupShowsAWindowBesideTheOtherUntilItMovesBack()
+        {
+            using (var p = Program.Start())
+            {
+                var notes = new TabWindow("Notes");
+                var plots = new TabWindow("Plots");
+                p.Ui(() => { p.Fw.Face.Windows["notes"] = notes; p.Fw.Face.Windows["plots"] = plots; });
+                var groups = (IDocumentGroupManager)p.Fw.Face;
+                Rectangle area = p.Ui(() => Program.Controls(p.Main).OfType<MdiClient>().Single().ClientRectangle);
+
+                Assert.True(p.Ui(() => groups.CreateNewDocumentGroup(plots, Orientation.Vertical)));
+                Rectangle left = p.Ui(() => notes.Bounds), right = p.Ui(() => plots.Bounds);
+                Assert.True(p.Ui(() => notes.Visible && plots.Visible));
+                Assert.True(area.Contains(left) && area.Contains(right) && left.Right <= right.Left, left + " " + right);
+                Rectangle[] strips = p.Ui(() => Program.Controls(p.Main).OfType<ToolStrip>().Where(s => s.Name == "documentTabs").Select(s => s.Bounds).OrderBy(b => b.X).ToArray());
+                Assert.True(strips.Length == 2 && strips[0].Right <= strips[1].Left);
+
+                Assert.True(p.Ui(() => groups.MoveToDocumentGroup(plots, false)));
+                Assert.Equal(p.Ui(() => notes.Bounds), p.Ui(() => plots.Bounds));
+                Assert.Equal(new[] { "Notes", "Plots" }, Tabs(p));
+                Assert.False(p.Ui(() => groups.MoveToDocumentGroup(plots, false)));
+                p.Close();
+            }
+        }
+
+        [Fact]
         public void ClosingTheMainWindowAsksOnceForAllModifiedDocumentsAndCancelKeepsTheProgram()
         {
             using (var p = Program.Start())
