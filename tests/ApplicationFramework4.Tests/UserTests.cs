@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using draraLix.ApplicationFramework4;
 using draraLix.ApplicationFramework4.Commands;
 using draraLix.ApplicationFramework4.Face;
@@ -11,11 +13,41 @@ namespace ApplicationFramework4.Tests
     /// <summary>Job 3: log on and off through UserManager with the SimpleAuthenticationProvider of App.config.</summary>
     public class UserTests
     {
+        /// <summary>
+        /// The logon form's tasks: they run on the thread pool, as on the default scheduler, and are counted until
+        /// done. The view model saves the credentials on its task after it reports success, and Mono's registry keeps
+        /// one entry per key name: a key that another thread opens and closes meanwhile is taken from that task.
+        /// </summary>
+        sealed class LogonTasks : TaskScheduler
+        {
+            int _running;
+            public bool Done { get { return Volatile.Read(ref _running) == 0; } }
+
+            protected override void QueueTask(Task task)
+            {
+                Interlocked.Increment(ref _running);
+                ThreadPool.QueueUserWorkItem(_ => { TryExecuteTask(task); Interlocked.Decrement(ref _running); });
+            }
+
+            protected override bool TryExecuteTaskInline(Task task, bool previouslyQueued) { return !previouslyQueued && TryExecuteTask(task); }
+            protected override IEnumerable<Task> GetScheduledTasks() { return Enumerable.Empty<Task>(); }
+        }
+
+        static readonly LogonTasks Logons = new LogonTasks();
+
         static void LogOn(LogonFormViewModel form, string name, string password, bool autoLogon, List<string> log)
         {
             form.LogonFinished += (s, e) => { lock (log) log.Add(e.LogonResult + " " + e.ErrorMessage); };
             form.AutoLogonDesired = autoLogon;
-            form.Logon(name, password);
+            var logon = new Task(() => form.Logon(name, password));
+            logon.RunSynchronously(Logons);
+            logon.Wait();
+        }
+
+        /// <summary>The logon form reported success and its task, which saves the credentials, is done.</summary>
+        static bool LoggedOn(List<string> log)
+        {
+            lock (log) return log.Contains("Success ") && Logons.Done;
         }
 
         static void Events(AppFramework app, List<string> log)
@@ -55,7 +87,8 @@ namespace ApplicationFramework4.Tests
             Program.Run(app =>
             {
                 // The view model saves the credentials after it reports success.
-                Program.WaitUntil(Program.LogonSaved);
+                Program.WaitUntil(() => LoggedOn(first));
+                Assert.True(Program.LogonSaved());
             }, app => { Interactive(app); Events(app, first); }, Face(first));
             Assert.Equal(new[] { "form anna", "on anna", "Success " }, first);
 
@@ -70,7 +103,7 @@ namespace ApplicationFramework4.Tests
             Assert.Equal(new[] { "auto Begin", "on anna", "auto EndSucceeded", "off anna" }, second);
 
             var third = new List<string>();
-            Program.Run(app => Program.WaitUntil(() => third.Contains("Success ")), Interactive, Face(third));
+            Program.Run(app => Program.WaitUntil(() => LoggedOn(third)), Interactive, Face(third));
             Assert.Equal(new[] { "form anna", "Success " }, third);
         }
 
@@ -88,7 +121,7 @@ namespace ApplicationFramework4.Tests
             Program.Run(app =>
             {
                 uiThread = System.Threading.Thread.CurrentThread.ManagedThreadId;
-                Program.WaitUntil(() => log.Contains("Success "));
+                Program.WaitUntil(() => LoggedOn(log));
             }, app => { Interactive(app); Events(app, log); }, face);
             Assert.Equal(new[] { "auto Begin", "refused", "auto EndFailed", "form anna", "on anna", "Success " }, log);
             Assert.Equal(uiThread, formThread);
@@ -137,7 +170,7 @@ namespace ApplicationFramework4.Tests
                 var toggle = (IVisualCommand)app.CommandManager.Commands["User.LogonToggle"];
                 string logonTitle = toggle.Title;
                 toggle.Execute();
-                Program.WaitUntil(() => log.Contains("Success "));
+                Program.WaitUntil(() => LoggedOn(log));
                 Assert.NotEqual(logonTitle, toggle.Title);
                 toggle.Execute();
                 Assert.Null(app.UserManager.CurrentUser);
