@@ -16,7 +16,8 @@ namespace ApplicationFramework4.Tests
         /// <summary>
         /// The logon form's tasks: they run on the thread pool, as on the default scheduler, and are counted until
         /// done. The view model saves the credentials on its task after it reports success, and Mono's registry keeps
-        /// one entry per key name: a key that another thread opens and closes meanwhile is taken from that task.
+        /// one entry per key name: a key that another thread opens and closes meanwhile is taken from that task. So
+        /// the tests read the registry only when no logon task is left.
         /// </summary>
         sealed class LogonTasks : TaskScheduler
         {
