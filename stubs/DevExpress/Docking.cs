@@ -496,7 +496,7 @@ namespace DevExpress.XtraBars.Docking2010
         /// </summary>
         internal bool MoveDocument(BaseDocument document, bool newGroup, int step)
         {
-            ToolStrip group = document?.Tab?.Owner;
+            ToolStrip group = document?.Tab.Owner;
             if (group == null || !_groups.Contains(group)) return false;
             int index = _groups.IndexOf(group) + step;
             if (newGroup)
@@ -531,7 +531,6 @@ namespace DevExpress.XtraBars.Docking2010
             BaseDocument document = _view.CreateDocument(form);
             _view.Documents.Add(document);
             form.FormBorderStyle = FormBorderStyle.None;
-            form.Dock = DockStyle.Fill;
             // Where a form stands is its group's part of the client area, not the MDI default location.
             form.StartPosition = FormStartPosition.Manual;
             var tab = new ToolStripButton { Tag = document, DisplayStyle = ToolStripItemDisplayStyle.ImageAndText };
