@@ -208,7 +208,7 @@ namespace draraLix.Data.Resources {
         }
         
         /// <summary>
-        ///   Vyhledá lokalizovaný řetězec podobný Chyba při načítání času z databáze pomocí části kódu: {0}..
+        ///   Vyhledá lokalizovaný řetězec podobný Chyba při načítání času z databáze pomocí části kódu..
         /// </summary>
         internal static string DatabaseTimeProvider_QueryFailed {
             get {
@@ -217,7 +217,7 @@ namespace draraLix.Data.Resources {
         }
         
         /// <summary>
-        ///   Vyhledá lokalizovaný řetězec podobný Nelze vytvořit instanci pro poskytování databázové časy, protože třída nepodporuje danou databázi. Database = {0}, type = {1}..
+        ///   Vyhledá lokalizovaný řetězec podobný Nelze vytvořit instanci pro poskytování databázové časy, protože třída nepodporuje danou databázi..
         /// </summary>
         internal static string DatabaseTimeProviderFactory_DatabaseTypeNotSupported {
             get {
