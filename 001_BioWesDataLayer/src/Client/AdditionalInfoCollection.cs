@@ -140,7 +140,7 @@ namespace BioWes.DataLayer.Client
 		}
 
 		/// <summary>
-		/// Gets additional info at the specified index; setting inserts additional info at that position
+		/// Gets additional info at the specified index; setting replaces additional info at that position
 		/// </summary>
 		public AdditionalInfo this[int index]
 		{
@@ -150,9 +150,7 @@ namespace BioWes.DataLayer.Client
 			}
 			set
 			{
-				// The setter inserts rather than replaces, so the old item stays and Count grows
-				// by one.
-				MyInsert(index, value);
+				MySet(index, value);
 			}
 		}
 
@@ -310,9 +308,14 @@ namespace BioWes.DataLayer.Client
 		/// <returns>Position of the added object</returns>
 		public int Add(object value)
 		{
-			// Goes straight to the inner list: no Adding veto, no event hookup, no communicator
-			// set and no Modified notice.
-			return ((IList)_innerList).Add(value);
+			// Goes through the same path as the typed Add; -1 is returned when the add is vetoed.
+			AdditionalInfo item = value as AdditionalInfo;
+			if (item == null)
+				throw new ArgumentException(Messages.AdditionalInfoCollection_CannotInsertWrongTypedObject);
+
+			int count = _innerList.Count;
+			MyAdd(item);
+			return _innerList.Count > count ? count : -1;
 		}
 
 		/// <summary>
@@ -379,12 +382,11 @@ namespace BioWes.DataLayer.Client
 			}
 			set
 			{
-				// Like the typed indexer, this inserts at the index instead of replacing.
 				AdditionalInfo item = value as AdditionalInfo;
 				if (item == null)
 					throw new ArgumentException(Messages.AdditionalInfoCollection_CannotInsertWrongTypedObject);
 
-				MyInsert(index, item);
+				MySet(index, item);
 			}
 		}
 
@@ -491,6 +493,31 @@ namespace BioWes.DataLayer.Client
 			OnModified();
 		}
 
+		private void MySet(int index, AdditionalInfo item)
+		{
+			AdditionalInfo old = _innerList[index];
+			AdditionalInfoCancelEventArgs removeArgs = new AdditionalInfoCancelEventArgs(old);
+			OnAdditionalInfoRemoving(old, removeArgs);
+			if (removeArgs.Cancel)
+				return;
+			AdditionalInfoCancelEventArgs addArgs = new AdditionalInfoCancelEventArgs(item);
+			OnAdditionalInfoAdding(item, addArgs);
+			if (addArgs.Cancel)
+				return;
+
+			_innerList[index] = item;
+
+			old.Changing -= Child_Changing;
+			old.Modified -= Child_Modified;
+			item.SetCommunicator(_communicator);
+			item.Changing += Child_Changing;
+			item.Modified += Child_Modified;
+			OnAdditionalInfoRemoved(old);
+			OnAdditionalInfoAdded(item);
+
+			OnModified();
+		}
+
 		private void MyRemoveAt(int index)
 		{
 			AdditionalInfo item;
@@ -541,10 +568,16 @@ namespace BioWes.DataLayer.Client
 
 		private void MyClear()
 		{
-			// Removal goes one at a time so each item can be vetoed; if a handler cancels removing
-			// index 0 this loop never ends.
-			while (_innerList.Count > 0)
-				MyRemoveAt(0);
+			// Removal goes one at a time so each item can be vetoed; a vetoed item stays and is
+			// skipped.
+			int index = 0;
+			while (index < _innerList.Count)
+			{
+				int count = _innerList.Count;
+				MyRemoveAt(index);
+				if (_innerList.Count == count)
+					index++;
+			}
 		}
 
 		private void Child_Modified(object sender, EventArgs e)
