@@ -322,6 +322,12 @@ namespace BioWes.DataLayer.Client {
 					var valueItem = (ValueItem)item;
 					valueItem.Changing += this.Item_Changing;
 					valueItem.Modified += this.Item_Modified;
+					if( this._communicator != null ) {
+						File file = valueItem.Data as File;
+						if( file != null ) {
+							file.SetCommunicator( _communicator );
+						}
+					}
 
 					_addedItems.Add( valueItem );
 				}
