@@ -15,6 +15,9 @@ namespace BioWes.DataLayer.Client
     /// </summary>
     internal partial class DatabaseCommunicator
     {
+        private Dictionary<int, ProtocolTemplate> _fullProtocolTemplates;
+        private Dictionary<int, ValueType> _fullValueTypes;
+
         /// <summary>
         /// Loads the protocol definitions whereas the value definitions are loaded on demand only
         /// </summary>
@@ -23,7 +26,8 @@ namespace BioWes.DataLayer.Client
         {
             // An empty dictionary counts as not loaded, so while the table has no undeleted rows
             // every call runs the query again.
-            if ((_protocolTemplates != null) && (_protocolTemplates.Count > 0)) return _protocolTemplates;
+            if ((_protocolTemplates != null) && (_protocolTemplates.Count > 0) &&
+                ReferenceEquals(_protocolTemplates, _fullProtocolTemplates)) return _protocolTemplates;
 
             Dictionary<int, ProtocolTemplate> protocolTemplateHash = new Dictionary<int, ProtocolTemplate>();
 
@@ -186,6 +190,7 @@ namespace BioWes.DataLayer.Client
             // The cache is replaced only after every row has been read, so an exception part way
             // through leaves the previous cache in place.
             _protocolTemplates = protocolTemplateHash;
+            _fullProtocolTemplates = protocolTemplateHash;
             return protocolTemplateHash;
         }
 
@@ -874,9 +879,10 @@ namespace BioWes.DataLayer.Client
         /// <returns>Hashtable containing the definitions for all available value types</returns>
         internal Dictionary<int, ValueType> LoadValueTypesLazy()
         {
-            // Any cached entry counts as loaded, including a single one added by GetValueType. In
-            // that case the full query is not run and only the types fetched so far are returned.
-            if ((_valueTypes != null) && (_valueTypes.Count > 0)) return _valueTypes;
+            // The cache counts as loaded only once the full query has filled it. Entries added by
+            // GetValueType alone do not keep the full query from running.
+            if ((_valueTypes != null) && (_valueTypes.Count > 0) &&
+                ReferenceEquals(_valueTypes, _fullValueTypes)) return _valueTypes;
 
             try
             {
@@ -902,7 +908,8 @@ namespace BioWes.DataLayer.Client
         {
             // Repeated here because the private overload can be reached with a caller's manager
             // without passing the public cache check.
-            if ((_valueTypes != null) && (_valueTypes.Count > 0)) return _valueTypes;
+            if ((_valueTypes != null) && (_valueTypes.Count > 0) &&
+                ReferenceEquals(_valueTypes, _fullValueTypes)) return _valueTypes;
 
             string queryText =
                 "select ID_VALUE_TYPE, VT_NAME, VT_FROM_TYPE, VT_UNIT, VT_DESCRIPTION from DEF_VALUE_TYPES";
@@ -944,6 +951,7 @@ namespace BioWes.DataLayer.Client
             // This replaces the dictionary instance, so code still holding the old reference keeps
             // the old contents.
             _valueTypes = valueTypeList;
+            _fullValueTypes = valueTypeList;
             return valueTypeList;
         }
     }
