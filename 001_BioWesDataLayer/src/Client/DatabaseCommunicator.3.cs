@@ -15,6 +15,10 @@ namespace BioWes.DataLayer.Client
 	/// </summary>
 	internal partial class DatabaseCommunicator
 	{
+		private bool _fileInterfacesFullyLoaded;
+		private bool _fileTypesFullyLoaded;
+		private bool _fileCategoriesFullyLoaded;
+
 		/// <summary>
 		/// Returns the files linked to one protocol template, each carrying the category given by
 		/// its link row.
@@ -233,7 +237,7 @@ namespace BioWes.DataLayer.Client
 		{
 			// The cache counts as loaded only when it is non-empty. An empty DAT_FILE_INTERFACES
 			// table is queried again on every call.
-			if (this._fileInterfaces != null && this._fileInterfaces.Count > 0)
+			if (this._fileInterfacesFullyLoaded && this._fileInterfaces != null && this._fileInterfaces.Count > 0)
 			{
 				return this._fileInterfaces;
 			}
@@ -256,7 +260,7 @@ namespace BioWes.DataLayer.Client
 		{
 			// The cache check is repeated because this overload can be reached with a caller's
 			// manager, not only through the public wrapper.
-			if (this._fileInterfaces != null && this._fileInterfaces.Count > 0)
+			if (this._fileInterfacesFullyLoaded && this._fileInterfaces != null && this._fileInterfaces.Count > 0)
 			{
 				return this._fileInterfaces;
 			}
@@ -285,6 +289,7 @@ namespace BioWes.DataLayer.Client
 			// The cache is replaced as a whole only after every row has been read. A failure
 			// part-way leaves the previous cache untouched.
 			this._fileInterfaces = retVal;
+			this._fileInterfacesFullyLoaded = true;
 			return retVal;
 		}
 
@@ -338,8 +343,7 @@ namespace BioWes.DataLayer.Client
 						FileInterface retVal = new FileInterface(retValIdFileInterface, retValName, retValActive,
 							retValConfiguration);
 						// A single fetched entry is added to the shared map. A later
-						// LoadFileInterfacesLazy then sees a non-empty cache and returns only the
-						// entries fetched so far.
+						// LoadFileInterfacesLazy still runs its full load until one has completed.
 						this._fileInterfaces.Add(retValIdFileInterface, retVal);
 						return retVal;
 					}
@@ -351,7 +355,7 @@ namespace BioWes.DataLayer.Client
 
 		internal Dictionary<int, FileType> LoadFileTypesLazy()
 		{
-			if (this._fileTypes != null && this._fileTypes.Count > 0)
+			if (this._fileTypesFullyLoaded && this._fileTypes != null && this._fileTypes.Count > 0)
 			{
 				return this._fileTypes;
 			}
@@ -372,7 +376,7 @@ namespace BioWes.DataLayer.Client
 
 		private Dictionary<int, FileType> LoadFileTypesLazy(TransactionManager manager)
 		{
-			if (this._fileTypes != null && this._fileTypes.Count > 0)
+			if (this._fileTypesFullyLoaded && this._fileTypes != null && this._fileTypes.Count > 0)
 			{
 				return this._fileTypes;
 			}
@@ -414,6 +418,7 @@ namespace BioWes.DataLayer.Client
 			// Both maps are swapped in together so that lookups by id and by extension always see
 			// the same set of types.
 			this._fileTypesByExtension = extensions;
+			this._fileTypesFullyLoaded = true;
 			return retVal;
 		}
 
@@ -466,8 +471,8 @@ namespace BioWes.DataLayer.Client
 						string retValExtension = (string)reader[2];
 						string retValMimeType = (string)reader[3];
 						FileType retVal = new FileType(retValIdFileType, retValIdFileKind, retValExtension, retValMimeType, this);
-						// A single fetched type makes _fileTypes non-empty. LoadFileTypesLazy then
-						// skips its full load and returns a partial map.
+						// A single fetched type makes _fileTypes non-empty. LoadFileTypesLazy still
+						// runs its full load until one has completed.
 						this._fileTypes.Add(retValIdFileType, retVal);
 						// The indexer is used for the extension map so that a type with an
 						// extension already mapped replaces that entry instead of throwing. The id
@@ -531,10 +536,16 @@ namespace BioWes.DataLayer.Client
 						// instead of FT_EXTENSION. If the database compares case-insensitively,
 						// ".TXT" and ".txt" become separate cache entries.
 						FileType retVal = new FileType(retValIdFileType, retValIdFileKind, extension, retValMimeType, this);
-						// Add throws if this type id was already cached under another extension.
-						// Inside the public overload that failure surfaces as a
-						// DataLayerSelectionException.
-						this._fileTypes.Add(retValIdFileType, retVal);
+						// A type id already cached under another extension keeps its cached
+						// instance, which is then also mapped under this extension.
+						if (this._fileTypes.ContainsKey(retValIdFileType))
+						{
+							retVal = this._fileTypes[retValIdFileType];
+						}
+						else
+						{
+							this._fileTypes.Add(retValIdFileType, retVal);
+						}
 						this._fileTypesByExtension[extension] = retVal;
 						return retVal;
 					}
@@ -598,7 +609,7 @@ namespace BioWes.DataLayer.Client
 
 		internal Dictionary<int, FileCategory> LoadFileCategoriesLazy()
 		{
-			if (this._fileCategories != null && this._fileCategories.Count > 0)
+			if (this._fileCategoriesFullyLoaded && this._fileCategories != null && this._fileCategories.Count > 0)
 			{
 				return this._fileCategories;
 			}
@@ -619,7 +630,7 @@ namespace BioWes.DataLayer.Client
 
 		private Dictionary<int, FileCategory> LoadFileCategoriesLazy(TransactionManager manager)
 		{
-			if (this._fileCategories != null && this._fileCategories.Count > 0)
+			if (this._fileCategoriesFullyLoaded && this._fileCategories != null && this._fileCategories.Count > 0)
 			{
 				return this._fileCategories;
 			}
@@ -650,6 +661,7 @@ namespace BioWes.DataLayer.Client
 				}
 			}
 			this._fileCategories = retVal;
+			this._fileCategoriesFullyLoaded = true;
 			return retVal;
 		}
 
@@ -703,7 +715,7 @@ namespace BioWes.DataLayer.Client
 						string retValName = (string)reader[3];
 						FileCategory retVal = new FileCategory(retValIdFileCategory, retValIdFileInterface, retValReplicateReplicated,
 							retValName, this);
-						// Adding one category here likewise makes LoadFileCategoriesLazy treat the
+						// Adding one category here does not make LoadFileCategoriesLazy treat the
 						// cache as loaded.
 						this._fileCategories.Add(retValIdFileCategory, retVal);
 						return retVal;
