@@ -447,6 +447,9 @@ namespace BioWes.DataLayer.Client
             List<File> alreadyIteratedFiles = new List<File>();
             SaveFile(relation.FileA, manager,alreadyIteratedFiles);
             SaveFile(relation.FileB, manager,alreadyIteratedFiles);
+            // An unsaved file carries its generated identity in NewTemporaryId.
+            int fileAId = relation.FileA.IsSaved ? relation.FileA.Id : relation.FileA.NewTemporaryId;
+            int fileBId = relation.FileB.IsSaved ? relation.FileB.Id : relation.FileB.NewTemporaryId;
             
             string sql;
 
@@ -468,8 +471,8 @@ namespace BioWes.DataLayer.Client
 
                     // The direction matters here: FileA is the ID_FILE side and FileB is the
                     // ID_FILE_PARENT side. Swapping them points at a different relation.
-                    command.AddParameter("@FileA", relation.FileA.Id);
-                    command.AddParameter("@FileB", relation.FileB.Id);
+                    command.AddParameter("@FileA", fileAId);
+                    command.AddParameter("@FileB", fileBId);
                     command.AddParameter("@RelationType", relation.RelationType.Id);
 
                     using (DbDataReader reader = manager.ExecuteReader(command, _databaseSetup))
@@ -515,8 +518,8 @@ namespace BioWes.DataLayer.Client
                         command.CommandText = sql;
                         command.CommandType = CommandType.Text;
 
-                        command.AddParameter("@FileA", relation.FileA.Id);
-                        command.AddParameter("@FileB", relation.FileB.Id);
+                        command.AddParameter("@FileA", fileAId);
+                        command.AddParameter("@FileB", fileBId);
                         command.AddParameter("@RelationType", relation.RelationType.Id);
 
                         manager.ExecuteNonQuery(command, _databaseSetup);
