@@ -39,6 +39,7 @@ namespace BioWes.DataLayer.Client
         public static FileInterface PrimaryPersonalFileInterface;
 
         private Dictionary<int, ProtocolTemplateGroup> _protocolTemplateGroups;
+        private bool _protocolTemplateGroupsComplete;
         private Dictionary<int, ProtocolTemplate> _protocolTemplates;
         private Dictionary<int, ValueTemplateCollection> _valueTemplatesOfProtocolTemplates;
         private Dictionary<int, ValueTemplate> _valueTemplates;
@@ -142,6 +143,7 @@ namespace BioWes.DataLayer.Client
             if (t == typeof (ProtocolTemplateGroup))
             {
                 _protocolTemplateGroups = new Dictionary<int, ProtocolTemplateGroup>();
+                _protocolTemplateGroupsComplete = false;
             }
             else if (t == typeof (ProtocolTemplate))
             {
@@ -165,6 +167,7 @@ namespace BioWes.DataLayer.Client
                 // Both file-type maps are rebuilt together so lookups by id and by extension never
                 // hold different sets.
                 _fileTypesByExtension = new Dictionary<string, FileType>();
+                _fileTypesFullyLoaded = false;
             }
             else if (t == typeof (FileKind))
             {
@@ -173,6 +176,7 @@ namespace BioWes.DataLayer.Client
             else if (t == typeof (FileCategory))
             {
                 _fileCategories = new Dictionary<int, FileCategory>();
+                _fileCategoriesFullyLoaded = false;
             }
             else if (t == typeof (Protocol))
             {
@@ -679,7 +683,7 @@ namespace BioWes.DataLayer.Client
         {
             // An empty dictionary counts as not loaded. If the table has no rows, every call
             // queries the database again rather than returning a cached empty result.
-            if (_protocolTemplateGroups != null && _protocolTemplateGroups.Count > 0)
+            if (_protocolTemplateGroupsComplete && _protocolTemplateGroups != null && _protocolTemplateGroups.Count > 0)
             {
                 return _protocolTemplateGroups;
             }
@@ -702,7 +706,7 @@ namespace BioWes.DataLayer.Client
         {
             // Repeats the cache check because this overload is also reached from inside an
             // existing transaction, not only through the public wrapper.
-            if (_protocolTemplateGroups != null && _protocolTemplateGroups.Count > 0)
+            if (_protocolTemplateGroupsComplete && _protocolTemplateGroups != null && _protocolTemplateGroups.Count > 0)
             {
                 return _protocolTemplateGroups;
             }
@@ -745,6 +749,7 @@ namespace BioWes.DataLayer.Client
             // Replaces the whole cache with the freshly read set instead of merging, so entries
             // added earlier by GetProtocolTemplateGroup are superseded by this full read.
             _protocolTemplateGroups = groups;
+            _protocolTemplateGroupsComplete = true;
             return groups;
         }
 
@@ -828,7 +833,8 @@ namespace BioWes.DataLayer.Client
         /// </summary>
         internal Dictionary<int, ProtocolTemplate> LoadProtocolTemplatesLazy()
         {
-            if (_protocolTemplates != null && _protocolTemplates.Count > 0)
+            if (_protocolTemplates != null && _protocolTemplates.Count > 0 &&
+                ReferenceEquals(_protocolTemplates, _fullProtocolTemplates))
             {
                 return _protocolTemplates;
             }
