@@ -537,7 +537,7 @@ namespace BioWes.DataLayer.Client {
 			_fileInterface = DatabaseCommunicator.PrimaryPersonalFileInterface;
 
 			// The name is taken from the local path. The two-argument constructor later replaces
-			// only _path, so the name still comes from the local file.
+			// it with the name from the given path.
 			_name = System.IO.Path.GetFileName( _path );
 			// The size is 0 when the local file does not exist. Lengths above int.MaxValue do not
 			// fit the int cast.
@@ -551,6 +551,9 @@ namespace BioWes.DataLayer.Client {
 			// The given name becomes the virtual path, for example "\\a\\b.txt" becomes "a/b.txt".
 			// It is not checked against the path length limit.
 			_path = FormatRelativePath( name );
+			if( !String.IsNullOrEmpty( _path ) ) {
+				_name = System.IO.Path.GetFileName( _path );
+			}
 		}
 
 		/// <summary>
