@@ -17,7 +17,7 @@ namespace BioWes.DataLayer.Client
         /// <summary>
         /// Returns true if user wants to cancel the property changed.
         /// </summary>
-        public bool Cancel { get; protected set; }
+        public bool Cancel { get; set; }
 
         /// <summary>
         /// Returns the argument as originally passed to event.
