@@ -115,7 +115,7 @@ namespace BioWes.DataLayer.Client
         public Protocol this[int index]
         {
             get { return _innerList[index]; }
-            set { MyInsert(index, value); }
+            set { MySet(index, value); }
         }
 
 
@@ -239,7 +239,12 @@ namespace BioWes.DataLayer.Client
 
         public int Add(object value)
         {
-            return ((IList)_innerList).Add(value);
+            var x = value as Protocol;
+            if (x == null)
+                throw new ArgumentException(BioWes.DataLayer.Resources.Messages.ProtocolCollection_CannotInsertWrongTypedObject);
+            int count = _innerList.Count;
+            MyAdd(x);
+            return _innerList.Count > count ? count : -1;
         }
 
         public bool Contains(object value)
@@ -284,7 +289,7 @@ namespace BioWes.DataLayer.Client
                 var x = value as Protocol;
                 if (x == null)
                     throw new ArgumentException(BioWes.DataLayer.Resources.Messages.ProtocolCollection_CannotInsertWrongTypedObject);
-                MyInsert(index, x);
+                MySet(index, x);
             }
         }
 
@@ -379,6 +384,25 @@ namespace BioWes.DataLayer.Client
             OnModified();
         }
 
+        private void MySet(int index, Protocol item)
+        {
+            Protocol old = _innerList[index];
+            var removeArgs = new ProtocolCancelEventArgs(old);
+            OnProtocolRemoving(old, removeArgs);
+            if (removeArgs.Cancel)
+                return;
+            var addArgs = new ProtocolCancelEventArgs(item);
+            OnProtocolAdding(item, addArgs);
+            if (addArgs.Cancel)
+                return;
+            _innerList[index] = item;
+            old.Modified -= new EventHandler(Child_Modified);
+            item.Modified += new EventHandler(Child_Modified);
+            OnProtocolRemoved(old);
+            OnProtocolAdded(item);
+            OnModified();
+        }
+
         private void MyRemoveAt(int index)
         {
             Protocol item = null;
@@ -434,9 +458,13 @@ namespace BioWes.DataLayer.Client
             // Items are removed one at a time through MyRemoveAt, so every item produces its own
             // Removing, Removed and Modified events. For example, 3 items produce 3 Removed events
             // and 3 Modified events.
-            while (_innerList.Count > 0)
+            int i = 0;
+            while (i < _innerList.Count)
             {
-                MyRemoveAt(0);
+                int before = _innerList.Count;
+                MyRemoveAt(i);
+                if (_innerList.Count == before)
+                    i++;
             }
         }
 
