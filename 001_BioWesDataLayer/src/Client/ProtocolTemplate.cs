@@ -1398,9 +1398,9 @@ namespace BioWes.DataLayer.Client
 			_confirmationAuthor = confirmationAuthor;
 			_isReplicated = replicated;
 			_annotation = annotation;
-			// Keywords pass through the public setter, so the caller's write rights on keywords
-			// are checked during reload.
-			this.KeywordsString = keywords;
+			// Keywords are assigned to the field directly, so no write rights on keywords are
+			// needed during reload.
+			_keywords = keywords == null ? null : keywords.Split(new string[] {","}, StringSplitOptions.None);
 			_publicFrom = publicFrom;
 			_publicTo = publicTo;
 			_replicationTime = replicationTime;
@@ -1431,8 +1431,10 @@ namespace BioWes.DataLayer.Client
 
 			_files = null;
 			_communicator.ClearCache(typeof(File));
+			_removedValueTemplates.Clear();
+			_removedFiles.Clear();
 
-			// Runs last because the keyword assignment above raises Modified.
+			// Runs last so the reloaded template starts unmodified.
 			ResetModified();
 		}
 
