@@ -62,11 +62,12 @@ namespace BioWes.DataLayer.Client
 			}
 			set
 			{
-				if (_parentGroup != value)
+				if (_parentGroup != value || (value == null && _parentId != -1))
 				{
-					// Changing the reference does not update the parent id, so the stored id and
-					// the object can disagree.
+					// Changing the reference also updates the parent id, so a cleared parent is
+					// not reloaded.
 					_parentGroup = value;
+					_parentId = value == null ? -1 : value.Id;
 					RaiseModified();
 				}
 			}
