@@ -278,7 +278,7 @@ namespace BioWes.DataLayer.Client
 
 		public int GetInt32()
 		{
-			return ((Int32)_data[0]);
+			return ((Int32)(double)_data[0]);
 		}
 
 		#region GetString
