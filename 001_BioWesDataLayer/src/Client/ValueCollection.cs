@@ -94,8 +94,7 @@ namespace BioWes.DataLayer.Client
 		}
 
 		/// <summary>
-		/// The setter inserts at the index and does not replace the item there, so Count grows by
-		/// one.
+		/// The setter replaces the item at the index, so Count stays the same.
 		/// </summary>
 		public Value this[int index]
 		{
@@ -105,7 +104,7 @@ namespace BioWes.DataLayer.Client
 			}
 			set
 			{
-				MyInsert(index, value);
+				MySetAt(index, value);
 			}
 		}
 
@@ -231,12 +230,18 @@ namespace BioWes.DataLayer.Client
 		#region IList Members
 
 		/// <summary>
-		/// The non-generic Add goes straight to the inner list, so no events fire and no
-		/// communicator or handlers are attached.
+		/// The non-generic Add accepts only values and raises the same events as the typed Add.
 		/// </summary>
 		public int Add(object value)
 		{
-			return ((IList)_innerList).Add(value);
+			Value item = value as Value;
+			if (item == null)
+			{
+				throw new ArgumentException(Messages.ValueCollection_CannotInsertWrongTypedObject);
+			}
+			int count = _innerList.Count;
+			MyAdd(item);
+			return _innerList.Count > count ? _innerList.Count - 1 : -1;
 		}
 
 		public bool Contains(object value)
@@ -295,7 +300,7 @@ namespace BioWes.DataLayer.Client
 				{
 					throw new ArgumentException(Messages.ValueCollection_CannotInsertWrongTypedObject);
 				}
-				MyInsert(index, item);
+				MySetAt(index, item);
 			}
 		}
 
@@ -386,6 +391,31 @@ namespace BioWes.DataLayer.Client
 			}
 		}
 
+		private void MySetAt(int index, Value item)
+		{
+			Value oldItem = _innerList[index];
+			ValueCancelEventArgs removeArgs = new ValueCancelEventArgs(oldItem);
+			OnValueRemoving(oldItem, removeArgs);
+			if (removeArgs.Cancel)
+			{
+				return;
+			}
+			ValueCancelEventArgs addArgs = new ValueCancelEventArgs(item);
+			OnValueAdding(item, addArgs);
+			if (!addArgs.Cancel)
+			{
+				_innerList[index] = item;
+				oldItem.Changing -= Child_Changing;
+				oldItem.Modified -= Child_Modified;
+				item.SetCommunicator(_communicator);
+				item.Changing += Child_Changing;
+				item.Modified += Child_Modified;
+				OnValueRemoved(oldItem);
+				OnValueAdded(item);
+				OnModified();
+			}
+		}
+
 		private void MyAdd(Value item)
 		{
 			ValueCancelEventArgs args = new ValueCancelEventArgs(item);
@@ -452,14 +482,20 @@ namespace BioWes.DataLayer.Client
 		}
 
 		/// <summary>
-		/// Removes from the front one item at a time. A canceled removal leaves Count unchanged, so
-		/// this loop never ends.
+		/// Removes from the front one item at a time. A canceled removal leaves that item in place
+		/// and the loop moves on to the next one.
 		/// </summary>
 		private void MyClear()
 		{
-			while (_innerList.Count > 0)
+			int index = 0;
+			while (index < _innerList.Count)
 			{
-				MyRemoveAt(0);
+				int count = _innerList.Count;
+				MyRemoveAt(index);
+				if (_innerList.Count == count)
+				{
+					index++;
+				}
 			}
 		}
 
