@@ -17,7 +17,7 @@ namespace BioWes.DataLayer.Client
         /// <summary>
         /// Lower bound used by both CheckMultiplicityMin and CheckMultiplicityMax.
         /// </summary>
-        private const short _multiplicityMinThreshold = 2;
+        private const short _multiplicityMinThreshold = 1;
 
         #endregion
 
@@ -406,7 +406,7 @@ namespace BioWes.DataLayer.Client
 
         internal static void CheckMultiplicityMin(short multiplicityMin)
         {
-            // Example: 1 is below the threshold of 2 and throws; 2 passes.
+            // Example: 0 is below the threshold of 1 and throws; 1 passes.
             if (multiplicityMin < _multiplicityMinThreshold)
             {
                 throw new DecimalMinValueReachedException(typeof(ValueTemplate), "MultiplicityMin", multiplicityMin, _multiplicityMinThreshold);
