@@ -146,7 +146,7 @@ namespace BioWes.DataLayer.Client
             }
             set
             {
-                MyInsert(index, value);
+                MySet(index, value);
             }
         }
 
@@ -281,9 +281,13 @@ namespace BioWes.DataLayer.Client
 
         public int Add(object value)
         {
-            // Goes straight to the inner list, so this path runs no name check, no events and no
-            // communicator setup.
-            return ((IList)_innerList).Add(value);
+            ValueTemplate valueTemplate = value as ValueTemplate;
+            if (valueTemplate == null)
+            {
+                throw new ArgumentException(Resources.Messages.ValueTemplateCollection_CannotInsertWrongTypedObject);
+            }
+            MyAdd(valueTemplate);
+            return _innerList.IndexOf(valueTemplate);
         }
 
         public bool Contains(object value)
@@ -334,7 +338,7 @@ namespace BioWes.DataLayer.Client
                 {
                     throw new ArgumentException(Resources.Messages.ValueTemplateCollection_CannotInsertWrongTypedObject);
                 }
-                MyInsert(index, valueTemplate);
+                MySet(index, valueTemplate);
             }
         }
 
@@ -446,6 +450,34 @@ namespace BioWes.DataLayer.Client
             InvokeModified();
         }
 
+        private void MySet(int index, ValueTemplate item)
+        {
+            ValueTemplate oldItem = _innerList[index];
+            foreach (ValueTemplate valueTemplate in _innerList)
+            {
+                if (valueTemplate != oldItem && valueTemplate.Name == item.Name)
+                    throw new DuplicateValueTemplateKeyException();
+            }
+
+            ValueTemplateCancelEventArgs removeArgs = new ValueTemplateCancelEventArgs(oldItem);
+            InvokeValueTemplateRemoving(oldItem, removeArgs);
+            if (removeArgs.Cancel) return;
+            ValueTemplateCancelEventArgs addArgs = new ValueTemplateCancelEventArgs(item);
+            InvokeValueTemplateAdding(item, addArgs);
+            if (addArgs.Cancel) return;
+
+            _innerList[index] = item;
+            oldItem.Changing -= new EventHandler<PropertyChangeCancelEventArgs>(Child_Changing);
+            oldItem.Modified -= new EventHandler(Child_Modified);
+            item.SetCommunicator(_communicator);
+            item.Changing += new EventHandler<PropertyChangeCancelEventArgs>(Child_Changing);
+            item.Modified += new EventHandler(Child_Modified);
+
+            InvokeValueTemplateRemoved(oldItem);
+            InvokeValueTemplateAdded(item);
+            InvokeModified();
+        }
+
         private void MyRemoveAt(int index)
         {
             ValueTemplate valueTemplate = null;
@@ -491,11 +523,14 @@ namespace BioWes.DataLayer.Client
 
         private void MyClear()
         {
-            // Items are removed one at a time so each raises its own events. If a handler cancels
-            // the removal of the first item, this loop never ends.
-            while (_innerList.Count > 0)
+            // Items are removed one at a time so each raises its own events. Items whose removal
+            // a handler cancels are skipped and stay in the list.
+            int index = 0;
+            while (_innerList.Count > index)
             {
-                MyRemoveAt(0);
+                int count = _innerList.Count;
+                MyRemoveAt(index);
+                if (_innerList.Count == count) index++;
             }
         }
 
