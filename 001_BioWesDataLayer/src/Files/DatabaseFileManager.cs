@@ -44,8 +44,8 @@ namespace BioWes.DataLayer.Files
         }
 
         /// <summary>
-        /// Initialize never throws. If the configuration cannot be parsed, the instance falls back
-        /// to built-in connection and procedure settings, so construction still succeeds.
+        /// If the configuration cannot be parsed, Initialize logs the error and rethrows it, so
+        /// construction fails.
         /// </summary>
         internal DatabaseFileManager(string configuration)
         {
@@ -254,9 +254,9 @@ namespace BioWes.DataLayer.Files
                 for (int i = 0; i < parts.Length; i++)
                 {
                     // A segment with no value, such as "server=", leaves only one element. kv[1]
-                    // then throws and the whole configuration falls back to InitializeAfterError.
-                    // A value that itself contains "=" keeps only the part before it.
-                    string[] kv = parts[i].Split(new string[] { "=" }, StringSplitOptions.RemoveEmptyEntries);
+                    // then throws and the constructor fails.
+                    // A value that itself contains "=" is kept whole.
+                    string[] kv = parts[i].Split(new string[] { "=" }, 2, StringSplitOptions.RemoveEmptyEntries);
                     string key = kv[0].ToLower();
                     switch (key)
                     {
@@ -332,9 +332,8 @@ namespace BioWes.DataLayer.Files
             {
                 Log4NetLogger.Instance.LogError(string.Format(Messages.DatabaseFileManager_ErrorCreatingInstance, _configuration), typeof(DatabaseFileManager));
                 Log4NetLogger.Instance.LogError(ex.ToString(), typeof(DatabaseFileManager));
-                // The return value tells whether parsing succeeded. The constructor ignores it, so
-                // the only sign of a bad configuration is this log entry.
-                return InitializeAfterError();
+                // A bad configuration is logged and the exception is passed on to the caller.
+                throw;
             }
         }
 
