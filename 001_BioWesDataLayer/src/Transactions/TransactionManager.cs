@@ -141,26 +141,43 @@ namespace BioWes.DataLayer.Transactions
 		public override void Commit()
 		{
 			// Each database is committed in turn; if one commit throws, the ones before it stay
-			// committed and Finalize is not reached.
-			foreach (KeyValuePair<DbConnection, DbTransaction> kvp in _transactionMap)
-			       kvp.Value.Commit();
-			    
-			Finalize();
+			// committed and Finalize still runs.
+			try
+			{
+				foreach (KeyValuePair<DbConnection, DbTransaction> kvp in _transactionMap)
+				       kvp.Value.Commit();
+			}
+			finally
+			{
+				Finalize();
+			}
 		}
 
 		public override void Rollback()
 		{
-			foreach (KeyValuePair<DbConnection, DbTransaction> kvp in _transactionMap)
-					kvp.Value.Rollback();
-			
-			Finalize();
+			try
+			{
+				foreach (KeyValuePair<DbConnection, DbTransaction> kvp in _transactionMap)
+						kvp.Value.Rollback();
+			}
+			finally
+			{
+				Finalize();
+			}
 		}
 
 		protected override void Dispose(bool disposing)
 		{
 			// Dispose rolls back anything not yet committed; after Commit the maps are empty, so
 			// this does nothing.
-			Rollback();
+			try
+			{
+				Rollback();
+			}
+			catch (Exception)
+			{
+				// Rollback errors are not raised from Dispose; Finalize has already run.
+			}
 		}		
 	}
 }
