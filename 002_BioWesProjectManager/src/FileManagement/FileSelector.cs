@@ -172,11 +172,27 @@ namespace BioWes.ProjectManager.FileManagement
         {
             List<string> result = new List<string>();
 
-            string[] files = Directory.GetFiles(directory, "*.*", SearchOption.AllDirectories);
+            string[] files;
+            string[] subdirectories;
+            try
+            {
+                files = Directory.GetFiles(directory, "*.*", SearchOption.TopDirectoryOnly);
+                subdirectories = Directory.GetDirectories(directory);
+            }
+            catch (UnauthorizedAccessException)
+            {
+                // A folder the user may not read is skipped together with its contents.
+                return result;
+            }
 
             for (int i = 0; i < files.Length; i++)
             {
                 result.Add(files[i]);
+            }
+
+            foreach (string subdirectory in subdirectories)
+            {
+                result.AddRange(GetAllTheFilesInDirectory(subdirectory));
             }
 
             return result;
