@@ -57,29 +57,16 @@ namespace draraLix.ApplicationFramework4.Commands
             {
                 sc.AppFramework = _manager.AppFramework;
             }
-            ICommand oldItem = null;
+            ICommand oldItem = this[newItem.Name];
 
-            // Works on the key dictionary directly, so the ordered item list is not changed and
-            // InsertItem or SetItem are not called here; AppFramework is therefore set by hand
-            // above.
-            if (Dictionary.TryGetValue(newItem.Name, out oldItem))
-            {
-                if (replaceExisting) Dictionary.Remove(newItem.Name);
-            }
-
-            // If there is no existing item, or if the replaceExisting flag was specified, insert the new item
-            if (oldItem == null || replaceExisting)
-            {
-                Dictionary.Add(newItem.Name, newItem);
-            }
-
-            // Fire change notification event only if a new item was added or an existing one was replaced
+            // Add and the index setter go through InsertItem and SetItem, which keep the key
+            // dictionary and the ordered item list together and raise the change notification.
             if (oldItem == null)
             {
-                OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, newItem));
+                Add(newItem);
             } else if (replaceExisting)
             {
-                OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, newItem, oldItem));
+                this[IndexOf(oldItem)] = newItem;
             }
 
             // Without replaceExisting an existing command wins and is returned, and the new
