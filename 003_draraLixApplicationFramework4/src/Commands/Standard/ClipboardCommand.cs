@@ -37,6 +37,7 @@ namespace draraLix.ApplicationFramework4.Commands.Standard
         {
             // The base Update sets enabled from the target's UpdateCommand; below, a
             // clipboard-aware target overrides that result.
+            bool wasEnabled = this.Enabled;
             bool result = base.Update();
 
             if (this.IsRoutingSubstituted)
@@ -53,11 +54,12 @@ namespace draraLix.ApplicationFramework4.Commands.Standard
             {
                 // For clipboard targets, enabled state comes from CanCut, CanCopy or CanPaste
                 // instead of UpdateCommand.
-                this.SetEnabled(this.CanDoClipboardOperation(clipboard));
-                return false;
+                bool enabled = this.CanDoClipboardOperation(clipboard);
+                this.SetEnabled(enabled);
+                return enabled != wasEnabled;
             }
             else
-                return base.Update();
+                return base.Update() || result;
         }
 
         /// <summary>
