@@ -55,6 +55,7 @@ namespace draraLix.ApplicationFramework4.Commands.Standard
             }
 
             ICommandTarget target = this.Target;
+            bool wasEnabled = this._enabled;
 
             // Enabled comes from the target's answer, and with no target the command is disabled.
             if (target != null)
@@ -62,8 +63,8 @@ namespace draraLix.ApplicationFramework4.Commands.Standard
             else
                 this._enabled = false;
 
-            // False here means the result is never reported as a change.
-            return false;
+            // A change is reported from the base call or from the enabled state.
+            return result || wasEnabled != this._enabled;
         }
 
         /// <summary>
