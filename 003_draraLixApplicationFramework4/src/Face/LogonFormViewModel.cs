@@ -220,8 +220,8 @@ namespace draraLix.ApplicationFramework4.Face
 			this.Cancelled = false;
 
 			IAsyncResult asyncResult = this._appFramework.UserManager.BeginLogon(this.Name, this.Password, new AsyncCallback(this.LogonCallback), this);
-			// A synchronously completed call is ended here, since only an asynchronous completion
-			// reaches the callback.
+			// A synchronously completed call is ended here, since the callback ends only an
+			// asynchronous completion.
 			if (asyncResult.CompletedSynchronously)
 			{
 				this.EndLogon(asyncResult);
@@ -272,6 +272,11 @@ namespace draraLix.ApplicationFramework4.Face
 
 		private void LogonCallback(IAsyncResult result)
 		{
+			if (result.CompletedSynchronously)
+			{
+				return;
+			}
+
 			this.EndLogon(result);
 		}
 
