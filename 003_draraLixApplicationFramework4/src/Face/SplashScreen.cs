@@ -55,7 +55,7 @@ namespace draraLix.ApplicationFramework4.Face
         /// </summary>
         public void Show()
         {
-            if (_form != null)
+            if (_form != null || _thread != null)
             {
                 return;
             }
@@ -81,6 +81,12 @@ namespace draraLix.ApplicationFramework4.Face
                     _form.AllowTransparency = true;
                 }
 
+                // A label made by SetText before Show goes onto this form.
+                if (_textLabel != null)
+                {
+                    _form.Controls.Add(_textLabel);
+                }
+
                 _form.HandleCreated += Form_HandleCreated;
                 _form.ShowDialog();
 
@@ -103,7 +109,7 @@ namespace draraLix.ApplicationFramework4.Face
         /// </summary>
         void CheckIfFormCreated()
         {
-            if (_form == null && _formCreatedEvent != null)
+            if (_thread != null && _form == null && _formCreatedEvent != null)
             {
                 _formCreatedEvent.Wait();
             }
@@ -214,7 +220,12 @@ namespace draraLix.ApplicationFramework4.Face
                 {
                 _form.BeginClose();
                 }
+                if (_textLabel != null && _textLabel.Parent == _form)
+                {
+                    _textLabel = null;
+                }
                 _form = null;
+                _thread = null;
             }
         }
 
