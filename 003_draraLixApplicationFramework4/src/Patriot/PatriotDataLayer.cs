@@ -383,6 +383,7 @@ where
                 using (DbDataReader reader = cmd.ExecuteReader()) {
                     while (reader.Read()) {
                         ModuleAccess ret = new ModuleAccess();
+                        ret.UserId = identity.Id;
                         ret.ModuleId = reader.GetInt16(0);
                         // ACCESS_POSSIBLE holds the user type, and SaveModuleAccess writes it back
                         // the same way.
