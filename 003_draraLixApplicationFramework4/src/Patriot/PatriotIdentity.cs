@@ -485,6 +485,7 @@ namespace draraLix.ApplicationFramework4.Patriot
 			dataLayer.SaveModuleAccess(newModuleAccess);
 		}
 
+		[PrincipalPermission(SecurityAction.Demand, Role = "User Manager")]
 		public void SetModuleAccess(string module, UserType userType)
 		{
 			var moduleInfo = PatriotSetup.Instance.FindModuleByName(module);
@@ -495,6 +496,7 @@ namespace draraLix.ApplicationFramework4.Patriot
 			SetModuleAccessCore(moduleInfo, userType);
 		}
 
+		[PrincipalPermission(SecurityAction.Demand, Role = "User Manager")]
 		public void SetModuleAccess(int moduleId, UserType userType)
 		{
 			var module = PatriotSetup.Instance.FindModuleById(moduleId);
