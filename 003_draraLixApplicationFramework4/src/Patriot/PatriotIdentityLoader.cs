@@ -229,6 +229,7 @@ namespace draraLix.ApplicationFramework4.Patriot
         /// Loads collection of all users contained in the Patriot user table.
         /// </summary>
         /// <returns>A collection of Patritot user identities.</returns>
+        [PrincipalPermission(System.Security.Permissions.SecurityAction.Demand, Role = "User Manager")]
         public static IList<PatriotIdentity> LoadIdentityList(PatriotSetup patriotSetup)
         {
             if (patriotSetup == null)
@@ -237,7 +238,7 @@ namespace draraLix.ApplicationFramework4.Patriot
             }
 
             IList<PatriotIdentity> result;
-            // Unlike the demanding overload, this one makes no role check.
+            // Like the parameterless overload, this one demands the user manager role.
             PatriotDataLayer patriotDataLayer = new PatriotDataLayer(patriotSetup.Database);
             result = patriotDataLayer.LoadAllUserInfos();
             return result;
