@@ -598,7 +598,7 @@ namespace draraLix.ApplicationFramework4.Patriot
                                 tokenType = AccessDescriptorTokenType.Number;
                                 sb.Append(ch);
                             }
-                            else if (!char.IsWhiteSpace(ch))
+                            else if (!char.IsWhiteSpace(ch) && ch != ';' && ch != ',')
                             {
                                 state = ParserState.InString;
                                 tokenType = AccessDescriptorTokenType.String;
