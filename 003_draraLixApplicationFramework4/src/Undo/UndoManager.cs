@@ -277,7 +277,9 @@ namespace draraLix.ApplicationFramework4.Undo
         internal void Push(IUndoItem item)
         {
             // When full, the oldest item at the end is dropped before inserting; with capacity 0
-            // the push on an empty list fails in RemoveAt.
+            // nothing is stored.
+            if (this._capacity <= 0)
+                return;
             if (this._list.Count + 1 > this._capacity)
                 this._list.RemoveAt(this._list.Count - 1);
             // Insert at index 0 shifts all items, which costs O(n) per push; this is acceptable
