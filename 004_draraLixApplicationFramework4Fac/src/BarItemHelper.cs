@@ -86,9 +86,9 @@ namespace draraLix.ApplicationFramework4.Face.Dx
 
                 foreach(CommandLink link in commandLinks)
                 {
-                    // A hidden command yields null here, and that null is still passed to
-                    // AddBarItem.
+                    // A hidden command yields null here, and it is skipped.
                     BarItem item = CreateBarItem(link, controller.BarManager);
+                    if (item == null) { continue; }
                     BarItemLink itemLink = controller.AddBarItem(item);
 
                     // Only links carry the BeginGroup flag; the plain command overload below never
@@ -120,6 +120,7 @@ namespace draraLix.ApplicationFramework4.Face.Dx
                 foreach(ICommand command in commands)
                 {
                     BarItem item = CreateBarItem(command, controller.BarManager);
+                    if (item == null) { continue; }
                     controller.AddBarItem(item);
 
                     if (!controller.SuppressAdditionToBarManager)
@@ -1013,9 +1014,9 @@ namespace draraLix.ApplicationFramework4.Face.Dx
                 CommandTag tag = (CommandTag)item.Tag;
                 IValueCommand<int> command = (IValueCommand<int>)tag.Command;
 
-                // The spin editor holds a decimal, so it is unboxed as decimal first and then
+                // The editor value is converted to decimal first and then
                 // narrowed; a fraction is cut off, e.g. 3.7 becomes 3.
-                int newValue = (int)(decimal)item.EditValue;
+                int newValue = (int)Convert.ToDecimal(item.EditValue);
 
                 command.Value = newValue;
                 tag.Command.Execute();
@@ -1089,9 +1090,9 @@ namespace draraLix.ApplicationFramework4.Face.Dx
                 CommandTag tag = (CommandTag)item.Tag;
                 IValueCommand<double> command = (IValueCommand<double>)tag.Command;
 
-                // The spin editor holds a decimal, which must be unboxed as decimal before the
-                // conversion to double.
-                double newValue = (double)(decimal)item.EditValue;
+                // The editor value may be boxed as decimal or double, so it is converted
+                // rather than unboxed.
+                double newValue = Convert.ToDouble(item.EditValue);
 
                 command.Value = newValue;
                 tag.Command.Execute();
