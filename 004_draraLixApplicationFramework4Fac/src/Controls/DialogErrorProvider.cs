@@ -45,7 +45,7 @@ namespace draraLix.ApplicationFramework4.Face.Dx.Controls
             get
             {
                 BindingManagerBase bindingManager = null;
-                if (base.ContainerControl != null)
+                if (base.ContainerControl != null && _realDataSource != null)
                 {
                     // Looked up with the real source, because base.DataSource may be null while
                     // blocked.
@@ -65,10 +65,31 @@ namespace draraLix.ApplicationFramework4.Face.Dx.Controls
             get { return _realDataSource; }
             set
             {
+                bool viewOnly = _editMode == EditMode.ViewOnly;
+                BindingManagerBase bindingManager = viewOnly ? BindingManager : null;
+                if (bindingManager != null)
+                {
+                    bindingManager.Bindings.CollectionChanged -= new
+                        CollectionChangeEventHandler(Bindings_CollectionChanged);
+                }
+                if (viewOnly)
+                {
+                    SetReadOnly(false);
+                }
                 _realDataSource = value;
                 if (!_blockDataSource)
                 {
                     base.DataSource = value;
+                }
+                if (viewOnly)
+                {
+                    SetReadOnly(true);
+                    bindingManager = BindingManager;
+                    if (bindingManager != null)
+                    {
+                        bindingManager.Bindings.CollectionChanged += new
+                            CollectionChangeEventHandler(Bindings_CollectionChanged);
+                    }
                 }
             }
         }
@@ -303,7 +324,7 @@ namespace draraLix.ApplicationFramework4.Face.Dx.Controls
         void Bindings_CollectionChanged(object sender, CollectionChangeEventArgs e)
         {
             var binding = (Binding)e.Element;
-            if (binding.Control != null)
+            if (binding != null && binding.Control != null)
             {
                 // In ViewOnly a newly added binding's control becomes read-only. For any other
                 // action, read-only is cleared.
