@@ -139,6 +139,12 @@ namespace DevExpress.XtraGrid.Views.Grid
             get { return Grid.Rows.Cast<DataGridViewRow>().Count(r => r.Visible && !r.IsNewRow); }
         }
 
+        /// <summary>The number of rows shown (this stand-in has no group rows, so the data rows).</summary>
+        public int RowCount
+        {
+            get { return DataRowCount; }
+        }
+
         /// <summary>The row handle of the row at a position among the shown rows.</summary>
         public int GetVisibleRowHandle(int rowVisibleIndex)
         {

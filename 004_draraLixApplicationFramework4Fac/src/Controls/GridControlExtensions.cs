@@ -9,7 +9,7 @@ namespace draraLix.ApplicationFramework4.Face.Dx.Controls
         {
             // Capacity is DataRowCount, so grouped or filtered views never need to grow the list.
             List<T> rows = new List<T>(gridView.DataRowCount);
-            for (int i = 0; i < gridView.DataRowCount; ++i)
+            for (int i = 0; i < gridView.RowCount; ++i)
             {
                 // Visible index is mapped to a row handle first, so rows come back in the view's
                 // current sort and filter order.
