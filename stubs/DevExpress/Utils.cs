@@ -145,6 +145,16 @@ namespace DevExpress.Utils
             if (_image != null) g.DrawImage(_image, bounds.Location);
         }
 
+        /// <summary>Draws the text as it is (no markup), wrapped inside the bounds, in Font and ForeColor.</summary>
+        public void DrawString(DevExpress.Utils.Drawing.GraphicsCache cache, string s, Rectangle bounds)
+        {
+            if (string.IsNullOrEmpty(s)) return;
+            Font font = _font ?? System.Windows.Forms.Control.DefaultFont;
+            Color color = Options.UseForeColor && !_foreColor.IsEmpty ? _foreColor : SystemColors.ControlText;
+            using (var brush = new SolidBrush(color))
+                cache.Graphics.DrawString(s, font, brush, bounds);
+        }
+
         internal static ContentAlignment ToContentAlignment(HorzAlignment alignment)
         {
             switch (alignment)

@@ -46,6 +46,7 @@ namespace draraLix.ApplicationFramework4.Face.Dx.Controls
         private bool _allowHtmlText;
         private ImageCollection _htmlImages;
         private LabelControl _detailButton;
+        private bool _childrenShifted;
 
 
         [DefaultValue(DockStyle.Top)]
@@ -253,7 +254,10 @@ namespace draraLix.ApplicationFramework4.Face.Dx.Controls
             base.DrawPanelElements(cache, info);
             // Text is drawn inside DisplayRectangle, which honours Padding, and this panel
             // supplies images for HTML image tags through GetImage.
-            StringPainter.Default.DrawString(cache, Appearance, Text, DisplayRectangle, null, this);
+            if (_allowHtmlText)
+                StringPainter.Default.DrawString(cache, Appearance, Text, DisplayRectangle, null, this);
+            else
+                Appearance.DrawString(cache, Text, DisplayRectangle);
         }
 
         private void LayoutChanged()
@@ -287,12 +291,15 @@ namespace draraLix.ApplicationFramework4.Face.Dx.Controls
         {
             // Only a ContainerControl parent is adjusted; with any other parent nothing moves.
             ContainerControl container = Parent as ContainerControl;
+            if (Visible == _childrenShifted)
+                return;
+            _childrenShifted = Visible;
             int shift = Visible ? Height : -Height;
             if (container != null)
             {
                 foreach (Control child in container.Controls)
                     if (!ReferenceEquals(child, this))
-                        if ((child.Anchor & AnchorStyles.Bottom) == 0 || shift < 0)
+                        if ((child.Anchor & (AnchorStyles.Top | AnchorStyles.Bottom)) != AnchorStyles.Bottom)
                         {
                             Point location = child.Location;
                             location.Y += shift;
