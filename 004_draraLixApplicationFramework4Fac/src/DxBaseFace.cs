@@ -319,6 +319,8 @@ namespace draraLix.ApplicationFramework4.Face.Dx
 								else if (taskDialog.StandardButtons == (Microsoft.WindowsAPICodePack.Dialogs.TaskDialogStandardButtons.Yes |
 									Microsoft.WindowsAPICodePack.Dialogs.TaskDialogStandardButtons.No))
 									return DialogResult.No;
+								else if (buttons == MessageBoxButtons.AbortRetryIgnore)
+									return DialogResult.Ignore;
 								else
 									return DialogResult.Cancel;
 
@@ -332,6 +334,8 @@ namespace draraLix.ApplicationFramework4.Face.Dx
 								return DialogResult.Retry;
 
 							case Microsoft.WindowsAPICodePack.Dialogs.TaskDialogResult.Yes: // yes button
+								if (buttons == MessageBoxButtons.AbortRetryIgnore)
+									return DialogResult.Abort;
 								return DialogResult.Yes;
 						}
 					}
