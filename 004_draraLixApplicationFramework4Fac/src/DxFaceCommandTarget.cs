@@ -601,11 +601,15 @@ namespace draraLix.ApplicationFramework4.Face.Dx {
 			if (_treeList.DataSource is System.Collections.IList) {
 				System.Collections.IList dataView = (System.Collections.IList)_treeList.DataSource;
 				object o;
+				List<object> records = new List<object>();
 				foreach (TreeListNode node in _treeList.Selection) {
-					// The data record is fetched for each node before removing it, because the
-					// node's row handle becomes invalid once the list changes.
+					// The data records are fetched for all nodes before any is removed, because the
+					// nodes' row handles become invalid once the list changes.
 					o = _treeList.GetDataRecordByNode(node); // row handle in view becomes invalid immediately
-					dataView.Remove(o);
+					records.Add(o);
+				}
+				foreach (object record in records) {
+					dataView.Remove(record);
 				}
 			}
 		}
