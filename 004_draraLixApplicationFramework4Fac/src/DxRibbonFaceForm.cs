@@ -16,8 +16,8 @@ namespace draraLix.ApplicationFramework4.Face.Dx
         private DxRibbonFace _face;
         private DevExpress.XtraBars.Docking.DockPanel tabContainer;
         /// <summary>
-        /// Keys are the control actually placed in the panel, which is the error box when the
-        /// window is a Form. Values are the hosting panel, so removal can find it.
+        /// Keys are the window's own control, even when an error box is placed in the panel
+        /// instead. Values are the hosting panel, so removal can find it.
         /// </summary>
         private Dictionary<Control, DockPanel> _registeredDockPanels;
         private Dictionary<Control, DockPanel> _registeredTabPanels;
@@ -154,7 +154,7 @@ namespace draraLix.ApplicationFramework4.Face.Dx
                 panel.Width             = controlSurrogate.Width + (2 * CSBORDER);
                 panel.Controls.Add(controlSurrogate);
                 // Dictionary.Add throws if the same control is added again before it is removed.
-                _registeredDockPanels.Add(controlSurrogate, panel);
+                _registeredDockPanels.Add(ctrl, panel);
             }
             else if( useTabDocking)
             {
@@ -176,7 +176,7 @@ namespace draraLix.ApplicationFramework4.Face.Dx
                 panel.DockAsTab(tabContainer);
                 // The newly added tab becomes the active one.
                 tabContainer.ParentPanel.ActiveChild = panel;
-                _registeredTabPanels.Add(controlSurrogate, panel);
+                _registeredTabPanels.Add(ctrl, panel);
             }
             else
             {
@@ -288,6 +288,7 @@ namespace draraLix.ApplicationFramework4.Face.Dx
                         // Closing the last tab does not close the container, so it is detached
                         // from midPanel once no tab panel remains registered.
                         this.midPanel.Controls.Remove(this.tabContainer);
+                        this.tabContainer = null;
                     }
                 }
             }
