@@ -19,6 +19,7 @@ namespace draraLix.Collections.ObjectModel
         /// vetoes are not consulted either.
         /// </summary>
         bool _suppressEvents;
+        int _lastRemovedIndex;
         
         internal event EventHandler<GenericObjectCancelEventArgs<T>> ItemAdding = null;
         protected void OnItemAdding(T item, GenericObjectCancelEventArgs<T> args)
@@ -49,8 +50,8 @@ namespace draraLix.Collections.ObjectModel
         {
             if (_suppressEvents) return;
             if (ItemRemoved != null) ItemRemoved(this, new GenericObjectEventArgs<T>(item));
-            // The reported index is always 0, whatever position the item was removed from.
-            if (!ReferenceEquals(ListChanged, null)) ListChanged(this, new ListChangedEventArgs(ListChangedType.ItemDeleted, 0));
+            // The reported index is the position the item was last removed from.
+            if (!ReferenceEquals(ListChanged, null)) ListChanged(this, new ListChangedEventArgs(ListChangedType.ItemDeleted, _lastRemovedIndex));
         }
 
 
@@ -97,6 +98,7 @@ namespace draraLix.Collections.ObjectModel
             GenericObjectCancelEventArgs<T> args = new GenericObjectCancelEventArgs<T>(item);
             OnItemRemoving(item, args);
             if (args.Cancel) return;
+            _lastRemovedIndex = index;
             _innerList.RemoveAt(index);
             OnItemRemoved(item);
         }
@@ -108,6 +110,7 @@ namespace draraLix.Collections.ObjectModel
             // A vetoed removal returns false, the same result as an item that was not found.
             if (args.Cancel) return false;
 
+            _lastRemovedIndex = _innerList.IndexOf(item);
             bool result = _innerList.Remove(item);
             // The removed event is raised only when the inner list actually held the item.
             if (result) OnItemRemoved(item);
@@ -116,12 +119,31 @@ namespace draraLix.Collections.ObjectModel
 
         private void MyClear()
         {
-            // Removing one item at a time lets each removal be vetoed; if any handler cancels the
-            // removal at index 0, this loop never ends.
-            while(_innerList.Count > 0)
+            // Removing one item at a time lets each removal be vetoed; an item whose removal is
+            // cancelled is skipped and stays in the list.
+            int index = 0;
+            while(_innerList.Count > index)
             {
-                MyRemoveAt(0);
+                int count = _innerList.Count;
+                MyRemoveAt(index);
+                if (_innerList.Count >= count) index++;
             }
+        }
+
+        private void MySet(int index, T item)
+        {
+            T oldItem = _innerList[index];
+            GenericObjectCancelEventArgs<T> removing = new GenericObjectCancelEventArgs<T>(oldItem);
+            OnItemRemoving(oldItem, removing);
+            if (removing.Cancel) return;
+            GenericObjectCancelEventArgs<T> adding = new GenericObjectCancelEventArgs<T>(item);
+            OnItemAdding(item, adding);
+            if (adding.Cancel) return;
+
+            _innerList[index] = item;
+            _lastRemovedIndex = index;
+            OnItemRemoved(oldItem);
+            OnItemAdded(item);
         }
         #region IList<T> Members
 
@@ -148,9 +170,8 @@ namespace draraLix.Collections.ObjectModel
             }
             set
             {
-                // Setting by index goes through insert, so the existing element is shifted up
-                // rather than replaced and Count grows by one.
-                MyInsert(index, value);
+                // Setting by index replaces the existing element; Count stays the same.
+                MySet(index, value);
             }
         }
 
@@ -211,9 +232,11 @@ namespace draraLix.Collections.ObjectModel
 
         int IList.Add(object value)
         {
-            // This path adds straight to the inner list, so no adding or added event is raised and
-            // no veto is consulted.
-            return (_innerList as IList).Add(value);
+            // This path goes through the same veto and events as Add; -1 is returned when the
+            // addition is cancelled.
+            int count = _innerList.Count;
+            MyAdd((T)value);
+            return _innerList.Count > count ? _innerList.Count - 1 : -1;
         }
 
         bool IList.Contains(object value)
@@ -259,7 +282,7 @@ namespace draraLix.Collections.ObjectModel
             set
             {
                 T item = (T)value;
-                MyInsert(index, item);
+                MySet(index, item);
             }
         }
 
@@ -381,7 +404,7 @@ namespace draraLix.Collections.ObjectModel
 
         public bool SupportsChangeNotification
         {
-            get { return false; }
+            get { return true; }
         }
 
         public bool SupportsSearching
