@@ -17,6 +17,11 @@ namespace draraLix.ComponentModel
 		public bool FirePropertyValueChangedEvents { get; set; }
 
 
+		public PropertyValueChangedDistributor() {
+			FirePropertyValueChangedEvents = true;
+		}
+
+
 		/// <summary>
 		/// Notifies client objects that a property value of the specified object has changed.
 		/// </summary>
@@ -28,7 +33,7 @@ namespace draraLix.ComponentModel
 			// Copying the delegate to a local first means a handler removed on another thread
 			// between the null check and the call cannot cause a NullReferenceException.
 			PropertyValueChangedEventHandler PropertyValueChanged = this.PropertyValueChanged;
-			if (PropertyValueChanged != null) {
+			if (FirePropertyValueChangedEvents && PropertyValueChanged != null) {
 				// The sender is always this distributor, not the subject; listeners find the
 				// changed object in Subject.
 				PropertyValueChanged (this, new ObjectPropertyChangedEventArgs (subject, propertyName, oldValue, newValue));
@@ -43,7 +48,7 @@ namespace draraLix.ComponentModel
 			// Same local-copy pattern as above; the caller's args instance goes to every listener
 			// unchanged.
 			PropertyValueChangedEventHandler PropertyValueChanged = this.PropertyValueChanged;
-			if (PropertyValueChanged != null) {
+			if (FirePropertyValueChangedEvents && PropertyValueChanged != null) {
 				PropertyValueChanged (this, args);
             }
         }
