@@ -39,7 +39,7 @@ namespace draraLix.Configuration {
                 return;
             }
 
-            if (parameterConfigurable != null) {
+            if (parameterConfigurable != null && parameters != null) {
                 // Parameters are applied one by one in the dictionary's enumeration order.
                 foreach (KeyValuePair<string, object> parameter in parameters) {
                     parameterConfigurable.SetParameter(parameter.Key, parameter.Value);
@@ -289,10 +289,10 @@ namespace draraLix.Configuration {
                     }
                 }
             } else {
-                // Conversion happens only when the runtime type differs exactly. For example, the
+                // Conversion happens only when the value is not assignable to the property type. For example, the
                 // string "42" for an int property goes through the Int32 TypeConverter and becomes
                 // 42.
-                if (value.GetType() != pt) {
+                if (!pt.IsAssignableFrom(value.GetType())) {
                     try {
                         TypeConverter converter = TypeDescriptor.GetConverter(pt);
                         value = converter.ConvertFrom(value);
