@@ -1,4 +1,5 @@
 using System.Configuration;
+using System.Runtime.CompilerServices;
 
 namespace draraLix.IO.Queues.Configuration
 {
@@ -73,10 +74,14 @@ namespace draraLix.IO.Queues.Configuration
             return new IOQueueElement();
         }
 
+        // Elements with the same values are Equal, so each unnamed element gets a key object of its own.
+        private readonly ConditionalWeakTable<ConfigurationElement, object> _unnamedKeys = new ConditionalWeakTable<ConfigurationElement, object>();
+
         protected override object GetElementKey(ConfigurationElement element)
         {
-            // Entries are keyed by queue name.
-            return ((IOQueueElement)element).QueueName;
+            // Entries are keyed by queue name; unnamed entries each get a key of their own.
+            string name = ((IOQueueElement)element).QueueName;
+            return string.IsNullOrEmpty(name) ? _unnamedKeys.GetValue(element, e => new object()) : name;
         }
     }
 }
