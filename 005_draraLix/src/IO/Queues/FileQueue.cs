@@ -220,7 +220,16 @@ namespace draraLix.IO.Queues
             using (FileStream stream = new FileStream(itemFilePath,
                 FileMode.CreateNew, FileAccess.Write, FileShare.None))
             {
-                this.Serializer.Serialize(stream, item);
+                try
+                {
+                    this.Serializer.Serialize(stream, item);
+                }
+                catch
+                {
+                    stream.Dispose();
+                    File.Delete(itemFilePath);
+                    throw;
+                }
             }
 
             FileQueueNode node = new FileQueueNode(this, itemFilePath, item);
@@ -249,18 +258,33 @@ namespace draraLix.IO.Queues
                 return false;
             }
 
-            // FileShare.None keeps other readers off the file while deserializing, but another
+            // Sharing only delete keeps other readers off the file while deserializing, but another
             // process can still take the same file between the scan and this open.
-            using (var file = new FileStream(oldestFile.FullName, FileMode.Open, FileAccess.Read, FileShare.None))
+            FileStream file;
+            try
+            {
+                file = new FileStream(oldestFile.FullName, FileMode.Open, FileAccess.Read, FileShare.Delete);
+            }
+            catch (IOException)
+            {
+                node = null;
+                return false;
+            }
+            catch (UnauthorizedAccessException)
+            {
+                node = null;
+                return false;
+            }
+            using (file)
             {
                 T item = (T)Serializer.Deserialize(file);
                 node = new FileQueueNode(this, oldestFile.FullName, item);
-            }
-            if (remove)
-            {
-                // The delete comes after the read, so a failed deserialize leaves the file in
-                // place for a later try.
-                File.Delete(oldestFile.FullName);
+                if (remove)
+                {
+                    // The delete comes after the read, so a failed deserialize leaves the file in
+                    // place for a later try.
+                    File.Delete(oldestFile.FullName);
+                }
             }
             return true;
         }
