@@ -76,8 +76,8 @@ namespace draraLix.Runtime.InteropServices
 
             if (stringBuilder != null)
             {
-                // A normal handle keeps the builder reachable until MarshalNativeToManaged frees
-                // it.
+                // A normal handle keeps the builder reachable until MarshalNativeToManaged or
+                // CleanUpNativeData frees it.
                 GCHandle handle = GCHandle.Alloc(stringBuilder);
                 IntPtr castedNativePtr = GCHandle.ToIntPtr(handle);
 
@@ -116,9 +116,7 @@ namespace draraLix.Runtime.InteropServices
             GCHandle dataHandle = GCHandle.FromIntPtr(dataPtr);
             byte[] purposefulBytes = (byte[])dataHandle.Target;
 
-            // Freeing the pinned handle here releases the buffer. This is why CleanUpNativeData
-            // has nothing left to do.
-            dataHandle.Free();
+            // The pinned handle stays allocated here; CleanUpNativeData releases the buffer.
 
             int strLength = 2 * IntPtr.Size;
             // The scan stops at the first zero byte after the header. If native code wrote no
@@ -140,6 +138,7 @@ namespace draraLix.Runtime.InteropServices
                     StringBuilder sb = (StringBuilder)handle.Target;
 
                     handle.Free();
+                    Marshal.WriteIntPtr(realBegin, 0, IntPtr.Zero);
 
                     sb.Clear();
                     sb.Append(retVal);
@@ -151,11 +150,21 @@ namespace draraLix.Runtime.InteropServices
 
 
         /// <summary>
-        /// Deallocation is done inside MarshalNativeToManaged
+        /// Releases the handles written by MarshalManagedToNative
         /// </summary>
         public void CleanUpNativeData(IntPtr pNativeData)
         {
-            // nothing to do here
+            if (pNativeData == IntPtr.Zero)
+                return;
+
+            IntPtr realBegin = IntPtr.Add(pNativeData, -2 * IntPtr.Size);
+            IntPtr nativePtr = Marshal.ReadIntPtr(realBegin, 0);
+            IntPtr dataPtr = Marshal.ReadIntPtr(realBegin, IntPtr.Size);
+
+            if (nativePtr != IntPtr.Zero)
+                GCHandle.FromIntPtr(nativePtr).Free();
+
+            GCHandle.FromIntPtr(dataPtr).Free();
         }
 
 
