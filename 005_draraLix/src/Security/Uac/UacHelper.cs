@@ -42,6 +42,7 @@ namespace draraLix.Security.Uac {
 			using (Process p = new Process()) {
 				p.StartInfo.FileName = fileName;
 				p.StartInfo.Arguments = arguments;
+				p.StartInfo.UseShellExecute = true;
 				p.StartInfo.Verb = "runas";
 				p.Start();
 			}
@@ -58,7 +59,7 @@ namespace draraLix.Security.Uac {
 		/// Restarts the current application with asking users credential asked if it needed.
 		/// </summary>
 		public static void RestartProcessElevated(string arguments) {
-			StartProcessElevated(Assembly.GetCallingAssembly().Location, arguments);
+			StartProcessElevated(Application.ExecutablePath, arguments);
 		}
 		
 		#endregion
