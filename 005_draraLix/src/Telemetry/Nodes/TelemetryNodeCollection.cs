@@ -90,7 +90,9 @@ namespace draraLix.Telemetry.Nodes
         // the same key throws.
         CheckKeyExists(item);
         var nodeHackInterface = (ITelemetryNodeCollectionItem)item;
+        var oldNodeHackInterface = (ITelemetryNodeCollectionItem)this[index];
         base.SetItem(index, item);
+        oldNodeHackInterface.SetParent(null);
         nodeHackInterface.SetParent(_owner);
       }
     }
