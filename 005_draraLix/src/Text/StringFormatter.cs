@@ -128,7 +128,7 @@ namespace draraLix.Text
 							int spaces = GetWordCount(s) - 1;
 
 							// A single word cannot be spread, so it is left-aligned instead.
-							if(spaces == 0)
+							if(spaces <= 0)
 							{
 								sb.Append(t);
 								sb.Append(padCharacter, width - len);
@@ -178,19 +178,22 @@ namespace draraLix.Text
 							// As an example of cropping, take that string length is 8 while width is 6.  Two extra characters are in s (8-6=2), we want to replace
 							// the last three characters with the defined ellipsis.  So we take the substring of the string from the beginning to the length of the
 							// ellipsis subtracted from the total length, then add the ellipsis.
-							return s.Substring(0, width - ellipsis.Length) + ellipsis;
+							sb.Append(s.Substring(0, width - ellipsis.Length) + ellipsis);
+							break;
 						// With "abcdefgh", width 6 and "..." this keeps the last 3 characters:
 						// "...fgh".
 						case Cropping.Left:
 							//This is done essentially the same way as cropping to the right, except we crop from the beginning instead of the end.
 							// Same principle applies to the length adjustment.
-							return ellipsis + s.Substring((len - width) + ellipsis.Length);
+							sb.Append(ellipsis + s.Substring((len - width) + ellipsis.Length));
+							break;
 						// The slice is centred on the middle of s: "abcdefgh", width 6 and "."
 						// give start 4 - 3 = 1 and length 4, so ".bcde.".
 						case Cropping.Both:
 							//This is done by getting 1/2 the width, truncating it by half of the ellipsis' length
 							// then taking the middle of the string, placing ellipsis on either side.
-							return ellipsis + s.Substring((len / 2) - (width / 2), width - (ellipsis.Length * 2)) + ellipsis;
+							sb.Append(ellipsis + s.Substring((len / 2) - (width / 2), width - (ellipsis.Length * 2)) + ellipsis);
+							break;
 						}
 			}
 
