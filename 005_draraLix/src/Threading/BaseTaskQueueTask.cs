@@ -97,7 +97,7 @@ namespace draraLix.Threading
             {
                 // Worker exists only after TaskQueue.Start builds it. Task.Dispose throws if the
                 // task has not reached a final state, so dispose only after it has finished.
-                if (Worker != null) this.Worker.Dispose();
+                if (Worker != null && this.Worker.IsCompleted) this.Worker.Dispose();
             }
 		}
 
