@@ -379,6 +379,59 @@ namespace draraLix.Data.Common
             return part;
         }
 
+        /// <summary>
+        /// Splits a connection string on ';' outside quoted values.
+        /// </summary>
+        private static string[] SplitConnectionString(string s)
+        {
+            var parts = new List<string>();
+            int start = 0;
+            char quote = '\0';
+            bool valueStart = false;
+            for (int i = 0; i < s.Length; i++)
+            {
+                char c = s[i];
+                if (quote != '\0')
+                {
+                    if (c == quote)
+                    {
+                        if (i + 1 < s.Length && s[i + 1] == quote)
+                        {
+                            ++i;
+                        }
+                        else
+                        {
+                            quote = '\0';
+                        }
+                    }
+                }
+                else if (c == ';')
+                {
+                    parts.Add(s.Substring(start, i - start));
+                    start = i + 1;
+                    valueStart = false;
+                }
+                else if (valueStart)
+                {
+                    if (c == '\'' || c == '"')
+                    {
+                        quote = c;
+                        valueStart = false;
+                    }
+                    else if (!char.IsWhiteSpace(c))
+                    {
+                        valueStart = false;
+                    }
+                }
+                else if (c == '=' && s.LastIndexOf('=', i - 1 < start ? start : i - 1, i - start) < 0)
+                {
+                    valueStart = true;
+                }
+            }
+            parts.Add(s.Substring(start));
+            return parts.ToArray();
+        }
+
         private static readonly string[] _obfuscateKeys = new string[] {
             "pwd",
             "password"
@@ -395,7 +448,7 @@ namespace draraLix.Data.Common
         /// </returns>
         public static string ObfuscateConnectionString(string connectionString)
         {
-            string[] parts = connectionString.Split(';');
+            string[] parts = SplitConnectionString(connectionString);
             for (int i = 0; i < parts.Length; i++)
             {
                 parts[i] = TryRemove(parts[i], _obfuscateKeys);
@@ -1057,7 +1110,9 @@ namespace draraLix.Data.Common
         {
             // Copies only the six listed parameters. The name is reset to empty, and other
             // parameters and extension data are not copied.
-            var item = new DatabaseSetup(string.Empty, DatabaseType);
+            var item = DatabaseType == DatabaseType.Custom
+                ? new DatabaseSetup(string.Empty, _builder.GetType().AssemblyQualifiedName)
+                : new DatabaseSetup(string.Empty, DatabaseType);
             item["Server"] = this["Server"];
             item["User ID"] = this["User ID"];
             item["Password"] = this["Password"];
