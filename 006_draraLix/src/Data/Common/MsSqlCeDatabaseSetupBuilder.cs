@@ -23,7 +23,7 @@ namespace draraLix.Data.Common
         private const string MsSqlCeClientFactoryClassName = "System.Data.SqlServerCe.SqlCeProviderFactory, System.Data.SqlServerCe";        
         private const string MsSqlCeEngineClassName = "System.Data.SqlServerCe.SqlCeEngine, System.Data.SqlServerCe";
         /// <summary>
-        /// DropDatabase strips this prefix from the connection string to get the file path.
+        /// Key prefix of the data source entry in the connection string.
         /// </summary>
         private const string CONNECTION_STRING_PREFIX = "Data Source=";
 
@@ -115,10 +115,9 @@ namespace draraLix.Data.Common
 
         public void DropDatabase()
         {
-            // This relies on the connection string starting exactly with "Data Source=" and
-            // holding no other keys. With other keys, the substring would include them and the
-            // file check would fail.
-            string dbFileName = ConnectionStringBuilder.ToString().Substring(CONNECTION_STRING_PREFIX.Length);
+            // The file path is read from the "Data Source" key, so other keys in the connection
+            // string do not affect it.
+            string dbFileName = (string)ConnectionStringBuilder["Data Source"];
 
             if (File.Exists(dbFileName)) {
                 File.Delete(dbFileName);
