@@ -547,11 +547,11 @@ namespace draraLix.Data.Common
         internal void SetValueCoerce(object value)
         {
             // With no type set, a null becomes DBNull and goes through type inference. With a type
-            // set, the raw value is stored as given, including null.
+            // set, the value is stored as given, with a null stored as DBNull.
             if (_dbType == (DbType)(-1))
                 Value = value ?? DBNull.Value;
             else
-                _value = value;
+                _value = value ?? DBNull.Value;
 
             IsValueSet = true;
         }
