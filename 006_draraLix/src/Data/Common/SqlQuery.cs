@@ -55,6 +55,7 @@ namespace draraLix.Data.Common
     public SqlQuery(DatabaseSetup database)
     {
       _database = database;
+      ResetQuery();
     }
 
     public SqlQuery(DatabaseSetup database, string query)
@@ -77,7 +78,9 @@ namespace draraLix.Data.Common
 
     void ParseQuery(string query)
     {
+      char splitChar = _querySplitChar;
       ResetQuery();
+      _querySplitChar = splitChar;
       if (!String.IsNullOrEmpty(query))
       {
         // A leading backslash selects the next character as the delimiter, e.g. "\|db|Text|SELECT
@@ -119,8 +122,7 @@ namespace draraLix.Data.Common
     {
       _commandType = CommandType.Text;
       _commandText = String.Empty;
-      // Restores the default delimiter so that a custom delimiter from an earlier parse does not
-      // carry over.
+      // Restores the default delimiter; ParseQuery keeps the current delimiter across this reset.
       _querySplitChar = _defaultQuerySplitChar;
     }
 
