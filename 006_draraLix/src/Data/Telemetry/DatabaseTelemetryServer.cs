@@ -86,8 +86,8 @@ namespace draraLix.Data.Telemetry
         private void SavingTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
             // provedě filtraci, pokud je vícekrát ten stejný elapesed než se uloží todata, tak pozastaví...
-            if (Interlocked.CompareExchange(ref _inSavingTimer, 1, 0) != 0
-                || !_configured)
+            if (!_configured
+                || Interlocked.CompareExchange(ref _inSavingTimer, 1, 0) != 0)
             {
                 return; // probíhající uložení nebo není nakonfigurován
             }
