@@ -175,9 +175,7 @@ namespace BioWes.DataLayer.Client
             }
             set
             {
-                // The setter inserts at the index rather than replacing the item, so the list
-                // grows by one and the old item shifts to index + 1.
-                MyInsert(index, value);
+                MySet(index, value);
             }
         }
 
@@ -328,10 +326,12 @@ namespace BioWes.DataLayer.Client
         /// <param name="value">The object to be added to the end of the list.</param>
         public int Add(object value)
         {
-            // Goes straight to the inner list, so no adding events are raised, no communicator is
-            // set and no change handlers are attached. A non-File value raises an exception from
-            // the inner list.
-            return ((IList)_innerList).Add(value);
+            File item = value as File;
+            if (item == null)
+                throw new ArgumentException(Resources.Messages.FileCollection_CannotInsertWrongTypedObject);
+            int count = _innerList.Count;
+            MyAdd(item);
+            return _innerList.Count > count ? count : -1;
         }
 
         /// <summary>
@@ -401,11 +401,10 @@ namespace BioWes.DataLayer.Client
             }
             set
             {
-                // Like the typed indexer, this inserts rather than replaces.
                 File item = value as File;
                 if (item == null)
                     throw new ArgumentException(Resources.Messages.FileCollection_CannotInsertWrongTypedObject);
-                MyInsert(index, item);
+                MySet(index, item);
             }
         }
 
@@ -508,6 +507,28 @@ namespace BioWes.DataLayer.Client
             OnModified();
         }
 
+        void MySet(int index, File item)
+        {
+            File old = _innerList[index];
+            FileCancelEventArgs removeArgs = new FileCancelEventArgs(old);
+            OnFileRemoving(old, removeArgs);
+            if (removeArgs.Cancel)
+                return;
+            FileCancelEventArgs addArgs = new FileCancelEventArgs(item);
+            OnFileAdding(item, addArgs);
+            if (addArgs.Cancel)
+                return;
+            _innerList[index] = item;
+            old.Changing -= new EventHandler<PropertyChangeCancelEventArgs>(Child_Changing);
+            old.Modified -= new EventHandler(Child_Modified);
+            item.SetCommunicator(_communicator);
+            item.Changing += new EventHandler<PropertyChangeCancelEventArgs>(Child_Changing);
+            item.Modified += new EventHandler(Child_Modified);
+            OnFileRemoved(old);
+            OnFileAdded(item);
+            OnModified();
+        }
+
         /// <summary>
         /// An index out of range returns quietly without raising any event, unlike List.RemoveAt.
         /// </summary>
@@ -554,10 +575,16 @@ namespace BioWes.DataLayer.Client
 
         void MyClear()
         {
-            // Removes the items one at a time so each raises its own events. If a FileRemoving
-            // handler cancels removing the first item, Count never drops and this loop never ends.
-            while (_innerList.Count > 0)
-                MyRemoveAt(0);
+            // Removes the items one at a time so each raises its own events. An item whose removal
+            // a FileRemoving handler cancels stays in the list and is skipped.
+            int index = 0;
+            while (index < _innerList.Count)
+            {
+                int count = _innerList.Count;
+                MyRemoveAt(index);
+                if (_innerList.Count == count)
+                    index++;
+            }
         }
 
 		#endregion
