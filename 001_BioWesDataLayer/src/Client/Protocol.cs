@@ -1435,9 +1435,9 @@ namespace BioWes.DataLayer.Client
 			_confirmationAuthor = confirmationAuthor;
 			_isReplicated = replicated;
 			_annotation = annotation;
-			// As in the constructor, this runs the Keywords setter. ResetModified below discards
-			// the modified flag it raises.
-			KeywordsString = keywords;
+			// Keywords are assigned to the field directly, so no write rights on keywords are
+			// needed during reload.
+			_keywords = keywords == null ? null : keywords.Split(new string[] { "," }, StringSplitOptions.None);
 			_publicFrom = publicFrom;
 			_publicTo = publicTo;
 			_replicationTime = replicationTime;
@@ -1465,6 +1465,7 @@ namespace BioWes.DataLayer.Client
 			// additional infos keep their loaded collections.
 			_sourceProtocols = null;
 			_files = null;
+			_removedFiles.Clear();
 
 			// Clears the communicator's file cache so the reloaded file collection is not served
 			// stale File objects.
