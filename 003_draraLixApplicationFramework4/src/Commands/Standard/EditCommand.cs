@@ -97,6 +97,7 @@ namespace draraLix.ApplicationFramework4.Commands.Standard
         {
             // Same order as the clipboard commands: the generic target update first, then the
             // edit-specific check overrides it.
+            bool wasEnabled = this.Enabled;
             bool result = base.Update();
 
             if (this.IsRoutingSubstituted)
@@ -112,10 +113,10 @@ namespace draraLix.ApplicationFramework4.Commands.Standard
                 // For edit targets, enabled state comes from CanDoEditOperation instead of
                 // UpdateCommand.
                 this.SetEnabled(this.CanDoEditOperation(editTarget));
-                return false;
+                return this.Enabled != wasEnabled;
             }
             else
-                return base.Update();
+                return base.Update() || result;
         }
 
         /// <summary>
