@@ -81,5 +81,30 @@ namespace BioWes.DataLayer.Tests
             using (ProtocolStorage storage = _db.Open())
                 Assert.DoesNotContain(storage.Protocols, p => p.Name == ownName);
         }
+
+        [Fact]
+        public void AReaderReloadsWhatSheMayRead()
+        {
+            string templateName, protocolName;
+            using (ProtocolStorage storage = _db.Open())
+            {
+                ProtocolTemplate template = Build.Template(storage, true, "Numeric");
+                templateName = template.Name;
+                Protocol protocol = Build.Protocol(template);
+                protocol.Save();
+                protocolName = protocol.Name;
+            }
+            Grant("D", "DEF_PROTOCOL_HEADS", "ID_DEF_PROTOCOL_HEAD", templateName, 2);
+            Grant("P", "RTM_PROTOCOL_HEADS", "ID_RTM_PROTOCOL_HEAD", protocolName, 1);
+            using (ProtocolStorage storage = _db.Open(BioWesStorages.Eve, BioWesStorages.EvePassword))
+            {
+                ProtocolTemplate template = storage.ProtocolTemplates.Single(t => t.Name == templateName);
+                template.Reload();
+                Assert.Equal(templateName, template.Name);
+                Protocol protocol = storage.Protocols.Single(p => p.Name == protocolName);
+                protocol.Reload();
+                Assert.Equal(new[] { "k1", "k2" }, protocol.Keywords);
+            }
+        }
     }
 }

@@ -56,5 +56,24 @@ namespace BioWes.DataLayer.Tests
                 Assert.Equal(0, _db.Count(BioWesStorages.Local, "SELECT COUNT(*) FROM DAT_FILES WHERE ID_FILE = @p0", id));
             }
         }
+
+        [Fact]
+        public void FilesTakeTheGivenNameAndTheTypeOfItsExtension()
+        {
+            string onDisk = Path.Combine(_db.FilesDirectory, Build.Name("local") + ".txt"), given = Build.Name("given") + ".csv", upper = Build.Name("UPPER") + ".CSV";
+            System.IO.File.WriteAllBytes(onDisk, Encoding.UTF8.GetBytes("a;b\n"));
+            using (ProtocolStorage storage = _db.Open())
+            {
+                ProtocolTemplate template = storage.CreateNewProtocolTemplate(Build.Name("Template"));
+                FileCategory other = storage.FileCategories.Single(c => c.Name == "Other file");
+                template.AddFile(new File(onDisk, "folder/" + given), other);
+                template.AddFile(new File(Encoding.UTF8.GetBytes("1;2"), upper), other);
+                template.Save();
+            }
+            System.IO.File.Delete(onDisk);
+            const string type = "SELECT FT_EXTENSION FROM DAT_FILE_TYPES t JOIN DAT_FILES f ON f.ID_FILE_TYPE = t.ID_FILE_TYPE WHERE F_NAME = @p0";
+            Assert.Equal("csv", _db.Scalar(BioWesStorages.Local, type, given));
+            Assert.Equal("csv", _db.Scalar(BioWesStorages.Local, type, upper));
+        }
     }
 }

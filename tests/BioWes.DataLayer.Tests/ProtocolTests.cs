@@ -91,5 +91,44 @@ namespace BioWes.DataLayer.Tests
                 Assert.Equal(0, _db.Count(BioWesStorages.Local, "SELECT COUNT(*) FROM RTM_PROTOCOL_HEADS WHERE PH_NAME = @p0", name));
             }
         }
+
+        [Fact]
+        public void AValueSetByIndexReplacesTheOldOne()
+        {
+            using (ProtocolStorage storage = _db.Open())
+            {
+                ProtocolTemplate template = Build.Template(storage, true, "Numeric");
+                Protocol protocol = Build.Protocol(template);
+                Value first = new Value(template.Field("Numeric field"), 1.0), second = new Value(template.Field("Numeric field"), 2.0);
+                protocol.Values.Add(first);
+                protocol.Values[0] = second;
+                Assert.Equal(new[] { second }, protocol.Values.Cast<Value>());
+            }
+        }
+
+        [Fact]
+        public void ANumericValueReadsAsInt32()
+        {
+            using (ProtocolStorage storage = _db.Open())
+            {
+                ProtocolTemplate template = Build.Template(storage, true, "Numeric");
+                Assert.Equal(12, new Value(template.Field("Numeric field"), 12.0).GetInt32());
+            }
+        }
+
+        [Fact]
+        public void AFilePutIntoAValueOfAProtocolGetsItsTypeFromTheStorage()
+        {
+            using (ProtocolStorage storage = _db.Open())
+            {
+                ProtocolTemplate template = Build.Template(storage, true, "File");
+                Protocol protocol = Build.Protocol(template);
+                Value value = new Value(template.Field("File field"), new File(Encoding.UTF8.GetBytes("1"), "first.txt"));
+                protocol.Values.Add(value);
+                var later = new File(Encoding.UTF8.GetBytes("2"), "later.csv");
+                value.Data[0] = later;
+                Assert.Equal("csv", later.FileType.Extension);
+            }
+        }
     }
 }

@@ -142,5 +142,32 @@ namespace BioWes.DataLayer.Tests
                 Assert.Equal(Encoding.UTF8.GetBytes("local"), _db.Scalar(BioWesStorages.LocalFiles, "SELECT FS_DATA FROM DAT_FILES_STORAGE WHERE ID_FILE_STORAGE = @p0", id));
             }
         }
+
+        [Fact]
+        public void MultiplicityMinimumCanBeSetBackToOne()
+        {
+            using (ProtocolStorage storage = _db.Open())
+            {
+                var count = new ValueTemplate(storage.Type("Numeric"), "Count");
+                count.MultiplicityMin = 3;
+                count.MultiplicityMin = 1;
+                Assert.Equal((short)1, count.MultiplicityMin);
+            }
+        }
+
+        [Fact]
+        public void ValueTemplatesBoundThroughIListKeepUniqueNamesAndAreReplacedByIndex()
+        {
+            using (ProtocolStorage storage = _db.Open())
+            {
+                ProtocolTemplate template = storage.CreateNewProtocolTemplate(Build.Name("Template"));
+                System.Collections.IList bound = template.ValueTemplates;
+                bound.Add(new ValueTemplate(storage.Type("Numeric"), "Count"));
+                Assert.Throws<DuplicateValueTemplateKeyException>(() => bound.Add(new ValueTemplate(storage.Type("Numeric"), "Count")));
+                var replacement = new ValueTemplate(storage.Type("SmallString"), "Count");
+                template.ValueTemplates[0] = replacement;
+                Assert.Equal(new[] { replacement }, template.ValueTemplates.Cast<ValueTemplate>());
+            }
+        }
     }
 }

@@ -99,6 +99,63 @@ namespace BioWes.DataLayer.Tests
             }
         }
 
+        [Fact]
+        public void ClearingTheParentGroupIsSaved()
+        {
+            string name = Build.Name("Group");
+            using (ProtocolStorage storage = _db.Open())
+            {
+                ProtocolTemplateGroup group = storage.CreateNewProtocolTemplateGroup(name);
+                group.ParentGroup = storage.ProtocolTemplateGroups.Single(g => g.Name == "Default");
+                group.Save();
+            }
+            using (ProtocolStorage storage = _db.Open())
+            {
+                ProtocolTemplateGroup group = storage.ProtocolTemplateGroups.Single(g => g.Name == name);
+                group.ParentGroup = null;
+                Assert.Null(group.ParentGroup);
+                group.Save();
+            }
+            using (ProtocolStorage storage = _db.Open())
+                Assert.Null(storage.ProtocolTemplateGroups.Single(g => g.Name == name).ParentGroup);
+        }
+
+        [Fact]
+        public void ListsAreCompleteWhenSingleItemsWereLoadedFirst()
+        {
+            string groupName = Build.Name("Group"), protocolName, otherName;
+            using (ProtocolStorage storage = _db.Open())
+            {
+                storage.CreateNewProtocolTemplateGroup(groupName).Save();
+                Protocol protocol = Build.Protocol(Build.Template(storage, true));
+                protocol.Save();
+                protocolName = protocol.Name;
+                otherName = Build.Template(storage, true).Name;
+            }
+            using (ProtocolStorage storage = _db.Open())
+            {
+                storage.ClearCache();
+                ProtocolTemplate template = storage.Protocols.Single(p => p.Name == protocolName).ProtocolTemplate;
+                Assert.Equal("Default", template.Group.Name);
+                Assert.Contains(storage.ProtocolTemplateGroups, g => g.Name == groupName);
+                Assert.Contains(storage.ProtocolTemplates, t => t.Name == otherName);
+            }
+        }
+
+        [Fact]
+        public void AReloadDiscardsRemovedValueTemplates()
+        {
+            using (ProtocolStorage storage = _db.Open())
+            {
+                ProtocolTemplate template = Build.Template(storage, false, "Numeric");
+                template.ValueTemplates.Remove(template.Field("Numeric field"));
+                template.Reload();
+                template.Description = "edited";
+                template.Save();
+                Assert.Equal(1, _db.Count(BioWesStorages.Local, "SELECT COUNT(*) FROM DEF_PROTOCOL_VALUES v JOIN DEF_PROTOCOL_HEADS h ON h.ID_DEF_PROTOCOL_HEAD = v.ID_DEF_PROTOCOL_HEAD WHERE PH_NAME = @p0", template.Name));
+            }
+        }
+
         static string clone_name(string name) => name + "_clone";
     }
 }
