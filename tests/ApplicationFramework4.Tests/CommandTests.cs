@@ -139,6 +139,60 @@ namespace ApplicationFramework4.Tests
             Assert.Equal(new[] { "commit a", "undo b", "commit a", "commit c", "undo d", "undo c" }, log);
         }
 
+        [Fact]
+        public void UpdateReportsWhetherTheEnabledStateChanged()
+        {
+            var log = new List<string>();
+            Program.Run(app =>
+            {
+                var commands = app.CommandManager.Commands;
+                var editor = new Editor(log);
+                var plain = new PlainTarget(log);
+                app.CommandManager.AddCommandTargetLookup(new Lookup(editor));
+                var copy = commands["Edit.Copy"];
+                var delete = commands["Edit.Delete"];
+                var cut = (TargetedCommand)commands["Edit.Cut"];
+                cut.Target = plain;
+                copy.Update(); delete.Update(); cut.Update();
+                Assert.Equal(new[] { false, false, false }, new[] { copy.Update(), delete.Update(), cut.Update() });
+
+                editor.CanCopy = true;
+                editor.CanDelete = true;
+                plain.Enabled = true;
+                Assert.Equal(new[] { true, true, true }, new[] { copy.Update(), delete.Update(), cut.Update() });
+                Assert.Equal(new[] { false, false, false }, new[] { copy.Update(), delete.Update(), cut.Update() });
+            });
+        }
+
+        [Fact]
+        public void AddOrReplaceKeepsTheCommandList()
+        {
+            Program.Run(app =>
+            {
+                var commands = app.CommandManager.Commands;
+                int count = commands.Count;
+                var oldPrint = commands["File.Print"];
+                var print = commands.AddOrReplace(typeof(FilePrintCommand));
+                var notes = commands.AddOrReplace(typeof(NotesCommand));
+                Assert.Equal(count + 1, commands.Count);
+                Assert.Contains(print, commands);
+                Assert.DoesNotContain(oldPrint, commands);
+                Assert.Same(notes, commands[commands.Count - 1]);
+
+                var own = new CommandCollection(app.CommandManager);
+                Assert.Same(own.AddOrReplace(typeof(NotesCommand)), own["Notes.Open"]);
+                Assert.Equal(1, own.Count);
+            });
+        }
+
+        [Fact]
+        public void ZeroCapacityKeepsNoUndo()
+        {
+            var undo = new UndoManager { Capacity = 0 };
+            undo.Push(new Typing("a", new List<string>()));
+            Assert.False(undo.CanUndo);
+        }
+
         // A focused editor: the command target the face's lookup finds.
         class Editor : ICommandTarget, ISupportsClipboardOperations, ISupportsEditOperations
         {
@@ -185,6 +239,11 @@ namespace ApplicationFramework4.Tests
             public ArchiveCommand(List<string> log) { _log = log; }
             public override string Name { get { return "Notes.Archive"; } }
             public override void ExecuteDefault() { _log.Add("archive"); }
+        }
+
+        class NotesCommand : StandardEmbeddedCommand
+        {
+            public override string Name { get { return "Notes.Open"; } }
         }
 
         class Typing : IUndoItem

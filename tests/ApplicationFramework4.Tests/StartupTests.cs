@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using draraLix.ApplicationFramework4;
 using draraLix.ApplicationFramework4.Face;
@@ -53,6 +54,24 @@ namespace ApplicationFramework4.Tests
                 Program.WaitUntil(() => SplashForms().Any(f => f.Visible));
             });
             Assert.True(aboutShown);
+        }
+
+        [Fact]
+        public void TextSetBeforeShowAppearsOnTheSplash()
+        {
+            string text = null;
+            Program.Run(app =>
+            {
+                var splash = new SplashScreen(new SplashImages(), "Splash", false);
+                Assert.True(Task.Run(() => splash.SetText("Starting")).Wait(5000));
+                splash.Show();
+                Program.WaitUntil(() => SplashForms().Any(f => f.Visible));
+                var form = SplashForms().Single();
+                text = (string)form.Invoke((System.Func<string>)(() => string.Join("", form.Controls.OfType<Label>().Select(l => l.Text))));
+                splash.Close();
+                Program.WaitUntil(() => SplashForms().Length == 0);
+            });
+            Assert.Equal("Starting", text);
         }
 
         [Fact]

@@ -56,6 +56,8 @@ namespace Patriot.Tests
             Assert.False(anna.IsInRole("module=Reports role=Reader"));
             Assert.False(anna.IsInRole("module=Nowhere role=Clerk"));
             Assert.False(anna.IsInRole("module=Stock role=Janitor"));
+            // A number or a quoted value may be followed by a separator before the next key.
+            Assert.True(anna.IsInRole("module=1; role='Clerk', form=PriceList r"));
         }
 
         [Fact]
