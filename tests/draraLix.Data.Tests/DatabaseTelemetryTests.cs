@@ -76,5 +76,27 @@ namespace draraLix.Tests
             Assert.True(setup.TableExists("TLMTR_NODE"));
             Assert.Throws<TelemetryException>(() => new TelemetryServerDatabase(Aliases.Ensure(_server, "Work")).LoadTelemetry(1));
         }
+
+        /// <summary>Takes a snapshot on demand, as the manager's trigger does.</summary>
+        class SnapshotServer : DatabaseTelemetryServer
+        {
+            public SnapshotServer(TelemetryManager manager) : base(manager) { }
+            public void Snapshot() => OnSnapshot();
+        }
+
+        [Fact]
+        public void ASnapshotBeforeConfigureDoesNotStopLaterSaves()
+        {
+            DatabaseSetup setup = Aliases.Point("Snapshots", _server.DataSource);
+            var manager = new TelemetryManager();
+            manager.AppendNode(new StringNode("Lab", "lab", "bench 4"));
+            using (var server = new SnapshotServer(manager))
+            {
+                server.Snapshot();
+                server.Configure(new System.Collections.Generic.Dictionary<string, object> { { "Database", "Snapshots" }, { "SavePeriod", "60" }, { "MaxAgeOfData", "30" } });
+                server.Snapshot();
+            }
+            Assert.NotEmpty(new TelemetryServerDatabase(setup).LoadTelemetry(1).Rows);
+        }
     }
 }

@@ -24,6 +24,21 @@ namespace draraLix.Tests
             Assert.Equal(new[] { "Add [a, 1] ", "Add [b, 2] ", "Replace [a, 3] [a, 1]", "Remove  [b, 2]", "Reset  " }, changes);
         }
 
+        [Fact]
+        public void ExtendedCollectionReplacesByIndexAndReportsEachChange()
+        {
+            var list = new ExtendedObservableCollection<string> { "a", "b", "c" };
+            var changes = new List<string>();
+            list.ItemAdded += (s, e) => changes.Add("+" + e.Subject);
+            list.ListChanged += (s, e) => changes.Add(e.ListChangedType + " " + e.NewIndex);
+            list.RemoveAt(2);
+            list[0] = "x";
+            ((System.Collections.IList)list)[1] = "y";
+            ((System.Collections.IList)list).Add("z");
+            Assert.Equal(new[] { "x", "y", "z" }, list);
+            Assert.Equal(new[] { "ItemDeleted 2", "ItemDeleted 0", "+x", "ItemAdded 0", "ItemDeleted 1", "+y", "ItemAdded 1", "+z", "ItemAdded 2" }, changes);
+        }
+
         class Person : PropertyValueChangedDistributor
         {
             string _name = "Ann";
@@ -45,6 +60,16 @@ namespace draraLix.Tests
             Assert.Same(person, sender);
             Assert.Same(person, seen.Subject);
             Assert.Equal(("Name", "Ann", "Bob"), (seen.PropertyName, (string)seen.OldValue, (string)seen.NewValue));
+        }
+
+        [Fact]
+        public void DistributorStaysSilentWhileEventsAreTurnedOff()
+        {
+            var person = new Person { FirePropertyValueChangedEvents = false };
+            int seen = 0;
+            person.PropertyValueChanged += (s, e) => seen++;
+            person.Name = "Bob";
+            Assert.Equal(0, seen);
         }
     }
 }

@@ -39,6 +39,7 @@ namespace draraLix.Tests
             public string Host { get; set; }
             internal bool Secret { get; set; }
             public DateTime When { get; set; }
+            public object Tag { get; set; }
         }
 
         [Fact]
@@ -113,6 +114,18 @@ namespace draraLix.Tests
             Assert.Equal(43, target.Port);
             Assert.Equal("db2", target.Host);
             Assert.Contains("Nope", memory.Text());
+        }
+
+        [Fact]
+        public void NoParametersAndAssignableValuesConfigureAsIs()
+        {
+            var plugin = new Plugin();
+            ConfigurationHelper.Configure(plugin, null);
+            Assert.Empty(plugin.Set);
+
+            var target = new Target();
+            ConfigurationHelper.ReflectionConfigure(target, new Dictionary<string, object> { ["Tag"] = "blue" }, null, ReflectionConfigurationOptions.None);
+            Assert.Equal("blue", target.Tag);
         }
 
         [Fact]

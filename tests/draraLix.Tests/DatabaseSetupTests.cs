@@ -55,6 +55,32 @@ namespace draraLix.Tests
             Assert.Equal("Server=db;Pwd=***;password=***", DatabaseSetup.ObfuscateConnectionString("Server=db;Pwd=x;password=a=b"));
         }
 
+        /// <summary>A builder named by its type, as a "Custom" setup is.</summary>
+        public class CustomBuilder : IDatabaseSetupBuilder
+        {
+            readonly SqlConnectionStringBuilder _cs = new SqlConnectionStringBuilder();
+            public DatabaseType Type => DatabaseType.Custom;
+            public System.Data.Common.DbProviderFactory Factory => SqlClientFactory.Instance;
+            public System.Data.Common.DbConnectionStringBuilder ConnectionStringBuilder => _cs;
+            public void SetProperty(string name, object value) { _cs[name] = value; }
+            public object GetProperty(string name) => _cs[name];
+            public System.Data.Common.DbCommand CreateTableExistsCommand(string tableName) { throw new NotSupportedException(); }
+            public System.Data.Common.DbCommand CreateTriggerExistsCommand(string triggerName) { throw new NotSupportedException(); }
+            public System.Data.Common.DbCommand CreateStoredProcedureExistsCommand(string procedureName) { throw new NotSupportedException(); }
+            public void DropDatabase() { throw new NotSupportedException(); }
+        }
+
+        [Fact]
+        public void CustomSetupClonesAndSecretsInQuotedValuesAreHidden()
+        {
+            DatabaseSetup custom = DatabaseSetup.FromString("DatabaseType=" + typeof(CustomBuilder).AssemblyQualifiedName + ";Server=db;Password=x");
+            var copy = (DatabaseSetup)custom.Clone();
+            Assert.Equal(DatabaseType.Custom, copy.DatabaseType);
+            Assert.Equal("db", copy["Server"]);
+
+            Assert.Equal("Server=db;Password=***;Database=Lab", DatabaseSetup.ObfuscateConnectionString("Server=db;Password=\"a;b\";Database=Lab"));
+        }
+
         [Fact]
         public void ProviderLoadedByNameIsNeededOnlyForItsConnectionString()
         {

@@ -82,6 +82,37 @@ namespace draraLix.Tests
         }
 
         [Fact]
+        public void UnnamedQueuesAreAllConfigured()
+        {
+            var section = (QueueTestSection)_dir.Config("queueTest", "draraLix.Tests.QueueTestSection, draraLix.Tests",
+                "<queueTest><queues>"
+                + "<queue type='draraLix.IO.Queues.FileQueue`1, draraLix'><parameter name='Directory' value='" + _dir["a"] + "'/></queue>"
+                + "<queue type='draraLix.IO.Queues.FileQueue`1, draraLix'><parameter name='Directory' value='" + _dir["b"] + "'/></queue>"
+                + "</queues></queueTest>").GetSection("queueTest");
+            var queue = new MultiQueue<Job>(section.Queues);
+            queue.Enqueue(new Job { Name = "x", Id = "x" });
+            Assert.Equal(2, queue.Count);
+        }
+
+        class FailingSerializer : LegacyXmlSerializer
+        {
+            public FailingSerializer() : base(typeof(Job)) { }
+            public override void Serialize(Stream stream, object o)
+            {
+                stream.WriteByte((byte)'<');
+                throw new IOException("disk full");
+            }
+        }
+
+        [Fact]
+        public void FailedEnqueueLeavesNoFileBehind()
+        {
+            var queue = new FileQueue<Job>(_dir["q"], FileInfoComparer.LastWriteTimeAscending, new FailingSerializer(), null, null);
+            Assert.Throws<IOException>(() => queue.Enqueue(new Job { Name = "x", Id = "x" }));
+            Assert.Equal(0, queue.Count);
+        }
+
+        [Fact]
         public void FileQueueKeepsOneFilePerItemOldestFirst()
         {
             FileQueue<Job> queue = Files(_dir["q"]);

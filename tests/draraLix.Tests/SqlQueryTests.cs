@@ -71,6 +71,31 @@ namespace draraLix.Tests
             Assert.Throws<InvalidOperationException>(() => bare.CreateCommand());
         }
 
+        class Nulls : IQueryParameterValueProvider
+        {
+            public bool TryGetParameterValue(QueryParameter parameter, out object value)
+            {
+                value = null;
+                return true;
+            }
+        }
+
+        [Fact]
+        public void QueryFromASetupOrReassignedKeepsItsPartsAndNullValuesGoAsDBNull()
+        {
+            var built = new SqlQuery(DatabaseSetupListSection.GetSection().Databases["Main"]) { CommandText = "SELECT 1" };
+            Assert.Equal("Main##SELECT 1", built.Query);
+
+            var procedure = new SqlQuery(@"\|Main|storedprocedure|GEN_ID");
+            procedure.Query = procedure.Query;
+            Assert.Equal(CommandType.StoredProcedure, procedure.CommandType);
+            Assert.Equal("GEN_ID", procedure.CommandText);
+
+            var typed = new SqlQuery("Main##SELECT ${id:Int32}");
+            typed.Parameters.ProvideValues(new Nulls(), ProvideValueBehavior.IfNecessary);
+            Assert.Equal(DBNull.Value, typed.CreateCommand().Parameters[0].Value);
+        }
+
         [Fact]
         public void ParametersMustHaveValuesAndProvidersFillThem()
         {

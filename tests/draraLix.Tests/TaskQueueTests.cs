@@ -75,5 +75,18 @@ namespace draraLix.Tests
             disposed.Dispose();
             Assert.Throws<ObjectDisposedException>(() => disposed.Start());
         }
+
+        [Fact]
+        public void RunningTaskCanBeDisposed()
+        {
+            var release = new ManualResetEventSlim();
+            TaskQueueTask task = Task("slow");
+            task.Action = () => release.Wait(5000);
+            var queue = new TaskQueue();
+            queue.Add(task);
+            queue.Start();
+            task.Dispose();
+            release.Set();
+        }
     }
 }

@@ -141,6 +141,18 @@ namespace draraLix.Tests
         }
 
         [Fact]
+        public void NodeReplacedByIndexCanJoinAnotherParent()
+        {
+            var folder = new VoidNode("Folder");
+            var old = new StringNode("Old", "o", "x");
+            folder.Children.Add(old);
+            folder.Children[0] = new StringNode("New", "n", "y");
+            var other = new VoidNode("Other");
+            other.Children.Add(old);
+            Assert.Same(other, old.Parent);
+        }
+
+        [Fact]
         public void XmlExportWritesTypesNilAndChangeTime()
         {
             var empty = new MemoryStream();

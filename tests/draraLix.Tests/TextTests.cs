@@ -94,6 +94,13 @@ namespace draraLix.Tests
         }
 
         [Fact]
+        public void StringFormatterAlignsEveryLineToTheWidth()
+        {
+            Assert.Equal("a  b" + Environment.NewLine + "    " + Environment.NewLine + "c   ", StringFormatter.Align("a b\n\nc", 4, Alignment.Justified));
+            Assert.Equal("ab..." + Environment.NewLine + "cd   ", StringFormatter.Align("abcdefgh\ncd", 5, Alignment.Left));
+        }
+
+        [Fact]
         public void DiacriticsAreStrippedDirectlyAndAsEncoderFallback()
         {
             Assert.Equal("Prilis zlutoucky kun upel dabelske ody", "Příliš žluťoučký kůň úpěl ďábelské ódy".StripDiacritics());
