@@ -100,6 +100,9 @@ namespace draraLix.ApplicationFramework4.Face.Dx
             {
                 CommandLink     link            = (CommandLink)e.NewItems[0];
                 BarItem         item            = BarItemHelper.CreateBarItem(link, this.GroupControl.Ribbon);
+                // A hidden command gets no bar item and is left out.
+                if (item == null)
+                    return;
                 BarItemLink     ivlink          = this.GroupControl.ItemLinks.Insert(e.NewStartingIndex, item);
                 // The Begin flag makes this link start a new visual group with a separator.
                 if ((link.Control & CommandControl.BeginGroup) == CommandControl.BeginGroup)
