@@ -145,6 +145,57 @@ namespace Face.Dx.Tests
                 p.Close();
             }
         }
+
+        [Fact]
+        public void HidingAndShowingTheNoticeBringsTheContentBackToItsPlace()
+        {
+            using (var p = Program.Start())
+            {
+                Form dialog = null;
+                TextEdit name = null;
+                SimpleButton ok = null;
+                NotificationPanel notice = null;
+                p.Ui(() =>
+                {
+                    dialog = new XtraForm { Text = "Sample", ClientSize = new System.Drawing.Size(300, 200) };
+                    name = new TextEdit { Location = new System.Drawing.Point(10, 10), Width = 200 };
+                    ok = new SimpleButton { Text = "OK", Location = new System.Drawing.Point(10, 170), Anchor = AnchorStyles.Bottom | AnchorStyles.Left };
+                    notice = new NotificationPanel { Text = "The sample is shared." };
+                    dialog.Controls.AddRange(new Control[] { name, ok, notice });
+                });
+                p.Later(() => dialog.ShowDialog(p.Main));
+                p.Dialog(f => f == dialog);
+                int[] shown = p.Ui(() => new[] { name.Top, ok.Top, dialog.ClientSize.Height });
+                Assert.True(shown[0] >= p.Ui(() => notice.Bottom));
+
+                p.Ui(() => notice.Visible = false);
+                p.Ui(() => notice.Visible = true);
+                Assert.Equal(shown, p.Ui(() => new[] { name.Top, ok.Top, dialog.ClientSize.Height }));
+                p.Ui(() => dialog.Close());
+                p.Close();
+            }
+        }
+
+        [Fact]
+        public void ARecordGivenWhileViewingOnlyMakesItsEditorsReadOnly()
+        {
+            using (var p = Program.Start())
+            {
+                var sample = new Sample { Name = "Leaf" };
+                TextEdit name = null;
+                p.Ui(() =>
+                {
+                    var dialog = new XtraForm { Text = "Sample" };
+                    name = new TextEdit();
+                    dialog.Controls.Add(name);
+                    BindingHelper.AddBinding<Sample>(name, sample, s => s.Name, BindingOptions.DataSourceUpdateOnPropertyChanged);
+                    var errors = new DialogErrorProvider(dialog) { EditMode = EditMode.ViewOnly };
+                    errors.DataSource = sample;
+                });
+                Assert.True(p.Ui(() => name.Properties.ReadOnly));
+                p.Close();
+            }
+        }
     }
 
     static class ControlExtensions

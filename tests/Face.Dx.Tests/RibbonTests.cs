@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using DevExpress.XtraBars;
 using DevExpress.XtraBars.Ribbon;
 using DevExpress.XtraBars.Ribbon.Gallery;
 using draraLix.ApplicationFramework4.Face;
@@ -63,6 +64,40 @@ namespace Face.Dx.Tests
                 p.WaitUntil(() => buttonView.Text == "Renamed" && !buttonView.Enabled && !toggleView.Checked);
                 p.Ui(() => buttonView.PerformClick());
                 Assert.Equal(1, button.Executions);
+                p.Close();
+            }
+        }
+
+        /// <summary>A command the caller has hidden.</summary>
+        class HiddenCommand : TestCommand
+        {
+            public HiddenCommand(string name) : base(name) { }
+            public override bool Visible { get { return false; } }
+        }
+
+        [Fact]
+        public void HiddenCommandsAreLeftOutAndTheSpinnerTakesAWholeNumberValue()
+        {
+            using (var p = Program.Start())
+            {
+                var split = new MenuCommand("Split", p.Fw, new TestCommand("Shown"));
+                var spin = new SpinCommand("Spin");
+                p.Ui(() =>
+                {
+                    split.CommandLinks.Add(new HiddenCommand("Hidden"), CommandControl.Button, true);
+                    var group = p.Fw.Face.Ribbon.Tabs.CreateTab(StandardRibbonTabUIName.Home).Groups.CreateGroup(new UIName("Kinds", "Kinds"));
+                    group.Commands.Add(new HiddenCommand("Hidden button"), CommandControl.Button, true);
+                    group.Commands.Add(split, CommandControl.SplitButton);
+                    group.Commands.Add(spin, CommandControl.UpDownSpinner);
+                });
+                var splitView = (ToolStripSplitButton)p.View("Split");
+                p.Ui(() => splitView.ShowDropDown());
+                Assert.Equal(new[] { "Shown" }, p.Ui(() => splitView.DropDownItems.Cast<ToolStripItem>().Select(i => i.Text).ToArray()));
+                p.Ui(() => splitView.HideDropDown());
+
+                // A caller may set the editor's value as an int, as the command holds it.
+                p.Ui(() => ((BarEditItem)p.Item("Spin")).EditValue = 3);
+                Assert.Equal(new[] { 3, 1 }, new[] { spin.Value, spin.Executions });
                 p.Close();
             }
         }

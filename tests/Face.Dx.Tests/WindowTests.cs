@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using DevExpress.XtraBars.Docking;
 using draraLix.ApplicationFramework4.Documents;
 using draraLix.ApplicationFramework4.Face;
+using draraLix.ApplicationFramework4.Face.Dx;
 using Xunit;
 
 namespace Face.Dx.Tests
@@ -61,6 +62,31 @@ namespace Face.Dx.Tests
                 p.Ui(() => { p.Fw.Face.Windows.Remove("log"); p.Fw.Face.Windows.Remove("notes"); });
                 Assert.Empty(p.Ui(() => Program.Controls(p.Main).OfType<DockPanel>().ToList()));
                 Assert.Empty(Tabs(p));
+                p.Close();
+            }
+        }
+
+        /// <summary>A form the caller asks to show in a dock panel.</summary>
+        class ToolForm : Form, IWindow
+        {
+            public WindowDocking Docking { get { return WindowDocking.AnchorLeft; } }
+            public string Title { get { return "Tools"; } }
+            public object Control { get { return this; } }
+        }
+
+        [Fact]
+        public void ThePlainRibbonFaceRemovesFormWindowsAndShowsATabAddedAfterTheLastClosed()
+        {
+            using (var p = Program.Start(fw => fw.Face = new DxRibbonFace()))
+            {
+                var log = p.Ui(() => new PanelWindow("Log", WindowDocking.DockAsTab));
+                p.Ui(() => { p.Fw.Face.Windows["tools"] = new ToolForm(); p.Fw.Face.Windows["notes"] = new TabWindow("Notes"); });
+                Assert.Equal(2, p.Ui(() => Program.Controls(p.Main).OfType<RichTextBox>().Count(b => b.Visible)));
+
+                p.Ui(() => { p.Fw.Face.Windows.Remove("tools"); p.Fw.Face.Windows.Remove("notes"); });
+                Assert.Empty(p.Ui(() => Program.Controls(p.Main).OfType<RichTextBox>().ToList()));
+                p.Ui(() => p.Fw.Face.Windows["log"] = log);
+                Assert.True(p.Ui(() => log.Box.Visible));
                 p.Close();
             }
         }
