@@ -379,8 +379,8 @@ namespace BioWes.DataLayer.Client {
 					newString = o.ToString();
 					// Small text is limited to 2000 characters. The length exception is also
 					// caught below and wrapped as an incompatible data type error.
-					if( newString.Length > 2000 ) {
-						throw new StringLengthExceededException( typeof( Value ), "Data", newString.Length, 2000 );
+					if( newString.Length > Value.MaxStringValueLength ) {
+						throw new StringLengthExceededException( typeof( Value ), "Data", newString.Length, Value.MaxStringValueLength );
 					}
 				}
 				catch( Exception e ) {

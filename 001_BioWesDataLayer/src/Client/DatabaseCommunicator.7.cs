@@ -113,7 +113,7 @@ namespace BioWes.DataLayer.Client
                         else
                         {
                             // Default group id is 1 (NULL is not allowed)
-                            command.AddParameter("@GroupId", 1);
+                            command.AddParameter("@GroupId", ProtocolTemplateGroup.DefaultGroupId);
                         }
 
                         command.AddParameter("@ArchivationTime", protocolTemplate.ArchivationTime);
@@ -257,7 +257,7 @@ namespace BioWes.DataLayer.Client
                         }
                         else
                         {
-                            command.AddParameter("@GroupId", 1);
+                            command.AddParameter("@GroupId", ProtocolTemplateGroup.DefaultGroupId);
                         }
 
                         if (protocolTemplate.IdSuperior != -1)

@@ -53,9 +53,7 @@ namespace BioWes.DataLayer.Client
             {
                 if (_layout == null)
                 {
-                    // Uses the literal 2, which equals IdXsd; keep the two in step if either
-                    // changes.
-                    _layout = new FileCategory(2, 0, 0, "Xml Layout");
+                    _layout = new FileCategory(IdXsd, 0, 0, "Xml Layout");
                 }
                 return _layout;
             }
