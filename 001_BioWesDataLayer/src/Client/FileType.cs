@@ -66,7 +66,7 @@ namespace BioWes.DataLayer.Client
             get 
             {
                 if (_unknown == null)
-                    _unknown = new FileType(-1, (short)1, UnknownExtension, string.Empty, null);
+                    _unknown = new FileType(-1, 1, UnknownExtension, string.Empty, null);
                 return _unknown;
             }
         }

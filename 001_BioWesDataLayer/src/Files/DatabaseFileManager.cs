@@ -297,14 +297,10 @@ namespace BioWes.DataLayer.Files
                 DatabaseType dbType = DatabaseType.MsSql;
                 _databaseSetup = new DatabaseSetup(_dbAlias, dbType);
 
-                DatabaseSetup s = _databaseSetup;
-
-                s.ConnectionString.Add("Server", server);
-                s.ConnectionString.Add("Initial Catalog", database);
-                s.ConnectionString.Add("User ID", userName);
-                s.ConnectionString.Add("Password", password);
-
-                _databaseSetup = s;
+                _databaseSetup.ConnectionString.Add("Server", server);
+                _databaseSetup.ConnectionString.Add("Initial Catalog", database);
+                _databaseSetup.ConnectionString.Add("User ID", userName);
+                _databaseSetup.ConnectionString.Add("Password", password);
 
                 _readProcedureName = storedProcedureRead;
                 _readProcedureParamName = storedProcedureReadParam;
@@ -346,14 +342,10 @@ namespace BioWes.DataLayer.Files
             DatabaseType dbType = DatabaseType.MsSql;
             _databaseSetup = new DatabaseSetup(_dbAlias, dbType);
 
-            DatabaseSetup s = _databaseSetup;
-
-            s.ConnectionString.Add("Server", "192.168.1.1");
-            s.ConnectionString.Add("Initial Catalog", "DP_BIOWES_STORAGE");
-            s.ConnectionString.Add("User ID", "user");
-            s.ConnectionString.Add("Password", "password");
-
-            _databaseSetup = s;
+            _databaseSetup.ConnectionString.Add("Server", "192.168.1.1");
+            _databaseSetup.ConnectionString.Add("Initial Catalog", "DP_BIOWES_STORAGE");
+            _databaseSetup.ConnectionString.Add("User ID", "user");
+            _databaseSetup.ConnectionString.Add("Password", "password");
 
             _readProcedureName = "BIOWES_STORAGE_READ";
             _readProcedureParamName = "@ID_FILE";
