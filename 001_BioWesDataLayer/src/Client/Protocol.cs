@@ -1330,8 +1330,8 @@ namespace BioWes.DataLayer.Client
 						}
 						else if (obj is ProtocolTemplate)
 						{
-							ProtocolTemplate updatedProtocol = (ProtocolTemplate)obj;
-							updatedProtocol.RecordVersion += 1;
+							ProtocolTemplate updatedProtocolTemplate = (ProtocolTemplate)obj;
+							updatedProtocolTemplate.RecordVersion += 1;
 						}
 					}
 					// The removal lists are cleared only on success. After a failure they still

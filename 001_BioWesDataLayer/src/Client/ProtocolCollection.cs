@@ -239,11 +239,11 @@ namespace BioWes.DataLayer.Client
 
         public int Add(object value)
         {
-            var x = value as Protocol;
-            if (x == null)
+            var protocol = value as Protocol;
+            if (protocol == null)
                 throw new ArgumentException(BioWes.DataLayer.Resources.Messages.ProtocolCollection_CannotInsertWrongTypedObject);
             int count = _innerList.Count;
-            MyAdd(x);
+            MyAdd(protocol);
             return _innerList.Count > count ? count : -1;
         }
 
@@ -259,12 +259,12 @@ namespace BioWes.DataLayer.Client
 
         public void Insert(int index, object value)
         {
-            var x = value as Protocol;
+            var protocol = value as Protocol;
             // Null also fails this type check, so a null value is rejected here just as an object
             // of the wrong type is.
-            if (x == null)
+            if (protocol == null)
                 throw new ArgumentException(BioWes.DataLayer.Resources.Messages.ProtocolCollection_CannotInsertWrongTypedObject);
-            MyInsert(index, x);
+            MyInsert(index, protocol);
         }
 
         public bool IsFixedSize
@@ -274,11 +274,11 @@ namespace BioWes.DataLayer.Client
 
         public void Remove(object value)
         {
-            var x = value as Protocol;
+            var protocol = value as Protocol;
             // A value that is not a Protocol, or is null, is silently ignored and no events are
             // raised.
-            if (x != null)
-                MyRemove(x);
+            if (protocol != null)
+                MyRemove(protocol);
         }
 
         object IList.this[int index]
@@ -286,10 +286,10 @@ namespace BioWes.DataLayer.Client
             get { return _innerList[index]; }
             set
             {
-                var x = value as Protocol;
-                if (x == null)
+                var protocol = value as Protocol;
+                if (protocol == null)
                     throw new ArgumentException(BioWes.DataLayer.Resources.Messages.ProtocolCollection_CannotInsertWrongTypedObject);
-                MySet(index, x);
+                MySet(index, protocol);
             }
         }
 
