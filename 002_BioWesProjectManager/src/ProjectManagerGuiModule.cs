@@ -201,8 +201,8 @@ namespace BioWes.ProjectManager
 			_replicationProgressButtonItem.ItemClick += ReplicationStatusBar_ItemClick;
 			_replicationProgressEditItem = new BarEditItem();
 			// A marquee bar only shows activity, because the transfers report no percentage here.
-			RepositoryItemMarqueeProgressBar repositoryItemProgre = new RepositoryItemMarqueeProgressBar();
-			_replicationProgressEditItem.Edit = repositoryItemProgre;
+			RepositoryItemMarqueeProgressBar repositoryItemMarqueeProgressBar = new RepositoryItemMarqueeProgressBar();
+			_replicationProgressEditItem.Edit = repositoryItemMarqueeProgressBar;
 		}
 
 		#endregion
