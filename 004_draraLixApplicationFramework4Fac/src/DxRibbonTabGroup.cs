@@ -39,12 +39,12 @@ namespace draraLix.ApplicationFramework4.Face.Dx
 
                 // The current button state is read from the control, and the control only changes
                 // on a switch from null to a command or back.
-                bool needsButton = GroupControl.ShowCaptionButton;
+                bool hasButton = GroupControl.ShowCaptionButton;
                 bool wantsButton = (value != null);
 
                 // The handler is attached only when the button turns on and detached when it turns
                 // off, so it is never attached twice.
-                if (wantsButton != needsButton)
+                if (wantsButton != hasButton)
                 {
                     GroupControl.ShowCaptionButton = wantsButton;
 
