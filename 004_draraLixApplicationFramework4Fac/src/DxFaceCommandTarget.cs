@@ -560,7 +560,7 @@ namespace draraLix.ApplicationFramework4.Face.Dx {
 				sb.AppendLine();
 				if (node.Nodes != null && node.Nodes.Count > 0) {
 					// recursive
-					RecursiveAppendNodes(sb, node.Nodes, columns, indent + "\t"); // create deeper indent
+					RecursiveAppendNodes(sb, node.Nodes, columns, indent + Delimiter); // create deeper indent
 				}
 			}
 		}
