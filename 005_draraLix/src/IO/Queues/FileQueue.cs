@@ -311,10 +311,10 @@ namespace draraLix.IO.Queues
         /// <returns>Unique id as string</returns>
         private string GetItemUniqueId(T item)
         {
-            IUniqueId msg2 = item as IUniqueId;
-            if (msg2 != null)
+            IUniqueId uniqueIdItem = item as IUniqueId;
+            if (uniqueIdItem != null)
             {
-                return msg2.UniqueId.ToString();
+                return uniqueIdItem.UniqueId.ToString();
             }
             return Guid.NewGuid().ToString();
         }
