@@ -252,7 +252,7 @@ namespace draraLix.IO
                 sb.Append('\"');
                 sb.Append(_path);
                 sb.Append('\"');
-                return (Path)sb.ToString();
+                return sb.ToString();
             }
             
             return this;
