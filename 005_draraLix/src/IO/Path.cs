@@ -271,9 +271,9 @@ namespace draraLix.IO
             bool success = IsMono ? MakeRelativePathToManaged(sb, targetPath, options) : SafeNativeMethods.PathRelativePathTo(
                 sb,
                 this._path,
-                ((options & MakeRelativeOptions.SrcIsDir) != 0 ? 16 : 0),
+                ((options & MakeRelativeOptions.SrcIsDir) != 0 ? (int)FileAttributes.Directory : 0),
                 targetPath._path,
-                ((options & MakeRelativeOptions.TargetIsDir) != 0 ? 16 : 0));
+                ((options & MakeRelativeOptions.TargetIsDir) != 0 ? (int)FileAttributes.Directory : 0));
             if (success)
             {
                 // Drops a leading ".\" unless DotSlash is set, so ".\b\c.txt" becomes "b\c.txt". A

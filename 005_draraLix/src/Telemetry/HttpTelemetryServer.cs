@@ -175,7 +175,7 @@ namespace draraLix.Telemetry {
 
 						// and try to reply with an error
 						try {
-							context.Response.StatusCode = 500;
+							context.Response.StatusCode = (int) HttpStatusCode.InternalServerError;
 							StreamWriter writer = new StreamWriter(context.Response.OutputStream);
 							writer.WriteLine("500 Internal Server Error");
 							writer.WriteLine(e.Message);
@@ -235,7 +235,7 @@ namespace draraLix.Telemetry {
 			else {
 				// other methods are not supported
 
-				context.Response.StatusCode = 405;
+				context.Response.StatusCode = (int) HttpStatusCode.MethodNotAllowed;
 			}
 		}
 
@@ -295,7 +295,7 @@ namespace draraLix.Telemetry {
 				_log.DebugFormat(Resources.Messages.HttpTelemetryServer_RequestHandled, context.Request.Url);
 			}
 			else {
-				context.Response.StatusCode = 404;
+				context.Response.StatusCode = (int) HttpStatusCode.NotFound;
 			}
 		}
 

@@ -25,7 +25,7 @@ namespace draraLix.Device.Input
 
             // The value is in milliseconds, and one millisecond is 10,000 ticks. A failed call
             // reports zero idle time.
-            return TimeSpan.FromTicks((long)idleTime * 10000);
+            return TimeSpan.FromTicks((long)idleTime * TimeSpan.TicksPerMillisecond);
         }
     }
 }
