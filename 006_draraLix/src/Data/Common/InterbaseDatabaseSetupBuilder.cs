@@ -98,14 +98,14 @@ namespace draraLix.Data.Common
 
         public DbCommand CreateTriggerExistsCommand(string triggerName)
         {
-            DbParameter tableNameParam = Factory.CreateParameter();
-            tableNameParam.ParameterName = "@triggerName";
+            DbParameter triggerNameParam = Factory.CreateParameter();
+            triggerNameParam.ParameterName = "@triggerName";
             // Trigger names are upper-cased for the same reason as table names in RDB$TRIGGERS.
-            tableNameParam.Value = triggerName.ToUpper();
+            triggerNameParam.Value = triggerName.ToUpper();
 
             DbCommand command = Factory.CreateCommand();
             command.CommandText = "SELECT 1 FROM RDB$TRIGGERS WHERE RDB$TRIGGER_NAME=@triggerName;";
-            command.Parameters.Add(tableNameParam);
+            command.Parameters.Add(triggerNameParam);
 
             return command;
         }

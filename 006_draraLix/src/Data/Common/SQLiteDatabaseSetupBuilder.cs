@@ -97,7 +97,7 @@ namespace draraLix.Data.Common
       return cmd;
     }
 
-    public DbCommand CreateTriggerExistsCommand(string tableName)
+    public DbCommand CreateTriggerExistsCommand(string triggerName)
     {
       throw new NotSupportedException();
     }
