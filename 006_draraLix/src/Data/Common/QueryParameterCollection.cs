@@ -218,7 +218,7 @@ namespace draraLix.Data.Common
         throw new IndexOutOfRangeException();
       }            
       // Replaces the entry in place, so the named slot keeps its position in the list.
-      _innerList[index] = (QueryParameter)((object)value);
+      _innerList[index] = (QueryParameter)value;
     }
 
     protected override void SetParameter(int index, DbParameter value)
@@ -227,7 +227,7 @@ namespace draraLix.Data.Common
       {
         throw new IndexOutOfRangeException();
       }            
-      _innerList[index] = (QueryParameter)((object)value);
+      _innerList[index] = (QueryParameter)value;
     }
 
     public override object SyncRoot
