@@ -7,7 +7,7 @@ using Xunit;
 
 namespace ApplicationFramework4.Tests
 {
-    /// <summary>Job 2: the standard commands, their handlers, targets, substitution and the undo manager.</summary>
+    /// <summary>The standard commands, their handlers, targets, substitution and the undo manager.</summary>
     public class CommandTests
     {
         static readonly string[] StandardNames =

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace ApplicationFramework4.Tests
 {
-    /// <summary>Job 5: the framework.config files of the global, anonymous and authenticated levels.</summary>
+    /// <summary>The framework.config files of the global, anonymous and authenticated levels.</summary>
     public class ConfigurationTests
     {
         static void LogOn(AppFramework app) { app.UserManager.Logon("anna", "secret"); }

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace ApplicationFramework4.Tests
 {
-    /// <summary>Job 4: documents of the caller's type through the File commands, the file dialogs and the save prompt.</summary>
+    /// <summary>Documents of the caller's type through the File commands, the file dialogs and the save prompt.</summary>
     public class DocumentTests : IDisposable
     {
         readonly string _folder = Path.Combine(Path.GetTempPath(), "af4-notes-" + Guid.NewGuid().ToString("N"));

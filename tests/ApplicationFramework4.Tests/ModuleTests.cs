@@ -6,7 +6,7 @@ using Xunit;
 
 namespace ApplicationFramework4.Tests
 {
-    /// <summary>Job 1: modules from configuration, through ConfigModuleLocator and ModuleManager.</summary>
+    /// <summary>Modules from configuration, through ConfigModuleLocator and ModuleManager.</summary>
     public class ModuleTests
     {
         [Fact]

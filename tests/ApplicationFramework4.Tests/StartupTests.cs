@@ -8,7 +8,7 @@ using Xunit;
 
 namespace ApplicationFramework4.Tests
 {
-    /// <summary>Job 6: localization, the splash screen and the single-instance lockout.</summary>
+    /// <summary>Localization, the splash screen and the single-instance lockout.</summary>
     public class StartupTests
     {
         [Fact]

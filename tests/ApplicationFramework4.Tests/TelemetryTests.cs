@@ -6,7 +6,7 @@ using Xunit;
 
 namespace ApplicationFramework4.Tests
 {
-    /// <summary>Job 7: the telemetry servers of App.config start with the framework and serve its nodes.</summary>
+    /// <summary>The telemetry servers of App.config start with the framework and serve its nodes.</summary>
     public class TelemetryTests
     {
         [Fact]

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace ApplicationFramework4.Tests
 {
-    /// <summary>Job 3: log on and off through UserManager with the SimpleAuthenticationProvider of App.config.</summary>
+    /// <summary>Log on and off through UserManager with the SimpleAuthenticationProvider of App.config.</summary>
     public class UserTests
     {
         /// <summary>

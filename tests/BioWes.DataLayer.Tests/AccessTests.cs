@@ -5,7 +5,7 @@ using Xunit;
 
 namespace BioWes.DataLayer.Tests
 {
-    /// <summary>Job 6: what a user may read and change follows the level granted to him; the creator owns what he creates.</summary>
+    /// <summary>What a user may read and change follows the level granted to him; the creator owns what he creates.</summary>
     [Collection("BioWes")]
     public class AccessTests
     {

@@ -7,7 +7,7 @@ using File = BioWes.DataLayer.Client.File;
 
 namespace BioWes.DataLayer.Tests
 {
-    /// <summary>Job 5: file contents through the file-system and the database file managers; file relations.</summary>
+    /// <summary>File contents through the file-system and the database file managers; file relations.</summary>
     [Collection("BioWes")]
     public class FileTests
     {

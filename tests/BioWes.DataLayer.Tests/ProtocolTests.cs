@@ -7,7 +7,7 @@ using File = BioWes.DataLayer.Client.File;
 
 namespace BioWes.DataLayer.Tests
 {
-    /// <summary>Job 4: protocols from a completed template, with values of every kind, additional infos and files.</summary>
+    /// <summary>Protocols from a completed template, with values of every kind, additional infos and files.</summary>
     [Collection("BioWes")]
     public class ProtocolTests
     {

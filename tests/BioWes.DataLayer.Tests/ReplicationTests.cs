@@ -8,7 +8,7 @@ using File = BioWes.DataLayer.Client.File;
 
 namespace BioWes.DataLayer.Tests
 {
-    /// <summary>Jobs 7 and 8: replication to the central storage, and download from it.</summary>
+    /// <summary>Replication to the central storage, and download from it.</summary>
     [Collection("BioWes")]
     public class ReplicationTests
     {

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace BioWes.DataLayer.Tests
 {
-    /// <summary>Job 1: open the local storage, log a BioWes user on, browse.</summary>
+    /// <summary>Open the local storage, log a BioWes user on, browse.</summary>
     [Collection("BioWes")]
     public class StorageTests
     {

@@ -6,7 +6,7 @@ using File = BioWes.DataLayer.Client.File;
 
 namespace BioWes.DataLayer.Tests
 {
-    /// <summary>Jobs 2 and 3: template groups; templates with their value templates and files.</summary>
+    /// <summary>Template groups; templates with their value templates and files.</summary>
     [Collection("BioWes")]
     public class TemplateTests
     {

@@ -18,7 +18,7 @@ namespace BioWes.ProjectManager.Tests
         public JobTests(Storages db) { _db = db; }
 
         [Fact]
-        public void Job1_StartShowsTheRibbonAskForTheLogonAndLogoffClosesTheModulesWindows()
+        public void StartShowsTheRibbonAskForTheLogonAndLogoffClosesTheModulesWindows()
         {
             using (var p = Program.Start())
             {
@@ -53,7 +53,7 @@ namespace BioWes.ProjectManager.Tests
         }
     
         [Fact]
-        public void Job2_TheListsShowTheStoragePickingARowTellsTheSubscribersAndRefreshReloads()
+        public void TheListsShowTheStoragePickingARowTellsTheSubscribersAndRefreshReloads()
         {
             using (var p = Program.StartLoggedOn())
             {
@@ -109,7 +109,7 @@ namespace BioWes.ProjectManager.Tests
             p.Ui(() => Program.Controls(dialog).OfType<TextEdit>().Single(t => t.Name == "nameTextEdit").Text = name);
 
         [Fact]
-        public void Job3_NewGroupTemplateAndProtocolAreMadeAndToldToTheSubscribers()
+        public void NewGroupTemplateAndProtocolAreMadeAndToldToTheSubscribers()
         {
             using (var p = Program.StartLoggedOn())
             {
@@ -183,7 +183,7 @@ namespace BioWes.ProjectManager.Tests
         }
 
         [Fact]
-        public void Job4_TemplatesAndProtocolsAreReplicatedToTheCentralStorage()
+        public void TemplatesAndProtocolsAreReplicatedToTheCentralStorage()
         {
             using (var p = Program.StartLoggedOn())
             {
@@ -222,7 +222,7 @@ namespace BioWes.ProjectManager.Tests
         }
     
         [Fact]
-        public void Job5_ATemplateAndAProtocolAreDownloadedFromTheCentralStorage()
+        public void ATemplateAndAProtocolAreDownloadedFromTheCentralStorage()
         {
             using (var p = Program.StartLoggedOn())
             {
@@ -274,7 +274,7 @@ namespace BioWes.ProjectManager.Tests
         }
     
         [Fact]
-        public void Job6_TheFileServicesManageChooseAndSelectFilesAndTheDataManagerListsTheStorage()
+        public void TheFileServicesManageChooseAndSelectFilesAndTheDataManagerListsTheStorage()
         {
             string dir = Path.Combine(Path.GetTempPath(), "pm-files-" + System.Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(dir, "sub", "deeper"));

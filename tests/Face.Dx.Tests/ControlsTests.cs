@@ -37,7 +37,7 @@ namespace Face.Dx.Tests
         }
     }
 
-    /// <summary>Job 8: the controls the face offers to module code.</summary>
+    /// <summary>The controls the face offers to module code.</summary>
     public class ControlsTests
     {
         static List<Button> Buttons(Control parent)

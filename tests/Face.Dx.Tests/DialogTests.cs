@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Face.Dx.Tests
 {
-    /// <summary>Jobs 5 and 6: the logon dialog and the settings window, opened from the ribbon.</summary>
+    /// <summary>The logon dialog and the settings window, opened from the ribbon.</summary>
     public class DialogTests
     {
         /// <summary>Puts the command on the quick access toolbar and clicks it there.</summary>

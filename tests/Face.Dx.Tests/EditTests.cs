@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Face.Dx.Tests
 {
-    /// <summary>Job 7: the edit commands act on the focused text box; context help asks the focused window.</summary>
+    /// <summary>The edit commands act on the focused text box; context help asks the focused window.</summary>
     public class EditTests
     {
         /// <summary>Clicks the ribbon button of a framework command once the ribbon shows it enabled.</summary>

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Face.Dx.Tests
 {
-    /// <summary>Job 1: the main window and its ribbon, menus, status bar; closing it.</summary>
+    /// <summary>The main window and its ribbon, menus, status bar; closing it.</summary>
     public class MainWindowTests
     {
         [Fact]

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Face.Dx.Tests
 {
-    /// <summary>Jobs 2 and 3: the command controls of the ribbon; module ribbons and contextual tabs.</summary>
+    /// <summary>The command controls of the ribbon; module ribbons and contextual tabs.</summary>
     public class RibbonTests
     {
         [Fact]

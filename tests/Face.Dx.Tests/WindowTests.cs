@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Face.Dx.Tests
 {
-    /// <summary>Job 4: windows as tabs of the MDI area and as dock panels.</summary>
+    /// <summary>Windows as tabs of the MDI area and as dock panels.</summary>
     public class WindowTests
     {
         internal static string[] Tabs(Program p)

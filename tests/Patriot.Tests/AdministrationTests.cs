@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Patriot.Tests
 {
-    /// <summary>Job 5: a user manager administers the Patriot users through the API.</summary>
+    /// <summary>A user manager administers the Patriot users through the API.</summary>
     [Collection("Patriot")]
     public class AdministrationTests
     {

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Patriot.Tests
 {
-    /// <summary>Job 3: logging on with a chip card, looked up in the chip-card access database.</summary>
+    /// <summary>Logging on with a chip card, looked up in the chip-card access database.</summary>
     [Collection("Patriot")]
     public class ChipTests
     {

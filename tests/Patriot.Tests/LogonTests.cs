@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Patriot.Tests
 {
-    /// <summary>Job 2: logging on as a Patriot user through the framework, and the user's roles.</summary>
+    /// <summary>Logging on as a Patriot user through the framework, and the user's roles.</summary>
     [Collection("Patriot")]
     public class LogonTests
     {

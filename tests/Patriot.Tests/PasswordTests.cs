@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Patriot.Tests
 {
-    /// <summary>Job 4: a user changes his own password, through the API and in the change-password dialog.</summary>
+    /// <summary>A user changes his own password, through the API and in the change-password dialog.</summary>
     [Collection("Patriot")]
     public class PasswordTests
     {

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Patriot.Tests
 {
-    /// <summary>Job 1: the program starts with its modules, their databases and user types taken from the Patriot database.</summary>
+    /// <summary>The program starts with its modules, their databases and user types taken from the Patriot database.</summary>
     [Collection("Patriot")]
     public class StartTests
     {
