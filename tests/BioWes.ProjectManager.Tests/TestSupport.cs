@@ -456,7 +456,7 @@ namespace BioWes.ProjectManager.Tests
         public static Protocol Protocol(ProtocolTemplate template)
         {
             var protocol = new Protocol(template, Name("Protocol"), "annotation", new[] { "k" }, "description", "20 °C");
-            protocol.Values.Add(new Value((ValueTemplate)template.ValueTemplates[0], 2.5));
+            protocol.Values.Add(new Value(template.ValueTemplates[0], 2.5));
             protocol.Save();
             return protocol;
         }
