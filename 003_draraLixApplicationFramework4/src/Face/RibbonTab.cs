@@ -1,162 +1,105 @@
+using System;
 using System.Collections.Generic;
-
-using draraLix.ApplicationFramework4.Resources;
-using draraLix.Collections.ObjectModel;
-
+using draraLix.ApplicationFramework4.Commands;
 namespace draraLix.ApplicationFramework4.Face
 {
-    public abstract class RibbonTabCategory
+    public class RibbonTabEventArgs : EventArgs
     {
-        #region Constructors and Destructors
+        public RibbonTab Tab { get; protected set; }
 
-        protected RibbonTabCategory()
+        public RibbonTabEventArgs(RibbonTab tab)
         {
-        }
-
-        #endregion
-        public abstract string Name { get;  }
-        public abstract string Title { get; set; }
-        public abstract System.Drawing.Color Color { get; set; }
-        public abstract bool Visible { get; set; }
-
-        public abstract void Show(RibbonTabCategoryShowOption option);
-        
-        public virtual void Hide() { this.Visible = false; }
-
-        protected internal virtual void MergeInto(RibbonTabCategory dstCategory)
-        {
-        }
-
-        protected internal virtual void UnmergeFrom(RibbonTabCategory dstCategory)
-        {
+            Tab = tab;
         }
     }
 
     /// <summary>
-    /// Ribbon tabs keyed by name and kept sorted by Order.
+    /// One ribbon tab; its groups stay sorted by Order.
     /// </summary>
-    public class RibbonTabCollection : ObservableKeyedCollection<string, RibbonTab>
+    public abstract class RibbonTab
     {
-        #region Constructors and Destructors
+        /// <summary>
+        /// Internal so groups can reach the ribbon through tab, collection, ribbon.
+        /// </summary>
+        internal RibbonTabCollection _owner;
 
-        internal RibbonTabCollection(Ribbon owner)
+        private RibbonTabGroupCollection _groups;
+        private int _order;
+
+        protected Ribbon Ribbon
         {
-            this.Ribbon = owner;
+            get { return _owner.Ribbon; }
         }
 
-        #endregion
-        internal Ribbon Ribbon { get; private set; }
+        public string Name { get; protected set; }
 
-        #region Ribbon Building Part
+        public abstract string Title { get; set; }
 
-        private RibbonTab CreateTab(UIName name, int order, out bool created)
+        public RibbonTabGroupCollection Groups
         {
-            RibbonTab tab;
-            // Dictionary can be null while the keyed collection is still small or empty, so that
-            // case counts as a missing tab.
-            if (this.Dictionary == null || !this.Dictionary.TryGetValue(name.Name, out tab))
-            {
-                // Existing tabs keep their title and order; only new ones take the values passed
-                // in.
-                tab = Ribbon.CreateTab(this, name, order);
-                tab.Title = name.Title;
-                this.Add(tab);
-                created = true;
-            }
-            else
-                created = false;
-            return tab;
+            get { return _groups; }
         }
 
-        internal RibbonTab CreateTab(RibbonTab template)
+        public int Order
         {
-            bool tabCreated;
-            RibbonTab tab = CreateTab(new UIName(template.Name, template.Title), template.Order, out tabCreated);
-
-            return tab;
+            get { return _order; }
         }
 
-        public RibbonTab CreateTab(UIName name, int order)
+        public abstract RibbonTabCategory Category { get; set; }
+
+        public abstract bool Visible { get; set; }
+
+        protected internal abstract RibbonTabGroup CreateGroup(RibbonTabGroupCollection owner, int order, string name);
+
+        protected RibbonTab(RibbonTabCollection owner, UIName name, int order)
         {
-            bool tabCreated;
-            RibbonTab tab = CreateTab(name, order, out tabCreated);
-            return tab;
+            Name = name.Name;
+            _owner = owner;
+            _order = order;
+            _groups = new RibbonTabGroupCollection(this);
         }
 
         /// <summary>
-        /// Home sorts first; every other tab shares order 1 and keeps its insertion order.
+        /// Groups merge by name: a group already here takes the source commands, a missing one is
+        /// created with the source's order and title.
         /// </summary>
-        private static int CalculateTabOrder(string tabName)
+        internal void Merge(RibbonTab srcTab)
         {
-            if (tabName == StandardRibbonTabUIName.Home.Name)
-                return 0;
-            else 
-                return 1;
-        }
-
-        public RibbonTab CreateTab(UIName name)
-        {
-            bool tabCreated;
-            int order = CalculateTabOrder(name.Name);
-            RibbonTab tab = CreateTab(name, order, out tabCreated);
-            return tab;
-        }
-
-        #endregion
-
-        internal void Merge(RibbonTabCollection otherCollection)
-        {
-            foreach (RibbonTab tabToMerge in otherCollection)
+            foreach (var srcGroup in srcTab.Groups)
             {
-                RibbonTab tab = CreateTab(tabToMerge);
-                tab.Merge(tabToMerge);
+                var dstGroup = Groups.CreateGroup(srcGroup);
+                dstGroup.Merge(srcGroup);
             }
-        }
 
-        /// <summary>
-        /// A tab is removed once unmerging leaves it without groups.
-        /// </summary>
-        internal void Unmerge(RibbonTabCollection otherCollection)
-        {
-            foreach (RibbonTab tabToUnmerge in otherCollection)
+            RibbonTabCategory dstCategory = null;
+            if (srcTab.Category != null)
             {
-                RibbonTab realTab;
-
-                if (this.TryGetValue(tabToUnmerge.Name, out realTab))
+                // The category is looked up by name in this ribbon, so categories must be merged
+                // first.
+                dstCategory = Ribbon.TabCategories[srcTab.Category.Name];
+            }
+            // Always overwrites the category, even with null when the source tab has none.
+            Category = dstCategory;
+        }
+        
+        /// <summary>
+        /// A group is removed once unmerging leaves it without commands; the tab itself stays even
+        /// if it ends up with no groups.
+        /// </summary>
+        internal void Unmerge(RibbonTab srcTab)
+        {
+            RibbonTabGroup dstGroup;
+            foreach (var srcGroup in srcTab.Groups)
+            {
+                if (Groups.TryGetValue(srcGroup.Name, out dstGroup))
                 {
-                    realTab.Unmerge(tabToUnmerge);
-                    if (realTab.Groups.Count == 0)
-                        this.Remove(realTab);
+                    dstGroup.Unmerge(srcGroup);
+                    if (dstGroup.Commands.Count == 0)
+                    {
+                        Groups.Remove(dstGroup);
+                    }
                 }
             }
         }
-
-        protected override string GetKeyForItem(RibbonTab item)
-        {
-            return item.Name;
-        }
-
-        #region Order Handling
-
-        /// <summary>
-        /// Same stable sorted insert as for command links; the index requested by the caller is
-        /// ignored.
-        /// </summary>
-        protected override void InsertItem(int index, RibbonTab item)
-        {
-            int itemOrder = item.Order;
-
-            int realIndex = 0;
-            for (int length = this.Count; realIndex < length; realIndex++)
-            {
-                int indexOrder = this[realIndex].Order;
-                if (indexOrder > itemOrder)
-                    break;
-            }
-
-            base.InsertItem(realIndex, item);
-        }
-
-        #endregion
     }
 }
