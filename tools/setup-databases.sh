@@ -20,7 +20,7 @@ mkdir -p "$files_dir"
 
 tool=tools/DbSetup/bin/Debug/DbSetup.exe
 [ -f "$tool" ] || dotnet build tools/DbSetup/DbSetup.csproj -nologo -v:q
-sql=001_BioWesDataLayer/sql
+sql=BioWes.DataLayer/sql
 mono "$tool" --server "$server" --user "$user" --password "$password" \
   -v "LocalFilesDatabase=$local_files" -v "CentralDatabase=$central_db" \
   -v "CentralFilesDatabase=$central_files" -v "FileSystemPath=$files_dir" \

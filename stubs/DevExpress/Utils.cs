@@ -1,5 +1,5 @@
 // Stand-in for DevExpress WinForms for this project, built on System.Windows.Forms, not DevExpress.
-// Appearance, images, tooltips, text painting and look-and-feel settings: only what parts 002 and 004 call.
+// Appearance, images, tooltips, text painting and look-and-feel settings: only what the Project Manager and the face call.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -27,7 +27,7 @@ namespace Patriot.Tests
     public sealed class PatriotProgram : IDisposable
     {
         public const string MariaDbUser = "patriot", MariaDbPassword = "patriot", MariaDbName = "PATRIOT_MODULE";
-        const string Scripts = "003_draraLixApplicationFramework4/sql/";
+        const string Scripts = "draraLix.ApplicationFramework4/sql/";
 
         public SqlServerStandIn Server { get; } = new SqlServerStandIn();
         public AppFramework App { get; }
@@ -42,7 +42,7 @@ namespace Patriot.Tests
             {
                 Patriot = Point("DB_PATRIOT");
                 Access = Point("DB_ACCESS");
-                Server.CreateDatabase("PATRIOT", "006_draraLix/sql/Generators.sql", Scripts + "Patriot.sql", Scripts + "PatriotModule.sql");
+                Server.CreateDatabase("PATRIOT", "draraLix/sql/Generators.sql", Scripts + "Patriot.sql", Scripts + "PatriotModule.sql");
                 Server.CreateDatabase("PATRIOT_ACCESS", Scripts + "ChipCards.sql");
                 Server.CreateDatabase("STOCK", Scripts + "PatriotModule.sql");
                 Stock = Patriot.Clone("STOCK");

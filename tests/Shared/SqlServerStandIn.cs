@@ -89,7 +89,7 @@ namespace draraLix.Tests
         /// </summary>
         public void CreateBioWesStorages(string local, string central, string localFiles, string centralFiles, string files)
         {
-            string sql = Path.Combine(RepositoryRoot, "001_BioWesDataLayer", "sql") + "/";
+            string sql = Path.Combine(RepositoryRoot, "BioWes.DataLayer", "sql") + "/";
             int exit = AppDomain.CurrentDomain.ExecuteAssembly(
                 Path.Combine(RepositoryRoot, "tools", "DbSetup", "bin", "Debug", "DbSetup.exe"), new[]
                 {

@@ -21,7 +21,7 @@ namespace draraLix.Tests
 
         public DatabaseQueueTests(SqlServerStandIn server)
         {
-            _setup = Aliases.Ensure(server, "Queue", "006_draraLix/sql/DatabaseQueue.sql");
+            _setup = Aliases.Ensure(server, "Queue", "draraLix/sql/DatabaseQueue.sql");
         }
 
         static Dictionary<string, object> Parameters(string table = "QUEUE_ITEMS") => new Dictionary<string, object>

@@ -13,7 +13,7 @@ namespace draraLix.Tests
 
         public GeneratorTests(SqlServerStandIn server)
         {
-            _ids = Aliases.Ensure(server, "Ids", "006_draraLix/sql/Generators.sql");
+            _ids = Aliases.Ensure(server, "Ids", "draraLix/sql/Generators.sql");
         }
 
         void Start(string name, long value)

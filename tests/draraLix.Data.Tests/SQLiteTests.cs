@@ -8,7 +8,7 @@ using Xunit;
 
 namespace draraLix.Tests
 {
-    /// <summary>The "Local" alias (type SQLite) on a new file with the SQLite schema that ships with 006.</summary>
+    /// <summary>The "Local" alias (type SQLite) on a new file with the SQLite schema that ships with draraLix.</summary>
     public sealed class LocalSQLiteFile : IDisposable
     {
         public readonly string File = Path.Combine(Path.GetTempPath(), "draralix-" + Guid.NewGuid().ToString("N") + ".db");
@@ -18,8 +18,8 @@ namespace draraLix.Tests
         {
             Setup = Aliases.Point("Local", File);
             string root = AppDomain.CurrentDomain.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(root, "006_draraLix"))) root = Path.GetDirectoryName(root.TrimEnd('/'));
-            Setup.ExecuteNonQuery(System.IO.File.ReadAllText(Path.Combine(root, "006_draraLix", "sql", "SQLite.sql")));
+            while (!Directory.Exists(Path.Combine(root, "draraLix"))) root = Path.GetDirectoryName(root.TrimEnd('/'));
+            Setup.ExecuteNonQuery(System.IO.File.ReadAllText(Path.Combine(root, "draraLix", "sql", "SQLite.sql")));
         }
 
         public void Dispose() => System.IO.File.Delete(File);

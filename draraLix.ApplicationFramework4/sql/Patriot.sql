@@ -1,5 +1,5 @@
 -- Patriot database of the application framework (003 Patriot/): users, the modules and their
--- start-mode rules, and each user's access to the modules. Run it after 006_draraLix/sql/Generators.sql
+-- start-mode rules, and each user's access to the modules. Run it after draraLix/sql/Generators.sql
 -- (GENERATORS and GEN_ID, which hand out the user ids). Columns and types follow the framework's SQL
 -- (PatriotDataLayer.cs): GetInt16 reads smallint, GetInt32 int; a column read without a DBNull check
 -- is NOT NULL. A module whose MODULE_DB_ID is "." keeps its user types and form access here: run
