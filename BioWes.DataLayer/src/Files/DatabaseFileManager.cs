@@ -332,28 +332,5 @@ namespace BioWes.DataLayer.Files
                 throw;
             }
         }
-
-        /// <summary>
-        /// Applies fixed connection and procedure settings and returns false to mark the fallback.
-        /// </summary>
-        private bool InitializeAfterError()
-        {
-            //Hard-coded
-            DatabaseType dbType = DatabaseType.MsSql;
-            _databaseSetup = new DatabaseSetup(_dbAlias, dbType);
-
-            _databaseSetup.ConnectionString.Add("Server", "192.168.1.1");
-            _databaseSetup.ConnectionString.Add("Initial Catalog", "DP_BIOWES_STORAGE");
-            _databaseSetup.ConnectionString.Add("User ID", "user");
-            _databaseSetup.ConnectionString.Add("Password", "password");
-
-            _readProcedureName = "BIOWES_STORAGE_READ";
-            _readProcedureParamName = "@ID_FILE";
-
-            _writeProcedureName = "BIOWES_STORAGE_WRITE";
-            _writeProcedureParamName1 = "@ID_FILE";
-            _writeProcedureParamName2 = "@FS_DATA";
-            return false;
-        }
     }
 }
