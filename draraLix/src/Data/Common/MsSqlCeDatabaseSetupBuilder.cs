@@ -22,10 +22,6 @@ namespace draraLix.Data.Common
         private const string MsSqlCeConnectionStringBuilderClassName = "System.Data.SqlServerCe.SqlCeConnectionStringBuilder, System.Data.SqlServerCe";
         private const string MsSqlCeClientFactoryClassName = "System.Data.SqlServerCe.SqlCeProviderFactory, System.Data.SqlServerCe";        
         private const string MsSqlCeEngineClassName = "System.Data.SqlServerCe.SqlCeEngine, System.Data.SqlServerCe";
-        /// <summary>
-        /// Key prefix of the data source entry in the connection string.
-        /// </summary>
-        private const string CONNECTION_STRING_PREFIX = "Data Source=";
 
 		private DbProviderFactory _factory;
 		private DbConnectionStringBuilder _connectionStringBuilder;
