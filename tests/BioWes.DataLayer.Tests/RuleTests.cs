@@ -52,6 +52,9 @@ namespace BioWes.DataLayer.Tests
                 template.ValueTemplates.Add(link);
                 template.ValueTemplates.Add(pair);
                 Assert.Throws<DuplicateValueTemplateKeyException>(() => template.ValueTemplates.Add(new ValueTemplate(storage.Type("Numeric"), "Count")));
+                pair.Name = "Pairs";
+                Assert.Throws<DuplicateValueTemplateKeyException>(() => pair.Name = "Count");
+                pair.Name = "Pair";
                 Assert.Contains("multiplicity maximum is lesser than multiplicity minimum", Assert.Throws<DataLayerException>(() => template.Save()).InnerException.Message);
                 pair.MultiplicityMax = 4;
                 template.IsCompleted = true;

@@ -145,8 +145,9 @@ namespace BioWes.DataLayer.Client
             }
             set
             {
-                // The collection listens for this property name to enforce unique names.
-                PropertyChangeCancelEventArgs eventArgs = new PropertyChangeCancelEventArgs("ValueTemplate.Name");
+                // The collection listens for this property name to enforce unique names, and reads
+                // the new name from the original object.
+                PropertyChangeCancelEventArgs eventArgs = new PropertyChangeCancelEventArgs("ValueTemplate.Name", value);
                 InvokeChanging(eventArgs);
                 if (eventArgs.Cancel) return;
 

@@ -545,13 +545,14 @@ namespace BioWes.DataLayer.Client
 
         private void Child_Changing(object sender, PropertyChangeCancelEventArgs e)
         {
-            // Only renames are checked against the names already in the collection.
+            // Only renames are checked against the names already in the collection; the new name
+            // comes as the original object.
             if (e.PropertyName == "ValueTemplate.Name")
             {
                 ValueTemplate item = sender as ValueTemplate;
                 if (item != null)
                 {
-                    if (ContainsKey(item.Name))
+                    if ((string)e.OriginalObject != item.Name && ContainsKey((string)e.OriginalObject))
                         throw new DuplicateValueTemplateKeyException();
                 }
             }
