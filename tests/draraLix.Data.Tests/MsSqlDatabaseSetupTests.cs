@@ -61,6 +61,13 @@ namespace draraLix.Tests
 
             lab.DropDatabase();
             Assert.False(creator.DatabaseExists());
+
+            // A database whose name is part of the server name is made and dropped on that server.
+            DatabaseSetup local = Aliases.Point("Local on localhost", "localhost," + _server.Port);
+            local.DatabaseCreator.CreateDatabase();
+            Assert.True(local.DatabaseCreator.DatabaseExists());
+            local.DropDatabase();
+            Assert.False(local.DatabaseCreator.DatabaseExists());
         }
     }
 

@@ -117,11 +117,11 @@ namespace draraLix.Data.Common
             conn.ConnectionString = ConnectionStringBuilder.ToString();
             // We cannot drop a database to which we are connected, nor one that pooled connections use.
             SqlConnection.ClearPool((SqlConnection)conn);
-            conn.ConnectionString = conn.ConnectionString.Replace(DatabaseName, MASTER_DB_ALIAS);
-            // This connection is never closed or disposed by this method.
+            conn.ConnectionString = new SqlConnectionStringBuilder(conn.ConnectionString) { InitialCatalog = MASTER_DB_ALIAS }.ToString();
             conn.Open();
 
             string sql = "DROP DATABASE " + QuoteIdentifier(DatabaseName);
+            using (conn)
             using (DbCommand thisCmd = Factory.CreateCommand())
             {
                 thisCmd.CommandText = sql;
@@ -223,6 +223,7 @@ namespace draraLix.Data.Common
             conn.Open();
 
             string sql = "select * from sys.databases where NAME=@databaseName";
+            using (conn)
             using (DbCommand thisCmd = Factory.CreateCommand())
             {
                 thisCmd.CommandText = sql;
@@ -242,10 +243,11 @@ namespace draraLix.Data.Common
             DbConnection conn = Factory.CreateConnection();
             conn.ConnectionString = ConnectionStringBuilder.ToString();
             // We cannot create a database to which we are connected.
-            conn.ConnectionString = conn.ConnectionString.Replace(DatabaseName, MASTER_DB_ALIAS);
+            conn.ConnectionString = new SqlConnectionStringBuilder(conn.ConnectionString) { InitialCatalog = MASTER_DB_ALIAS }.ToString();
             conn.Open();
             
             string sql = "CREATE DATABASE " + QuoteIdentifier(DatabaseName);
+            using (conn)
             using (DbCommand thisCmd = Factory.CreateCommand())
             {
                 thisCmd.CommandText = sql;
