@@ -48,6 +48,8 @@ namespace draraLix.Tests
         public void MissingGeneratorIsMadeInsideTheCallersTransactionAndGoesWithItsRollback()
         {
             var generator = new PatriotGenerator(_ids, true);
+            // Another generator's setting leaves this one's alone.
+            new PatriotGenerator(_ids, false);
             try
             {
                 using (DbConnection connection = _ids.OpenConnection())

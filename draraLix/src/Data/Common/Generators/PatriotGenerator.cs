@@ -21,10 +21,9 @@ namespace draraLix.Data.Common.Generators
         private delegate object GenerateIdentifier(object entity, DbConnection connection, DbTransaction transaction);
         private GenerateIdentifier _generateIdentifier;
         /// <summary>
-        /// This flag is static, so any constructor that sets it changes the behaviour of every
-        /// PatriotGenerator in the process.
+        /// Set by the constructor; each instance keeps its own setting.
         /// </summary>
-        private static bool _createGeneratorIfDoesNotExists;
+        private bool _createGeneratorIfDoesNotExists;
 
         /// <summary>
         /// These internal constructors leave _generateIdentifier null. Generate(object,
@@ -51,7 +50,7 @@ namespace draraLix.Data.Common.Generators
         /// Only DatabaseType.MsSql maps to the stored procedure. Interbase, MsSqlCe and any other
         /// type use the GENERATORS table.
         /// </summary>
-        private static GenerateIdentifier DetermineGeneratorMethod(DatabaseType databaseType)
+        private GenerateIdentifier DetermineGeneratorMethod(DatabaseType databaseType)
         {
             if (databaseType == DatabaseType.MsSql) {
                 return GenerateMsSql;
@@ -59,7 +58,7 @@ namespace draraLix.Data.Common.Generators
                 return GenerateGeneric;
             }
         }
-        private static GenerateIdentifier DetermineGeneratorMethod(System.Data.Common.DbConnection connection)
+        private GenerateIdentifier DetermineGeneratorMethod(System.Data.Common.DbConnection connection)
         {            
             // Any connection that is not a SqlConnection is treated as Interbase, which sends it
             // down the GENERATORS table path.
@@ -72,7 +71,7 @@ namespace draraLix.Data.Common.Generators
         /// before GEN_ID is called. In a caller-supplied transaction the row is only ensured; the
         /// caller commits it.
         /// </summary>
-        private static object GenerateMsSql(object entity, DbConnection connection, DbTransaction transaction)
+        private object GenerateMsSql(object entity, DbConnection connection, DbTransaction transaction)
         {
             if (_createGeneratorIfDoesNotExists)
             {
@@ -123,24 +122,20 @@ namespace draraLix.Data.Common.Generators
         }
         
         /// <summary>
-        /// This must run inside a transaction so that the read, increment and write form one unit.
-        /// For example, GEN_VALUE 41 is read as 42, written back, and then 42 is returned.
+        /// This must run inside a transaction so that the increment and read form one unit. The
+        /// increment comes first, so its row lock keeps a concurrent caller from reading the same
+        /// value. For example, GEN_VALUE 41 is written as 42, and then 42 is returned.
         /// </summary>
-        private static object GenerateGenericInTransaction(object entity, DbTransaction transaction)
+        private object GenerateGenericInTransaction(object entity, DbTransaction transaction)
         {
             if (_createGeneratorIfDoesNotExists) TryCreateEntityName(entity.ToString(), transaction);
             using (DbCommand command = transaction.Connection.CreateCommand())
             {
                 command.Transaction = transaction;
-                command.CommandText = "SELECT GEN_VALUE +1 FROM GENERATORS WHERE GEN_NAME=@genName";
+                command.CommandText = "UPDATE GENERATORS SET GEN_VALUE=GEN_VALUE +1 WHERE GEN_NAME=@genName";
                 command.AddParameter("@genName", entity.ToString());
-                // When no row exists for the name, this is null. The UPDATE then matches nothing
-                // and the final SELECT also returns null.
-                object lastValue = command.ExecuteScalar();
-                command.CommandText = "UPDATE GENERATORS SET GEN_VALUE=@genValue WHERE GEN_NAME=@genName";
-                // The command is reused, so @genName stays bound from the first query and only
-                // @genValue is added here.
-                command.AddParameter("@genValue", lastValue);
+                // When no row exists for the name, the UPDATE matches nothing and the SELECT
+                // returns null.
                 command.ExecuteNonQuery();
                 command.CommandText = "SELECT GEN_VALUE FROM GENERATORS WHERE GEN_NAME=@genName";
                 return command.ExecuteScalar();
@@ -169,7 +164,7 @@ namespace draraLix.Data.Common.Generators
         /// Without a caller's transaction, a local one is started and committed here, so each
         /// identifier is persisted on its own.
         /// </summary>
-        private static object GenerateGeneric(object entity, DbConnection connection, DbTransaction transaction)
+        private object GenerateGeneric(object entity, DbConnection connection, DbTransaction transaction)
         {
             object id;
             if (transaction == null)
