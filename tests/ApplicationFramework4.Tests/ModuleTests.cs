@@ -47,10 +47,15 @@ namespace ApplicationFramework4.Tests
             {
                 var ex = Assert.Throws<InvalidOperationException>(() => Program.Run(app => Assert.Fail("The program must not start.")));
                 Assert.Equal("Main cannot run.", ex.Message);
+                MainModule.FailToRun = false;
+                MainModule.FailToInitialize = true;
+                ex = Assert.Throws<InvalidOperationException>(() => Program.Run(app => Assert.Fail("The program must not start.")));
+                Assert.Equal("Main cannot initialize.", ex.Message);
             }
             finally
             {
                 MainModule.FailToRun = false;
+                MainModule.FailToInitialize = false;
             }
         }
 

@@ -319,6 +319,13 @@ namespace ApplicationFramework4.Tests
     public class MainModule : BaseFaceModule
     {
         public static bool FailToRun;
+        public static bool FailToInitialize;
+
+        public override void Initialize(IModuleInfo moduleInfo, IAppFramework framework)
+        {
+            if (FailToInitialize) throw new InvalidOperationException("Main cannot initialize.");
+            base.Initialize(moduleInfo, framework);
+        }
 
         public override void Run()
         {

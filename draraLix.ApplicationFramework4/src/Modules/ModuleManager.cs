@@ -209,6 +209,11 @@ namespace draraLix.ApplicationFramework4.Modules
                         _log.Error(e.Message);
                         _log.ErrorFormat(Messages.ModuleManager_ModulCouldNotBeInitialized, info.Name);
 
+                        if (info.ErrorControl == ErrorControl.Abort)
+                        {
+                            throw;
+                        }
+
                         return null;
                     }
 
