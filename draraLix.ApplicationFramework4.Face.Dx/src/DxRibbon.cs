@@ -145,7 +145,8 @@ namespace draraLix.ApplicationFramework4.Face.Dx
         /// </summary>
         private void RefreshRibbonCommands()
         {
-            if (this.HelpButtonCommand != null)
+            // A hidden help command gets no header item.
+            if (this.HelpButtonCommand != null && RibbonControl.PageHeaderItemLinks.Count > 0)
                 BarItemHelper.UpdateBarItem(RibbonControl.PageHeaderItemLinks[0].Item);
 
             if (RibbonControl.SelectedPage == null)

@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using DevExpress.XtraBars;
 using DevExpress.XtraBars.Ribbon;
@@ -98,6 +99,11 @@ namespace Face.Dx.Tests
                 // A caller may set the editor's value as an int, as the command holds it.
                 p.Ui(() => ((BarEditItem)p.Item("Spin")).EditValue = 3);
                 Assert.Equal(new[] { 3, 1 }, new[] { spin.Value, spin.Executions });
+                // A hidden help command has no header item, and the idle refresh goes on.
+                p.Later(() => { p.Fw.Face.Ribbon.HelpButtonCommand = new HiddenCommand("Help"); split.Set("Renamed"); });
+                SpinWait.SpinUntil(() => p.Exited || splitView.Text == "Renamed", 20000);
+                Assert.False(p.Exited);
+                Assert.Equal("Renamed", splitView.Text);
                 p.Close();
             }
         }
