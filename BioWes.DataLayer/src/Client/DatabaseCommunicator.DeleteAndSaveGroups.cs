@@ -252,8 +252,8 @@ namespace BioWes.DataLayer.Client
 		}
 
 		/// <summary>
-		/// Deletes a protocol in its own transaction. DeleteFilesInInterface runs before commit, so
-		/// a failure there also prevents the commit. Any failure, including a commit error, reaches
+		/// Deletes a protocol in its own transaction. DeleteFilesInInterface runs after the commit, so
+		/// a failed commit leaves the files in place. Any failure, including a commit error, reaches
 		/// the caller wrapped as DataLayer_DeletingObjectError.
 		/// </summary>
 		internal void DeleteProtocol(Protocol protocol)
@@ -266,8 +266,6 @@ namespace BioWes.DataLayer.Client
 				{
 					DeleteProtocol(protocol, manager, deletedFiles);
 
-					DeleteFilesInInterface(deletedFiles);
-
 					try
 					{
 						manager.Commit();
@@ -278,6 +276,8 @@ namespace BioWes.DataLayer.Client
 
 						throw new DataLayerException(Messages.DataLayer_CommitTransactionError, exception);
 					}
+
+					DeleteFilesInInterface(deletedFiles);
 
 					// Cached protocols that used the deleted protocol as a source are reloaded
 					// only after a successful commit. This way they read the state without the

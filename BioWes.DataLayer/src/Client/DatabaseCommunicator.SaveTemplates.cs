@@ -543,9 +543,6 @@ namespace BioWes.DataLayer.Client
                 {
                     DeleteProtocolTemplate(protocolTemplate, manager, expiredFiles);
 
-                    /* After unlinking files from protocol and value templates delete expired files from disk */
-                    DeleteFilesInInterface(expiredFiles);
-
                     try
                     {
                         // A commit failure is wrapped with the commit error message, and the outer
@@ -557,6 +554,9 @@ namespace BioWes.DataLayer.Client
                         Log4NetLogger.Instance.LogError(exception.ToString(), typeof(DatabaseCommunicator));
                         throw new DataLayerException(Messages.DataLayer_CommitTransactionError, exception);
                     }
+
+                    /* After the committed unlinking of files from protocol and value templates delete expired files from disk */
+                    DeleteFilesInInterface(expiredFiles);
 
                     // Templates referenced by the deleted protocol template must be updated because some of the protocol's values might be
                     // transferred to the referenced templates (e.g. in case of empty templates containing list values)
