@@ -72,11 +72,12 @@ namespace BioWes.DataLayer.Client
 			FileCollection retVal = new FileCollection(this);
 			foreach (KeyValuePair<int, int> info in tempRetVal)
 			{
-				// A file already in the cache is reused as it is, so the category from this link
-				// row is not applied to it. The cached File keeps the category it was first loaded
-				// with.
+				// A file already in the cache is reused. One first loaded without a link row (by
+				// GetFile) takes the category of this link row; otherwise it keeps the category it
+				// was first loaded with.
 				if (this._files.ContainsKey(info.Key))
 				{
+					this._files[info.Key].SetLinkCategory(info.Value);
 					retVal.Add(this._files[info.Key]);
 				}
 				else
@@ -228,7 +229,7 @@ namespace BioWes.DataLayer.Client
 		private File GetFile(int idFile, TransactionManager manager)
 		{
 			// -1 means no category. If this call is the first to load the file, the cached File
-			// keeps -1 as its category for later callers, including LoadProtocolTemplateFiles.
+			// keeps -1 until LoadProtocolTemplateFiles finds its link row.
 			return this.LoadFile(idFile, -1, manager);
 		}
 

@@ -711,6 +711,16 @@ namespace BioWes.DataLayer.Client {
 			_fileRelations = null;
 		}
 
+		/// <summary>
+		/// Gives a file loaded without a link row (category -1) the category of the link row that
+		/// links it later.
+		/// </summary>
+		internal void SetLinkCategory( int idCategory ) {
+			if( _idCategory == -1 ) {
+				_idCategory = idCategory;
+			}
+		}
+
 		#region ICommunicatorOwner methods
 
 		internal void SetCommunicator(DatabaseCommunicator communicator) {
